@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using SpriteSheetRuntime;
+using Microsoft.Xna.Framework;
+using RENNONEX.Core.Widgets;
+using RENNONEX.Core.Interfaces;
+using Microsoft.Xna.Framework.Input.Touch;
+using RENNONEX.Core.Animation;
+using RENNONEX.Core.SpriteBatchExt;
+
+namespace RENNONEX.Core.UI
+{
+    public class SimpleButton : Widget
+    {
+
+        #region Properties
+
+        /// <summary>
+        /// determined the button state for the buttone, will override with button normal if button is released
+        /// </summary>
+        public SimpleButtonState ButtonState;
+
+        /// <summary>
+        /// Returns the bounds of the button.
+        /// </summary>
+        public Rectangle Bounds
+        {
+            get { return new Rectangle(X, Y, (int)(width * Scale), (int)(height * Scale)); }
+        }
+
+        /// <summary>
+        /// Gets or sets the X location of the button.
+        /// </summary>
+        public int X { get; set; }
+
+        /// <summary>
+        /// Gets or sets the Y location of the button.
+        /// </summary>
+        public int Y { get; set; }
+
+        /// <summary>
+        /// Gets the width of the button.
+        /// </summary>
+        public int Width
+        {
+            get { return width; }
+        }
+
+        /// <summary>
+        /// Gets the height of the button.
+        /// </summary>
+        public int Height
+        {
+            get { return height; }
+        }
+
+        TimeBasedAnimation animation = new TimeBasedAnimation();
+        public bool BatchDraw = true;
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Initializes an instance of a Button.
+        /// </summary>
+        /// <param name="manager">The widget manager this widget belongs to.</param>
+        /// <param name="parent">The parent of this widget.</param>
+        public SimpleButton(IWidgetManager manager, IWidget parent, string textureName)
+            : base(manager, parent)
+        {
+            this.textureName = textureName;
+
+        }
+
+        #endregion
+
+        #region Events
+
+        /// <summary>
+        /// Provides an event for when the button has been clicked.
+        /// </summary>
+        public event EventHandler OnClick;
+        protected void DoClick()
+        {
+            if (OnClick != null)
+                OnClick(this, EventArgs.Empty);
+        }
+
+        #endregion
+
+        #region Methods
+        /// <summary>
+        /// Checks to see if a point intersects the bounds of the button.
+        /// </summary>
+        /// <param name="position">The position to check with.</param>
+        /// <returns>True if the point is within the bounds of the button, otherwise false.</returns>
+        protected bool IntersectWith(Vector2 position)
+        {
+            Rectangle r = new Rectangle((int)position.X - 1, (int)position.Y - 1, 2, 2);
+            return Bounds.Intersects(r);
+        }
+
+        public bool Enabled = true;
+        public Vector2 LastTouch = Vector2.Zero;
+
+        protected Rectangle SrcRect
+        {
+            get
+            {
+                return new Rectangle(0, (int)ButtonState * height, width, height);
+            }
+        }
+
+        public float Scale = 1f;
+
+        #endregion
+
+        public override void LoadContent(ContentManager content)
+        {
+            texture = content.Load<Texture2D>(textureName);
+            width = texture.Width;
+            height = texture.Height / 4;
+
+            base.LoadContent(content);
+        }
+
+        public override void UnLoadContent()
+        {
+            texture = null;
+            base.UnLoadContent();
+        }
+
+        bool isKeyDown;
+        bool isPressed;
+
+        public void SimulateClick()
+        {
+            isKeyDown = true;
+            DoClick();
+        }
+
+
+        public override void HandleInput(TouchCollection touchState, List<GestureSample> gestures)
+        {
+
+            if (Enabled && texture != null)
+            {
+                bool isReleased = false;
+                Vector2 tapLocation = Vector2.Zero;
+
+                foreach (TouchLocation location in touchState)
+                {
+                    if (location.State == TouchLocationState.Pressed)
+                    {
+                        if (IntersectWith(location.Position.Transform()))
+                        {
+                            isPressed = true;
+
+                            break;
+                        }
+                        else
+                        {
+                            isPressed = false;
+
+                            break;
+                        }
+                    }
+                    else if (location.State == TouchLocationState.Released)
+                    {
+                        isPressed = false;
+                        break;
+                    }
+                }
+
+                if (isPressed)
+                {
+                    ButtonState = SimpleButtonState.Pressed;
+                }
+
+                if (gestures.Count > 0)
+                {
+                    if (gestures[0].GestureType == Microsoft.Xna.Framework.Input.Touch.GestureType.Tap)
+                    {
+                        isReleased = true;
+                        tapLocation = gestures[0].Position.Transform();
+                        LastTouch = tapLocation;
+                    }
+                }
+
+                if (isReleased)
+                {
+                    if (!isKeyDown && IntersectWith(tapLocation))
+                        if (ButtonState != SimpleButtonState.Disabled)
+                        {
+                            DoClick();
+                            isPressed = false;
+                            isKeyDown = true;
+                            ButtonState = SimpleButtonState.Disabled;
+                        }
+                }
+                else
+                    isKeyDown = false;
+            }
+
+            base.HandleInput(touchState, gestures);
+        }
+
+        public override void Draw(SpriteBatch spriteBatch)
+        {
+            if (BatchDraw)
+                SpriteBatchExtension.Begin(spriteBatch);
+            try
+            {
+                Vector2 finalOrigin = new Vector2(Width / 2, Height / 2) * Scale;
+                spriteBatch.Draw(texture, new Vector2(X, Y) + finalOrigin, SrcRect, FadeColor, 0f, finalOrigin, Scale, SpriteEffects.None, 0f);
+            }
+            finally
+            {
+                if (BatchDraw)
+                    spriteBatch.End();
+            }
+
+            base.Draw(spriteBatch);
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            animation.Update(gameTime);
+            if (!animation.Enabled && !isKeyDown)
+            {
+                if (ButtonState == SimpleButtonState.Pressed)
+                    return; ;
+
+                if (ButtonState == SimpleButtonState.Down)
+                    ButtonState = SimpleButtonState.Normal;
+                else
+                    ButtonState = SimpleButtonState.Down;
+                animation.Start(TimeSpan.FromMilliseconds(400), 1);
+            }
+
+            base.Update(gameTime);
+        }
+
+        protected override void DoAfterInTransition()
+        {
+            animation.Start(TimeSpan.FromMilliseconds(400), 1);
+        }
+
+        protected override void DoAfterOutTransition()
+        {
+            isKeyDown = false;
+            isPressed = false;
+            isKeyDown = false;
+            ButtonState = SimpleButtonState.Normal;
+
+            base.DoAfterOutTransition();
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Net;
+using RENNONEX.Core.Serialization;
+
+namespace RENNONEX.Core.Net
+{
+    internal class PostRequestObject
+    {
+        public HttpWebRequest Request;
+        public CasinoClientState State;
+        public string Data;
+
+        public PostRequestObject(HttpWebRequest request, CasinoClientState state, string data)
+        {
+            this.Request = request;
+            this.State = state;
+            this.Data = data;
+        }
+    }
+
+    internal class CasinoClientState
+    {
+        public string methodName;
+        public HttpWebRequest request;
+        public Action<CasinoClientResponse> callback;
+
+        public int dwUser = -1;
+
+        public CasinoClientResponse CreateResponse()
+        {
+            return new CasinoClientResponse() {methodName = methodName};
+        }
+    }
+
+    public class CasinoClientResponse : PersistentContainer
+    {
+        internal int errorCode;
+        internal string methodName;
+
+        public int ErrorCode
+        {
+            get { return errorCode; }
+        }
+
+        public string MethodName
+        {
+            get { return methodName; }
+        }
+
+        public bool Succeeded
+        {
+            get { return errorCode == 0; }
+        }
+    }
+}

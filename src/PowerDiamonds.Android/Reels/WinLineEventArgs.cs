@@ -1,0 +1,38 @@
+using System;
+using PowerDiamonds.Logic;
+
+namespace PowerDiamonds.Reels
+{
+  public class WinLineEventArgs : EventArgs
+  {
+    private PayLine payLine;
+    private bool loop;
+    private bool finished;
+
+
+    public PayLine Line
+    {
+      get { return payLine; }
+    }
+
+
+    public bool Loop
+    {
+      get { return loop; }
+    }
+
+
+    public bool Finished
+    {
+      get { return finished; }
+    }
+
+
+    public WinLineEventArgs(PayLine payLine, bool loop, bool finished)
+    {
+      this.payLine = payLine;
+      this.loop = loop;
+      this.finished = finished;
+    }
+  }
+}

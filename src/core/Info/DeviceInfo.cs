@@ -1,0 +1,79 @@
+using System;
+using System.Text;
+
+namespace RENNONEX.Core.Info
+{
+    public class DeviceInfo
+    {
+        private static string gamePraefix = ":JS";
+
+        public static bool IsLowMemoryDevice
+        {
+            get
+            {
+                try
+                {
+                    return true;
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    return false;
+                }
+            }
+        }
+
+        public static string ANID
+        {
+            get
+            {
+                try
+                {
+                    string an = Android.Provider.Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, "android_id");
+                    if (an == null || an == "")
+                    {
+                        Guid myGUID = Guid.NewGuid();
+                        return myGUID.ToString() + gamePraefix;
+                    }
+                    else
+                    {
+                        return an + gamePraefix;
+                    }
+                }
+                catch
+                {
+                    Guid myGUID = Guid.NewGuid();
+                    return myGUID.ToString() + gamePraefix;
+                }
+            }
+        }
+
+        public static bool IsOnline
+        {
+            get
+            {
+                Android.Net.ConnectivityManager connMgr = (Android.Net.ConnectivityManager) Android.App.Application.Context.GetSystemService(Android.Content.Context.ConnectivityService);
+                if (connMgr != null)
+                {
+                    Android.Net.NetworkInfo networkInfo = connMgr.ActiveNetworkInfo;
+                    return networkInfo != null && networkInfo.IsConnected;
+                }
+                return false;
+            }
+        }
+
+        public static bool WifiConnection
+        {
+            get
+            {
+                Android.Net.ConnectivityManager connMgr = (Android.Net.ConnectivityManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.ConnectivityService);
+                if (connMgr != null)
+                {
+                    Android.Net.NetworkInfo networkInfo = connMgr.ActiveNetworkInfo;
+                    return networkInfo != null && networkInfo.Type == Android.Net.ConnectivityType.Wifi && networkInfo.IsConnected;
+                }
+                return false;
+
+            }
+        }
+    }
+}

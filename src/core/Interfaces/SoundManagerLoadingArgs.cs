@@ -1,0 +1,10 @@
+using System;
+
+namespace RENNONEX.Core.Interfaces
+{
+    public class SoundManagerLoadingArgs: EventArgs
+    {
+        public ISoundManager SoundManager;
+        public bool LoadDirect;
+    }
+}

@@ -1,0 +1,8 @@
+namespace PowerDiamonds.Objects
+{
+    public enum AnimationType
+    {
+        RunOnce,
+        Loop
+    }
+}

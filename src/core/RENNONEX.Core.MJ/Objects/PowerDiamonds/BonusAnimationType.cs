@@ -1,0 +1,10 @@
+namespace PowerDiamonds.Objects
+{
+    /// <summary>
+    /// Animation type
+    /// </summary>
+    public enum BonusAnimationType
+    {
+        Horizontal
+    }
+}

@@ -1,0 +1,9 @@
+namespace PowerDiamonds.Objects
+{
+    public enum WinTextType
+    {
+        FiveOfAKind,
+        BigWin,
+        SuperBigWin
+    }
+}

@@ -1,0 +1,10 @@
+namespace RENNONEX.Core.UI
+{
+    public enum SimpleButtonState
+    {
+        Normal,
+        Down,
+        Pressed,
+        Disabled
+    }
+}

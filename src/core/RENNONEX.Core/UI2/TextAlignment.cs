@@ -1,0 +1,9 @@
+namespace RENNONEX.Core.UI2
+{
+    public enum TextAlignment
+    {
+        taLeft,
+        taCenter,
+        taRight
+    }
+}

@@ -1,0 +1,8 @@
+namespace RENNONEX.Core.Objects
+{
+    internal enum LadderButtonType
+    {
+        Gamble,
+        Collect
+    }
+}

@@ -1,0 +1,8 @@
+namespace RENNONEX.Core.Objects
+{
+    internal enum LadderItemType
+    {
+        Number,
+        Playoff
+    }
+}

@@ -1,0 +1,8 @@
+namespace RENNONEX.Core.Widgets
+{
+    public enum Widget2SlideDirection
+    {
+        Horizontal,
+        Vertical
+    }
+}

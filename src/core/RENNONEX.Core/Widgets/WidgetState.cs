@@ -1,0 +1,10 @@
+namespace RENNONEX.Core.Widgets
+{
+    public enum WidgetState
+    {
+        TransitionOn,
+        Active,
+        TransitionOff,
+        Hidden
+    }
+}

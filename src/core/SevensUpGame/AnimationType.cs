@@ -1,0 +1,9 @@
+namespace SevensUp.Objects {
+	/// <summary>
+	/// Animation type.
+	/// </summary>
+	public enum AnimationType {
+		RunOnce,
+		Loop
+	}
+}

@@ -1,0 +1,69 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input.Touch;
+using RENNONEX.Core.Logic;
+using RENNONEX.Games;
+using PowerDiamonds.GameScreens;
+
+namespace PowerDiamonds
+{
+    /// <summary>
+    /// The desktop host of the game: the window, the mouse as touch input and the game's life cycle.
+    /// </summary>
+    public class Game1 : Game
+    {
+        GraphicsDeviceManager graphics;
+        PowerDiamondsGame game;
+
+        public Game1()
+        {
+            graphics = new GraphicsDeviceManager(this);
+            graphics.PreferredBackBufferWidth = 1422;
+            graphics.PreferredBackBufferHeight = 800;
+            IsMouseVisible = true;
+            TouchPanel.EnableMouseTouchPoint = true;
+            TouchPanel.EnableMouseGestures = true;
+        }
+
+        protected override void Initialize()
+        {
+            TouchPanel.EnabledGestures = GestureType.Tap;
+            PlayerAccount.Instance.LoadFromIsolatedStorage();
+
+            game = new PowerDiamondsGame();
+            game.StartGame(this);
+
+            Activated += (s, e) => Screen?.DoActivated();
+            Deactivated += (s, e) => Screen?.DoDeactivated();
+
+            PlayerAccount.Instance.Net_Login();
+            base.Initialize();
+        }
+
+        GameScreen Screen { get { return game.gameScreen as GameScreen; } }
+
+        protected override void Update(GameTime gameTime)
+        {
+            if (game.NeedRelease)
+            {
+                game.Release();
+                Exit();
+                return;
+            }
+            base.Update(gameTime);
+        }
+
+        protected override void Draw(GameTime gameTime)
+        {
+            GraphicsDevice.Clear(Color.Black);
+            base.Draw(gameTime);
+        }
+
+        protected override void OnExiting(object sender, ExitingEventArgs args)
+        {
+            Screen?.DoDeactivated();
+            base.OnExiting(sender, args);
+        }
+    }
+}

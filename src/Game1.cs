@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using RENNONEX.Core.Logic;
+using RENNONEX.Core.AdNetworks.AdMob;
 using RENNONEX.Games;
 using PowerDiamonds.GameScreens;
 
@@ -30,6 +31,7 @@ namespace PowerDiamonds
         {
             TouchPanel.EnabledGestures = GestureType.Tap;
             PlayerAccount.Instance.LoadFromIsolatedStorage();
+            AdMobInterstitial.Initialize(new Android.Content.Context(), "");
 
             game = new PowerDiamondsGame();
             game.StartGame(this);

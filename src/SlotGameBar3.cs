@@ -11,6 +11,7 @@ using RENNONEX.Core.Localization;
 using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.SpriteBatchExt;
 using RENNONEX.Core.UI2;
+using SpriteFontText = RENNONEX.Core.UI.SpriteFontText;
 using SpriteSheetRuntime;
 
 namespace RENNONEX.UI {

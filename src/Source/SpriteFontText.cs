@@ -74,6 +74,15 @@ namespace RENNONEX.Core.UI
         }
 
         /// <summary>
+        /// Position relative to the parent.
+        /// </summary>
+        public Vector2 TopLeft
+        {
+            get { return position; }
+            set { position = value; }
+        }
+
+        /// <summary>
         /// Width rectangle.
         /// </summary>
         public int Width
@@ -188,6 +197,11 @@ namespace RENNONEX.Core.UI
             this.shadowTexture = shadowTexture;
             Spacing = 0f;
         }
+
+        public SpriteFontText(IWidgetManager manager, IWidget parent, string fontName)
+            : this(manager, parent, fontName, false)
+        {
+        }
         #endregion
 
         #region load / unload
@@ -222,7 +236,7 @@ namespace RENNONEX.Core.UI
         {
             if (!text.Equals(""))
             {
-                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, Matrix.CreateTranslation(Parent.Position.X, Parent.Position.Y, 0));
                 try
                 {
                     var text = Text;
@@ -232,6 +246,10 @@ namespace RENNONEX.Core.UI
                     if (shadowTexture)
                     {
                         spriteBatch.DrawString(fontShadow, text, textPosition + ShadowOffset, FadeColor, 0f, fontOrigin, scale, SpriteEffects.None, 0f);
+                    }
+                    else if (DropShadow)
+                    {
+                        spriteBatch.DrawString(font, text, textPosition + ShadowOffset, Color.Black * (FadeColor.A / 255f), 0f, fontOrigin, scale, SpriteEffects.None, 0f);
                     }
                     spriteBatch.DrawString(font, text, textPosition, FadeColor, 0f, fontOrigin, scale, SpriteEffects.None, 0f);
 
@@ -379,6 +397,9 @@ namespace RENNONEX.Core.UI
                     Text = "";
                     oldText = "";
                 }
+                else Text = (tempValue + animationValue).ToString();
+                if (OnFinished != null)
+                    OnFinished(this, EventArgs.Empty);
                 return;
             }
 
@@ -450,6 +471,8 @@ namespace RENNONEX.Core.UI
             }
         }
         public Vector2 ShadowOffset { get; set; }
+        public bool DropShadow { get; set; }
+        public event EventHandler OnFinished;
         #endregion
     }
 }

@@ -26,6 +26,13 @@ namespace RENNONEX.Core.UI
             }
             batch.DrawString(font, text, position, color, 0, origin, scale, SpriteEffects.None, 0);
         }
+        public static void DrawText(SpriteBatch batch, SpriteFont font, string text, Vector2 position, TextAlignment alignment, float scale, Color color, int maxWidth)
+        {
+            float width = font.MeasureString(text).X * scale;
+            if (width > maxWidth)
+                scale *= maxWidth / width;
+            DrawText(batch, font, text, position, alignment, scale, color);
+        }
         public static void DrawTextMax(SpriteBatch batch, SpriteFont font, string text, Vector2 position, TextAlignment alignment, float scale, Color color)
         {
             Vector2 size = font.MeasureString(text) * scale;

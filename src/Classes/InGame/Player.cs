@@ -5,7 +5,6 @@ using RENNONEX.Core.Widgets;
 using RENNONEX.Core.Interfaces;
 using RENNONEX.UI;
 using RENNONEX.Core.Logic;
-using RENNONEX.Core.Drawables;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using RENNONEX.Logic;

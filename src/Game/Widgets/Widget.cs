@@ -60,6 +60,8 @@ namespace RENNONEX.Core.Widgets
             this.manager = widgetManager;
             this.parent = parent;
             ThreadedLoading = true;
+            if (parent != null)
+                parent.RegisterChild(this);
         }
 
         public WidgetState State

@@ -178,8 +178,8 @@ namespace RENNONEX.UI
             sheet = content.Load<SpriteSheet>("Gamebar/gamebar3");
             switch (Button)
             {
-                case SlotGameBarButton.Spin:
-                case SlotGameBarButton.AutoPlay:
+                case SlotGameBarButton.Start:
+                case SlotGameBarButton.Autostart:
                     sheetIndex = 2;
                     break;
                 case SlotGameBarButton.Paytable: 

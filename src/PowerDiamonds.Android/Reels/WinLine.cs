@@ -11,7 +11,6 @@ using PowerDiamonds.Logic;
 using RENNONEX.Core.SpriteBatchExt;
 using Microsoft.Xna.Framework.Audio;
 using RENNONEX.Core.Timer;
-using RENNONEX.Core.Loader;
 using SpriteSheetRuntime;
 
 namespace PowerDiamonds.Reels
@@ -199,12 +198,12 @@ namespace PowerDiamonds.Reels
                   batch.Draw(winlines.textureLight, new Rectangle(
                     slotLines[i].SlotX, slotLines[i].SlotY(0), 
                     ReelInfo.Width, ReelInfo.Height * 3), 
-                    new Color(0, 0, 0, (byte)0));
+                    Color.Transparent);
                 }
                 else
                 {
                   batch.Draw(winlines.textureLight, borderRect[i],
-                    new Color(0, 0, 0, (byte)0));
+                    Color.Transparent);
                 }
               }
             }

@@ -8,8 +8,6 @@ using RENNONEX.Core.Widgets;
 using PowerDiamonds.Logic;
 using RENNONEX.Core.SpriteBatchExt;
 using RENNONEX.Core.Animation;
-using RENNONEX.Core.Font;
-using RENNONEX.Core.Loader;
 using System.Threading;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Input;

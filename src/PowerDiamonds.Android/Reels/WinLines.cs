@@ -9,7 +9,6 @@ using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.Widgets;
 using PowerDiamonds.Logic;
 using PowerDiamonds.Objects;
-using RENNONEX.Core.Loader;
 using System.Threading;
 
 namespace PowerDiamonds.Reels

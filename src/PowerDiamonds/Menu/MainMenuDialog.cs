@@ -7,11 +7,9 @@ using Microsoft.Xna.Framework.Audio;
 
 using RENNONEX.Core;
 using RENNONEX.Core.Animation;
-using RENNONEX.Core.Sprites;
 using RENNONEX.Core.Timer;
 using RENNONEX.Core.Widgets;
 using RENNONEX.Core.UI;
-using RENNONEX.Core.Input;
 using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.UI2;
 using RENNONEX.Core.Logic;
@@ -19,6 +17,7 @@ using RENNONEX.Core.Localization;
 using RENNONEX.Core.SpriteBatchExt;
 
 using RENNONEX.Core.Store;
+using Button = RENNONEX.Core.UI2.Button;
 
 namespace RENNONEX.Menu
 {
@@ -408,9 +407,13 @@ namespace RENNONEX.Menu
     
     private void btnFacebook_OnClick(object sender, EventArgs e)
     {
+#if PLATFORM_ANDROID
       var uri = Android.Net.Uri.Parse ("http://www.facebook.com/ExampleGames");
       var intent = new Android.Content.Intent (Android.Content.Intent.ActionView, uri);
       Microsoft.Xna.Framework.Game.Activity.StartActivity (intent);
+#else
+      System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://www.facebook.com/ExampleGames") { UseShellExecute = true });
+#endif
     }
     
     private void StoreManager_OnPurchased(object sender, PurchasedEventArgs e)

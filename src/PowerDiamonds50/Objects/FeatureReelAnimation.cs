@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using RENNONEX.Core.Animation;
 using RENNONEX.Core.Interfaces;
 using PowerDiamonds.Logic;
-using RENNONEX.Core.Graphics;
 using RENNONEX.Core.Widgets;
 using RENNONEX.Core.SpriteBatchExt;
 using PowerDiamonds.Reels;

@@ -28,7 +28,11 @@ namespace RENNONEX.Core.Info
             {
                 try
                 {
+#if PLATFORM_ANDROID
                     string an = Android.Provider.Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, "android_id");
+#else
+                    string an = null;
+#endif
                     if (an == null || an == "")
                     {
                         Guid myGUID = Guid.NewGuid();
@@ -51,6 +55,7 @@ namespace RENNONEX.Core.Info
         {
             get
             {
+#if PLATFORM_ANDROID
                 Android.Net.ConnectivityManager connMgr = (Android.Net.ConnectivityManager) Android.App.Application.Context.GetSystemService(Android.Content.Context.ConnectivityService);
                 if (connMgr != null)
                 {
@@ -58,6 +63,9 @@ namespace RENNONEX.Core.Info
                     return networkInfo != null && networkInfo.IsConnected;
                 }
                 return false;
+#else
+                return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+#endif
             }
         }
 
@@ -65,6 +73,7 @@ namespace RENNONEX.Core.Info
         {
             get
             {
+#if PLATFORM_ANDROID
                 Android.Net.ConnectivityManager connMgr = (Android.Net.ConnectivityManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.ConnectivityService);
                 if (connMgr != null)
                 {
@@ -72,6 +81,12 @@ namespace RENNONEX.Core.Info
                     return networkInfo != null && networkInfo.Type == Android.Net.ConnectivityType.Wifi && networkInfo.IsConnected;
                 }
                 return false;
+#else
+                foreach (System.Net.NetworkInformation.NetworkInterface ni in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+                    if (ni.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Wireless80211 && ni.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up)
+                        return true;
+                return false;
+#endif
 
             }
         }

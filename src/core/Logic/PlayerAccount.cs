@@ -4,6 +4,7 @@ using RENNONEX.Core.Info;
 using RENNONEX.Core.Net;
 using RENNONEX.Core.Serialization;
 using RENNONEX.Core.Localization;
+using RENNONEX.Core.Tournament;
 
 namespace RENNONEX.Core.Logic
 {
@@ -296,6 +297,7 @@ namespace RENNONEX.Core.Logic
                         loginFailed = false;
                         offline = false;
                         LoggedIn = true;
+                        TournamentManager.Instance.Start();
                         
                     }
                     else

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Net;
 using System.IO;
+using RENNONEX.Core.Logic;
 
 namespace RENNONEX.Core.Net
 {
@@ -38,7 +39,7 @@ namespace RENNONEX.Core.Net
             if (names.GetLowerBound(0) != values.GetLowerBound(0) || names.GetUpperBound(0) != values.GetUpperBound(0))
                 return null;
 
-            string localpath = "http://www.gameserver.example/gamingapi4.php?function=" + method;
+            string localpath = GameSettings.ServerAddress + "/gamingapi4.php?function=" + method;
             for (int i = names.GetLowerBound(0); i <= names.GetUpperBound(0); i++)
             {
                 localpath = localpath + "&" + names[i] + "=" + values[i];
@@ -144,7 +145,7 @@ namespace RENNONEX.Core.Net
             string command = CreateCommand(new string[] { userID, productID, appID, receipt });
             try
             {
-                Uri uri = new Uri("http://www.gameserver.example/gamingapi.php?function=apiLogPurchase2");
+                Uri uri = new Uri(GameSettings.ServerAddress + "/gamingapi.php?function=apiLogPurchase2");
                 if (uri != null)
                 {
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);

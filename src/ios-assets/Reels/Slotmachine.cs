@@ -13,15 +13,7 @@ namespace PowerDiamonds.Reels
     using Microsoft.Xna.Framework.Input;
     using PowerDiamonds.Logic;
     using PowerDiamonds.Core.Particles;
-
-    public enum SlotMachineState
-    {
-        Ready					= 0,
-        Starting				= 1,
-        Spinning				= 2,
-        Finished				= 3,
-        Animation				= 4,
-    }
+    using GlowParticles = RENNONEX.Core.Particles.GlowParticles;
 
     /// <summary>
     /// This widget represents the slot machine with the spinning reels

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-namespace SevensUp.Logic
+namespace PowerDiamonds.Logic
 {
     public class PayLine
     {
@@ -104,7 +104,7 @@ namespace SevensUp.Logic
         {
             ToSlotMap(ref slotMap, clear, feature);
         }
-        public void ToAnimationList(List<SevensUp.Objects.SlotAnimationType> list, SevensUp.Reels.Slotmachine slotmachine)
+        public void ToAnimationList(List<PowerDiamonds.Objects.SlotAnimationType> list, PowerDiamonds.Reels.Slotmachine slotmachine)
         {
             if (LineWon)
             {
@@ -131,7 +131,34 @@ namespace SevensUp.Logic
         }
         public bool CalculateWinning(int lineCount)
         {
-            return false;
+            Reset();
+            int start = leftToRight ? 0 : slots.GetUpperBound(0);
+            int step = leftToRight ? 1 : -1;
+            // the diamond is wild: the first other symbol is the win symbol
+            winSymbol = SlotSymbol.Diamond;
+            int count = 0;
+            for (int i = start; i >= 0 && i <= slots.GetUpperBound(0); i += step)
+            {
+                if (slots[i] != SlotSymbol.Diamond)
+                {
+                    if (winSymbol == SlotSymbol.Diamond)
+                        winSymbol = slots[i];
+                    else if (slots[i] != winSymbol)
+                        break;
+                }
+                count++;
+            }
+            float value = OddsTable.GetMultiplier(winSymbol, count);
+            // five of a kind is paid once, from left to right
+            if (value > 0 && (leftToRight || count < slots.Length))
+            {
+                multiplier = value;
+                winCount = count;
+                lineWon = true;
+                for (int i = 0; i < count; i++)
+                    won[start + i * step] = true;
+            }
+            return lineWon;
         }
         public void Reset()
         {
@@ -171,7 +198,13 @@ namespace SevensUp.Logic
         }
         public void CalculateWinning(SlotMatrix matrix)
         {
-
+            Reset();
+            foreach (var item in items)
+            {
+                item.FromSlotMatrix(matrix);
+                if (item.CalculateWinning(LineCount))
+                    winCount++;
+            }
         }
         public bool CheckWin(SlotMatrix matrix)
         {
@@ -226,7 +259,7 @@ namespace SevensUp.Logic
             }
         }
 
-        public void ToAnimationList(List<SevensUp.Objects.SlotAnimationType> list, SevensUp.Reels.Slotmachine slotmachine)
+        public void ToAnimationList(List<PowerDiamonds.Objects.SlotAnimationType> list, PowerDiamonds.Reels.Slotmachine slotmachine)
         {
             foreach (var line in items)
             {
@@ -302,10 +335,16 @@ namespace SevensUp.Logic
     }
     public class PARS
     {
+        // per reel and symbol (Seven .. Cherry, Diamond): n - 1 stops on the reel;
+        // one Diamond on the reels 2 to 4 only
         static int[,] reelMapNormal = new int[,]{
-            {6,8,10,9,5,42}
+            {5,7,9,9,10,10,10,11,1},
+            {5,7,9,9,10,10,10,11,2},
+            {5,7,9,9,10,10,10,11,2},
+            {5,7,9,9,10,10,10,11,2},
+            {5,7,9,9,10,10,10,11,1}
         };
-        List<int>[] vReels = new List<int>[1];
+        List<int>[] vReels = new List<int>[5];
 
         void LoadParsheet()
         {
@@ -325,7 +364,7 @@ namespace SevensUp.Logic
         }
         void PrepareReels()
         {
-            for (int i = 0; i < 1; i++)
+            for (int i = 0; i < vReels.Length; i++)
             {
                 List<int> reel = new List<int>();
                 for (int j = reelMapNormal.GetLowerBound(1); j <= reelMapNormal.GetUpperBound(1); j++)
@@ -369,10 +408,10 @@ namespace SevensUp.Logic
             {
                 for (int i = 0; i < reelLength; i++)
                 {
-                    stripe[c] = vReels[line][RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, 6)];
+                    stripe[c] = vReels[line][RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, vReels[line].Count)];
                     while (last == stripe[c])
                     {
-                        stripe[c] = vReels[line][RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, 6)];
+                        stripe[c] = vReels[line][RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, vReels[line].Count)];
                     }
                     if (stripe[c] == 5)
                     {
@@ -397,7 +436,9 @@ namespace SevensUp.Logic
         {
             for (int i = 0; i < matrix.ReelCount; i++)
             {
-                RandomReelStops(i, matrix, feature);
+                // a respin keeps the locked (diamond) reels
+                if (!feature || !matrix.IsLocked(i))
+                    RandomReelStops(i, matrix, feature);
             }
         }
         void Generate(int line, int[] slotLine, ref int reelIndex, bool feature)
@@ -413,6 +454,37 @@ namespace SevensUp.Logic
                 {
                     number = 0;
                 }
+            }
+        }
+    }
+    public static class PayLineMapper
+    {
+        // the row (0 top, 1 middle, 2 bottom) of each reel for the lines 1 to 10
+        static int[,] lines = new int[,]{
+            {1,1,1,1,1},
+            {0,0,0,0,0},
+            {2,2,2,2,2},
+            {0,1,2,1,0},
+            {2,1,0,1,2},
+            {0,0,1,0,0},
+            {2,2,1,2,2},
+            {1,0,0,0,1},
+            {1,2,2,2,1},
+            {0,1,1,1,0}
+        };
+        /// <summary>
+        /// Fills the masks [reel, row] of the pay lines
+        /// </summary>
+        public static void LineMaps(List<byte[,]> maps)
+        {
+            for (int line = 0; line <= lines.GetUpperBound(0); line++)
+            {
+                byte[,] map = new byte[5, 3];
+                for (int reel = 0; reel < 5; reel++)
+                {
+                    map[reel, lines[line, reel]] = 1;
+                }
+                maps.Add(map);
             }
         }
     }

@@ -1,12 +1,19 @@
-namespace SevensUp.Logic
+namespace PowerDiamonds.Logic
 {
     public class SlotMatrix
     {
-        public int[] ReelIndex = new int[1];
+        public int[] ReelIndex = new int[5];
         public void Generate(PARS parSheet, bool feature)
         {
 
             parSheet.Generate(this, feature);
+            // a new diamond (not a locked reel of the respin) brings the feature
+            hasFeature = false;
+            for (int i = 0; i < ReelCount; i++)
+            {
+                if (NeedTransform(i))
+                    hasFeature = true;
+            }
         }
         public SlotSymbol GetValues(int line, int slot)
         {
@@ -26,7 +33,8 @@ namespace SevensUp.Logic
                 }
             }
         }
-        int[,] values = new int[1, 1];
+        int[,] values = new int[5, 3];
+        bool hasFeature;
         public int LineCount
         {
             get { return values.GetUpperBound(0); }
@@ -69,6 +77,52 @@ namespace SevensUp.Logic
                 }
             }
             return lines;
+        }
+        /// <summary>
+        /// true, if the last Generate brought a diamond that expands (the diamond feature with a respin);
+        /// it stays set while the diamond expands
+        /// </summary>
+        public bool Feature
+        {
+            get { return hasFeature; }
+        }
+        /// <summary>
+        /// true, if the reel is all diamonds (an expanded wild reel, held on the respin)
+        /// </summary>
+        public bool IsLocked(int line)
+        {
+            for (int j = 0; j < ReelLength; j++)
+            {
+                if (values[line, j] != (int)SlotSymbol.Diamond)
+                    return false;
+            }
+            return true;
+        }
+        /// <summary>
+        /// true, if the reel shows a diamond that still has to expand to the whole reel
+        /// </summary>
+        public bool NeedTransform(int line)
+        {
+            for (int j = 0; j < ReelLength; j++)
+            {
+                if (values[line, j] == (int)SlotSymbol.Diamond)
+                    return !IsLocked(line);
+            }
+            return false;
+        }
+        /// <summary>
+        /// Expands every diamond to the whole reel
+        /// </summary>
+        public void Transform()
+        {
+            for (int i = 0; i < ReelCount; i++)
+            {
+                if (NeedTransform(i))
+                {
+                    for (int j = 0; j < ReelLength; j++)
+                        values[i, j] = (int)SlotSymbol.Diamond;
+                }
+            }
         }
     }
 }

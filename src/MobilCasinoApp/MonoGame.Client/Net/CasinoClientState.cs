@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Threading;
 using RENNONEX.Core.Serialization;
 
 namespace RENNONEX.Core.Net
@@ -25,6 +26,11 @@ namespace RENNONEX.Core.Net
         public Action<CasinoClientResponse> callback;
 
         public int dwUser = -1;
+
+        public CasinoClientState()
+        {
+            Interlocked.Increment(ref CasinoClient.pending);
+        }
 
         public CasinoClientResponse CreateResponse()
         {

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Content;
 using RENNONEX.Core.SpriteBatchExt;
-using RENNONEX.Core.Settings;
 using Microsoft.Xna.Framework.Input;
 using RENNONEX.Core;
 using RENNONEX.Core.UI2;

@@ -5,7 +5,6 @@ using RENNONEX.Core.Interfaces;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Content;
-using RENNONEX.Core.Sounds;
 using RENNONEX.Core.Timer;
 using RENNONEX.Core.Animation;
 using System.Threading;

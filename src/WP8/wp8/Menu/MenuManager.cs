@@ -5,7 +5,6 @@ using RENNONEX.Core.Interfaces;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input.Touch;
-using RENNONEX.Core.Settings;
 
 namespace RENNONEX.Menu
 {

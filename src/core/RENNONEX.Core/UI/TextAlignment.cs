@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using System.IO.IsolatedStorage;
 using Microsoft.Xna.Framework.Input;
 using System.Xml.Serialization;
-using SpriteSheets;
 
 
 namespace RENNONEX.Core.UI

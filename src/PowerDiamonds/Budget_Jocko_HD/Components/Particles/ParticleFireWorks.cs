@@ -11,6 +11,7 @@ using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.SpriteBatchExt;
 using RENNONEX.Core.Timer;
 using RENNONEX.Core.RNG;
+using PowerDiamonds.Core.Particles;
 
 
 namespace RENNONEX.Core.Particles

@@ -1,7 +1,6 @@
 using System;
 
 using Android.Gms.Ads;
-using Android.Gms.Ads.Doubleclick;
 
 
 namespace RENNONEX.Core.AdNetworks.AdMob

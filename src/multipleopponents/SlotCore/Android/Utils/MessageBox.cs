@@ -8,12 +8,13 @@ using Microsoft.Xna.Framework.Input.Touch;
 using System.IO.IsolatedStorage;
 using Microsoft.Xna.Framework.Input;
 using System.Xml.Serialization;
-using SpriteSheets;
 
 
 using Microsoft.Xna.Framework.Media;
+#if PLATFORM_ANDROID
 using Android.Content;
 using Android.App;
+#endif
 
 namespace Microsoft.Xna.Framework.GamerServices
 {

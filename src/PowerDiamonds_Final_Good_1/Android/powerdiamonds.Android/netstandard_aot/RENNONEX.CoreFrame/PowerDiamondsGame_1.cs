@@ -10,8 +10,6 @@ using Microsoft.Xna.Framework.Graphics;
 using RENNONEX.Core.Logic;
 using RENNONEX.Core.UI;
 using RENNONEX.Core.Tournament;
-using RENNONEX.Core.Primes;
-using RENNONEX.Core.Ads;
 using RENNONEX.Core.Localization;
 
 using PowerDiamonds.GameScreens;
@@ -95,6 +93,19 @@ namespace RENNONEX.Games
             MultiLanguageSupport.AddLocalizedString("en", "status_game", "Playing {0} lines at {1} credits per line");
             MultiLanguageSupport.AddLocalizedString("en", "status_win", "YOU WIN!");
             MultiLanguageSupport.AddLocalizedString("en", "status_luck", "GOOD LUCK!");
+
+            // MainMenuDialog
+            MultiLanguageSupport.AddLocalizedString("en", "menu_newgame", "NEW GAME");
+            MultiLanguageSupport.AddLocalizedString("en", "menu_sound_on", "SOUND ON");
+            MultiLanguageSupport.AddLocalizedString("en", "menu_sound_off", "SOUND OFF");
+            MultiLanguageSupport.AddLocalizedString("en", "menu_music_on", "MUSIC ON");
+            MultiLanguageSupport.AddLocalizedString("en", "menu_music_off", "MUSIC OFF");
+            MultiLanguageSupport.AddLocalizedString("en", "menu_back", "BACK");
+            MultiLanguageSupport.AddLocalizedString("en", "menu_fullversion", "FULL VERSION");
+            MultiLanguageSupport.AddLocalizedString("en", "menu_purchase", "PURCHASE");
+            MultiLanguageSupport.AddLocalizedString("en", "menu_purchase_complete", "THANK YOU!\nYou now own the full version.");
+            MultiLanguageSupport.AddLocalizedString("en", "menu_expired", "YOUR TRIAL HAS EXPIRED\nPurchase the full version\nto go on playing.");
+            MultiLanguageSupport.AddLocalizedString("en", "menu_offline", "NO INTERNET CONNECTION\nThe trial version needs the internet.\nPlease connect or purchase the full version.");
         }
 
         /// <summary>

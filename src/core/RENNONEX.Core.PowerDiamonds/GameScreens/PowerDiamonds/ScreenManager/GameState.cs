@@ -21,6 +21,8 @@ namespace PowerDiamonds.GameScreens
         Refilling,
         Menu,
         MenuLoading,
-        WinTournament
+        WinTournament,
+        Tournament,
+        TournamentLoading
     }
 }

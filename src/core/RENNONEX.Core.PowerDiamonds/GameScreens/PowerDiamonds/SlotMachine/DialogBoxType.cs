@@ -13,5 +13,13 @@ namespace PowerDiamonds.Objects
         /// Player has won an additional respin during a respin game
         /// </summary>
         AdditionalRespin,
+        /// <summary>
+        /// The game screen's dialog of an initial respin (RespinCount 1)
+        /// </summary>
+        Bonusgame,
+        /// <summary>
+        /// The game screen's dialog of an additional respin (RespinCount > 1)
+        /// </summary>
+        Carnival,
     }
 }

@@ -1,0 +1,2 @@
+global using TextAlignment = RENNONEX.Core.UI.TextAlignment;
+global using TextHelper = RENNONEX.Core.UI.TextHelper;

@@ -1,9 +1,0 @@
-namespace RENNONEX.Core.UI2
-{
-    public enum TextAlignment
-    {
-        taLeft,
-        taCenter,
-        taRight
-    }
-}

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input.Touch;
+using PowerDiamonds.GameScreens;
+using RENNONEX.Core.SpriteBatchExt;
+using RENNONEX.Core.Timer;
+using RENNONEX.Menu;
+using RENNONEX.UI;
+using Xunit;
+
+namespace PowerDiamonds.Tests
+{
+    /// <summary>
+    /// The rules of the widget framework: timers, Widget2 transitions and children, the bar's count-up.
+    /// In the GraphicsDevice collection as SpriteBatchExtension keeps the device it last drew with.
+    /// </summary>
+    [Collection("GraphicsDevice")]
+    public class FrameworkTests
+    {
+        static readonly TimeSpan Frame = TimeSpan.FromMilliseconds(1000.0 / 60);
+
+        static void Run(Action<GameTime> update, TimeSpan time)
+        {
+            for (TimeSpan t = TimeSpan.Zero; t < time; t += Frame)
+                update(new GameTime(t, Frame));
+        }
+
+        [Fact]
+        public void TimerChecksTrueOnceItsTimeHasElapsed()
+        {
+            var timers = new TimerController();
+            timers.AddTimer("Refill", TimeSpan.FromSeconds(0.5));
+            timers.StartTimer("Refill");
+
+            Run(timers.Update, TimeSpan.FromSeconds(0.4));
+            Assert.False(timers.CheckTimer("Refill"));
+            Assert.False(timers.CheckTimerState("Refill"));
+
+            Run(timers.Update, TimeSpan.FromSeconds(0.2));
+            Assert.True(timers.CheckTimer("Refill"));
+            Assert.True(timers.CheckTimerState("Refill"));
+        }
+
+        [Fact]
+        public void TimerNeverStartedChecksTrueButHasNotRunOut()
+        {
+            // WinLines waits on "abort_wait" (only started on abort) and on the state of "winline_finished"
+            var timers = new TimerController();
+            timers.AddTimer("abort_wait", TimeSpan.FromMilliseconds(400));
+
+            Assert.True(timers.CheckTimer("abort_wait"));
+            Assert.False(timers.CheckTimerState("abort_wait"));
+        }
+
+        [Fact]
+        public void SlideTransitionEndsInThenOut()
+        {
+            var widget = new MenuLight(null, null);
+            widget.Height = 800;
+            widget.TopLeft = new Vector2(0, -800);
+            var slide = new Widget2VertSlideTransition();
+            slide.Widget = widget;
+            slide.TransitionTime = TimeSpan.FromMilliseconds(300);
+            bool wasIn = false, wasOut = false;
+            widget.AfterInTransition += (s, e) => wasIn = true;
+            widget.AfterOutTransition += (s, e) => wasOut = true;
+
+            widget.ExecuteInTransition(slide);
+            Assert.True(widget.InTransition);
+            Run(widget.Update, TimeSpan.FromMilliseconds(400));
+            Assert.True(wasIn);
+            Assert.False(widget.InTransition);
+            Assert.True(widget.Visible);
+            Assert.Equal(Vector2.Zero, widget.TopLeft);
+
+            widget.ExecuteOutTransition(slide);
+            Run(widget.Update, TimeSpan.FromMilliseconds(400));
+            Assert.True(wasOut);
+            Assert.False(widget.Visible);
+            Assert.Equal(new Vector2(0, -800), widget.TopLeft);
+        }
+
+        [Fact]
+        public void ChildButtonIsTappedAtItsPlaceInTheParent()
+        {
+            var dialog = new MenuLight(null, null);
+            dialog.TopLeft = new Vector2(0, 100);
+            var button = new RENNONEX.Core.UI2.Button(null, dialog, "", false);
+            button.TopLeft = new Vector2(1300, 248);
+            button.Width = 64;
+            button.Height = 64;
+            int clicks = 0;
+            button.OnClick += (s, e) => clicks++;
+
+            Vector2 perPixel = SpriteBatchExtension.Transform(Vector2.One);
+            Action<Vector2> tap = virtualPoint => dialog.HandleInput(new TouchCollection(new TouchLocation[0]),
+                new List<GestureSample> { new GestureSample(GestureType.Tap, TimeSpan.Zero, virtualPoint / perPixel, Vector2.Zero, Vector2.Zero, Vector2.Zero) });
+
+            tap(new Vector2(1310, 258));
+            Assert.Equal(0, clicks);
+            tap(new Vector2(1310, 358));
+            Assert.Equal(1, clicks);
+        }
+
+        [Fact]
+        public void BarCountUpBooksTheCredits()
+        {
+            var bar = new SlotGameBar3(null, null);
+            bar.Punktespeicher = 100;
+
+            bar.AddPunktespeicher(50, TimeSpan.FromMilliseconds(500));
+            Assert.Equal(150, bar.Punktespeicher);
+            Assert.True(bar.InAnimation);
+
+            Run(bar.Update, TimeSpan.FromMilliseconds(600));
+            Assert.False(bar.InAnimation);
+            Assert.Equal(150, bar.Punktespeicher);
+        }
+    }
+
+    [Collection("GraphicsDevice")]
+    public class VirtualScreenTests : IClassFixture<ContentFixture>
+    {
+        Game game;
+
+        public VirtualScreenTests(ContentFixture fixture)
+        {
+            game = fixture.Game;
+        }
+
+        [Fact]
+        public void TouchPointIsMappedOntoTheVirtualScreen()
+        {
+            PresentationParameters pp = game.GraphicsDevice.PresentationParameters;
+            Assert.NotEqual(SpriteBatchExtension.ScreenRect.Width, pp.BackBufferWidth);
+            using (var batch = new SpriteBatch(game.GraphicsDevice))
+            {
+                SpriteBatchExtension.Begin(batch);
+                batch.End();
+            }
+
+            Vector2 center = SpriteBatchExtension.Transform(new Vector2(pp.BackBufferWidth, pp.BackBufferHeight) / 2);
+
+            Assert.Equal(711f, center.X, 3);
+            Assert.Equal(400f, center.Y, 3);
+        }
+    }
+}

@@ -1,6 +1,8 @@
 using System;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using RENNONEX.Core.Logic;
 using RENNONEX.Core.AdNetworks.AdMob;
@@ -14,8 +16,13 @@ namespace PowerDiamonds
     /// </summary>
     public class Game1 : Game
     {
+        // DesktopGL does not feed the mouse into the TouchPanel: the host hands it on (TouchPanel.AddEvent is internal)
+        static MethodInfo addTouchEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.Static | BindingFlags.NonPublic, null,
+            new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) }, null);
+
         GraphicsDeviceManager graphics;
         PowerDiamondsGame game;
+        bool mouseDown;
 
         public Game1()
         {
@@ -53,6 +60,11 @@ namespace PowerDiamonds
                 Exit();
                 return;
             }
+            MouseState mouse = Mouse.GetState();
+            bool down = mouse.LeftButton == ButtonState.Pressed && IsActive;
+            if (down || mouseDown)
+                addTouchEvent.Invoke(null, new object[] { 1, down ? (mouseDown ? TouchLocationState.Moved : TouchLocationState.Pressed) : TouchLocationState.Released, mouse.Position.ToVector2(), true });
+            mouseDown = down;
             base.Update(gameTime);
         }
 

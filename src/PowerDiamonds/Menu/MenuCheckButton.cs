@@ -9,10 +9,8 @@ using SpriteSheetRuntime;
 
 using RENNONEX.Core;
 using RENNONEX.Core.Animation;
-using RENNONEX.Core.Sprites;
 using RENNONEX.Core.Widgets;
 using RENNONEX.Core.UI;
-using RENNONEX.Core.Input;
 using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.SpriteBatchExt;
 

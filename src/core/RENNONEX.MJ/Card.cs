@@ -1,6 +1,5 @@
 using RENNONEX.Core.Widgets;
 using RENNONEX.Core.UI;
-using SpriteSheets;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using System.IO.IsolatedStorage;
 using Microsoft.Xna.Framework.Input;
 using System.Xml.Serialization;
-using SpriteSheets;
 using RENNONEX.Core;
 using RENNONEX.Core.Interfaces;
 using RENNONEX.Objects;

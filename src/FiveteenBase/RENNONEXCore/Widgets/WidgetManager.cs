@@ -305,7 +305,7 @@ namespace RENNONEX.Core.Widgets
             
             widgets.Clear();
 
-            spriteBatch.Dispose();
+            spriteBatch?.Dispose();
             spriteBatch = null;
 
             base.UnloadContent();

@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Content;
 using RENNONEX.Core.SpriteBatchExt;
 using RENNONEX.Core.Animation;
 using SpriteSheetRuntime;
-using RENNONEX.Core.Sounds;
 
 namespace RENNONEX.Menu
 {

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Content;
 using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.SpriteBatchExt;
 using RENNONEX.Core;
-using Android.Runtime;
 
 namespace SevensUp.Reels
 {

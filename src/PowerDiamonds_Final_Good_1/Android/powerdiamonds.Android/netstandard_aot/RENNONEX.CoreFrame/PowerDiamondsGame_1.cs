@@ -17,7 +17,6 @@ using PowerDiamonds.GameScreens;
 #if PLATFORM_ANDROID
 using Android.Util;
 using Com.Google.Android.Gms.Ads;
-using RENNONEX.Ads;
 #elif PLATFORM_IOS
 using UIKit;
 using Foundation;
@@ -93,6 +92,8 @@ namespace RENNONEX.Games
             MultiLanguageSupport.AddLocalizedString("en", "status_game", "Playing {0} lines at {1} credits per line");
             MultiLanguageSupport.AddLocalizedString("en", "status_win", "YOU WIN!");
             MultiLanguageSupport.AddLocalizedString("en", "status_luck", "GOOD LUCK!");
+            MultiLanguageSupport.AddLocalizedString("en", "dialog_bonusgame", "RESPIN!");
+            MultiLanguageSupport.AddLocalizedString("en", "dialog_carnival", "ONE MORE RESPIN!");
 
             // MainMenuDialog
             MultiLanguageSupport.AddLocalizedString("en", "menu_newgame", "NEW GAME");

@@ -1,0 +1,369 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using PowerDiamonds.GameScreens;
+using PowerDiamonds.Objects;
+using PowerDiamonds.Reels;
+using RENNONEX.Core.Logic;
+using RENNONEX.Core.Objects;
+using RENNONEX.Core.Widgets;
+using RENNONEX.Logic;
+using RENNONEX.Objects;
+using RENNONEX.UI;
+using Xunit;
+
+namespace PowerDiamonds.Tests
+{
+    /// <summary>
+    /// The game as the program starts it (Game1 under xvfb-run), its widget manager stepped frame by frame on one thread
+    /// that owns the window, as the game loop does (the content loaded on pool threads is created on it).
+    /// No server answers, so the login fails and unlocks the game. Runs alone: it holds the window and the account.
+    /// </summary>
+    public class GameFixture : IDisposable
+    {
+        static readonly TimeSpan Frame = TimeSpan.FromMilliseconds(1000.0 / 60);
+        static readonly Type Threading = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading");
+        TimeSpan time = TimeSpan.Zero;
+        BlockingCollection<Action> work = new BlockingCollection<Action>();
+        Thread thread;
+
+        public Game1 Game;
+        public WidgetManager Manager;
+        internal GameScreen Screen;
+
+        public GameFixture()
+        {
+            thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); });
+            thread.Start();
+            Invoke(() =>
+            {
+                Threading.GetField("_mainThreadId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Thread.CurrentThread.ManagedThreadId);
+                GameSettings.ServerAddress = ServerFixture.FreeAddress();
+                PlayerAccount.ReleaseInstance();
+                Game = new Game1();
+                Game.RunOneFrame();
+                Manager = Game.Components.OfType<WidgetManager>().Single();
+                Screen = (GameScreen)Manager.FocusedWidget;
+            });
+            Assert.True(Until(() => PlayerAccount.Instance.Enabled && Screen.IsActive && !Manager.InGameLoading),
+                "enabled " + PlayerAccount.Instance.Enabled + ", screen " + Screen.State + ", loading " + Manager.InGameLoading);
+        }
+
+        void Invoke(Action action)
+        {
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                work.Add(() =>
+                {
+                    try { action(); }
+                    catch (Exception e) { error = e; }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            if (error != null)
+                ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        public void Step(int frames = 1)
+        {
+            Invoke(() =>
+            {
+                for (int i = 0; i < frames; i++)
+                {
+                    time += Frame;
+                    Manager.Update(new GameTime(time, Frame));
+                    FrameworkDispatcher.Update();
+                    Threading.GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, null);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Steps until done (loading runs on pool threads, so real time passes too)
+        /// </summary>
+        public bool Until(Func<bool> done, int seconds = 60)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done())
+            {
+                if (watch.Elapsed.TotalSeconds > seconds)
+                    return false;
+                Step();
+                Thread.Sleep(1);
+            }
+            return true;
+        }
+
+        public void Dispose()
+        {
+            Invoke(() => Game.Dispose());
+            work.CompleteAdding();
+            thread.Join();
+        }
+    }
+
+    [CollectionDefinition("Game", DisableParallelization = true)]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+
+    /// <summary>
+    /// One test per job of the game screen: spin, bet, collect, ladder gamble, refill, diamond feature.
+    /// </summary>
+    [Collection("Game")]
+    public class GameJobsTests
+    {
+        GameFixture game;
+
+        public GameJobsTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        GameState State { get { return Field<GameState>(game.Screen, "gameState"); } }
+        Player Player { get { return Field<Player>(game.Screen, "player"); } }
+        PlayerLogic Logic { get { return Player.Logic; } }
+        SlotGameBar3 Bar { get { return Field<SlotGameBar3>(game.Screen, "playerUI"); } }
+        Slotmachine Slot { get { return Field<Slotmachine>(game.Screen, "slotMachine"); } }
+        Ladder Ladder { get { return Field<Ladder>(game.Screen, "ladder"); } }
+
+        UISlotGameBarButton3 Button(SlotGameBarButton button)
+        {
+            return Field<UISlotGameBarButton3[]>(Bar, "buttons")[(int)button];
+        }
+
+        /// <summary>
+        /// A click on the bar: only a shown and enabled button takes it
+        /// </summary>
+        void Click(SlotGameBarButton button)
+        {
+            Assert.True(Button(button).Visible && Button(button).Enabled, button + " cannot be clicked");
+            Button(button).SimulateClick();
+        }
+
+        /// <summary>
+        /// A tap on one of the ladder's own buttons, given to the ladder as the widget manager gives it input
+        /// </summary>
+        void Tap(string ladderButton)
+        {
+            LadderButton button = Field<LadderButton>(Ladder, ladderButton);
+            Assert.True(game.Until(() => button.Enabled && Ladder.IsActive && !Ladder.InTransition));
+            Vector2 position = button.Bounds.Center.ToVector2();
+            Ladder.HandleInput(new TouchCollection(new TouchLocation[0]), new List<GestureSample> {
+                new GestureSample(GestureType.Tap, TimeSpan.Zero, position, Vector2.Zero, Vector2.Zero, Vector2.Zero) });
+            game.Step(60);
+        }
+
+        bool Settled
+        {
+            get
+            {
+                return State == GameState.Choose ||
+                    (State == GameState.Normal && !Field<bool>(game.Screen, "gameStarted") && !Field<bool>(game.Screen, "collecting") && Player.CollectingDone);
+            }
+        }
+
+        /// <summary>
+        /// Waits for the end of the game (or the wait for collect or gamble) and the frame that switches the buttons
+        /// </summary>
+        void WaitSettled()
+        {
+            Assert.True(game.Until(() => Settled));
+            game.Step();
+        }
+
+        /// <summary>
+        /// Brings the screen back to a new game with these credits
+        /// </summary>
+        void NewGame(int credits = 2500)
+        {
+            WaitSettled();
+            if (State == GameState.Choose)
+                Click(SlotGameBarButton.Collect);
+            Assert.True(game.Until(() => Settled && State == GameState.Normal));
+            Player.UpdatePunkteKonto(credits);
+            game.Step();
+        }
+
+        /// <summary>
+        /// Plays games until the reels bring a win that waits for collect or gamble
+        /// </summary>
+        void SpinToWin()
+        {
+            for (int i = 0; i < 100 && State != GameState.Choose; i++)
+            {
+                Click(SlotGameBarButton.Start);
+                WaitSettled();
+            }
+            Assert.Equal(GameState.Choose, State);
+        }
+
+        [Fact]
+        public void StartTakesTheBetAndTheReelsBookTheirWin()
+        {
+            NewGame();
+
+            for (int i = 0; i < 100 && State != GameState.Choose; i++)
+            {
+                int credits = Logic.PunkteKonto;
+                Click(SlotGameBarButton.Start);
+                Assert.Equal(credits - Logic.Einsatz, Logic.PunkteKonto);
+                Assert.Equal(credits - Logic.Einsatz, Bar.Punktespeicher);
+                WaitSettled();
+            }
+
+            Assert.Equal(GameState.Choose, State);
+            Assert.True(Slot.TotalWin > 0);
+            Assert.Equal(Slot.TotalWin, Logic.PunkteGewinn);
+            Assert.Equal(Slot.TotalWin, Bar.Punktegewinn);
+        }
+
+        [Fact]
+        public void BetStepsDownToTheMinimumAndUpToTheMaximum()
+        {
+            NewGame();
+
+            for (int i = 0; i < 20 && Button(SlotGameBarButton.BetDec).Enabled; i++)
+            {
+                int bet = Logic.Einsatz;
+                Click(SlotGameBarButton.BetDec);
+                Assert.True(Logic.Einsatz < bet);
+                game.Step();
+            }
+            Assert.Equal(Logic.minBet, Logic.Einsatz);
+
+            for (int i = 0; i < 20 && Button(SlotGameBarButton.BetInc).Enabled; i++)
+            {
+                int bet = Logic.Einsatz;
+                Click(SlotGameBarButton.BetInc);
+                Assert.True(Logic.Einsatz > bet);
+                game.Step();
+            }
+            Assert.Equal(Logic.MaxBet, Logic.Einsatz);
+            Assert.Equal(Logic.MaxBet, Bar.Einsatz);
+        }
+
+        [Fact]
+        public void CollectCountsTheWinUpIntoTheCredits()
+        {
+            NewGame();
+            SpinToWin();
+            int credits = Logic.PunkteKonto;
+            int win = Logic.PunkteGewinn;
+
+            Click(SlotGameBarButton.Collect);
+            Assert.False(Player.CollectingDone);
+            Assert.True(game.Until(() => Settled));
+
+            Assert.Equal(GameState.Normal, State);
+            Assert.Equal(credits + win, Logic.PunkteKonto);
+            Assert.Equal(0, Logic.PunkteGewinn);
+            Assert.Equal(credits + win, Bar.Punktespeicher);
+            Assert.Equal(0, Bar.Punktegewinn);
+        }
+
+        /// <summary>
+        /// Starts the ladder with the win, every push of gamble going the way given
+        /// </summary>
+        int StartLadder(int chance)
+        {
+            NewGame();
+            SpinToWin();
+            Click(SlotGameBarButton.Gamble);
+            Assert.True(game.Until(() => State == GameState.GambleCards && Ladder.IsActive));
+            List<int> chances = Field<List<int>>(Ladder, "chanceList");
+            for (int i = 0; i < chances.Count; i++)
+                chances[i] = chance;
+            return Logic.PunkteKonto;
+        }
+
+        [Fact]
+        public void LadderWonStepsUpAndIsCollected()
+        {
+            int credits = StartLadder(1);
+            int start = Ladder.Punkte;
+
+            for (int i = 0; i < 10 && Ladder.Punkte <= start; i++)
+                Tap("btnGamble");
+            int won = Ladder.Punkte;
+            Assert.True(won > start);
+            Assert.Equal(won, Logic.PunkteGewinn);
+
+            Tap("btnCollect");
+            Assert.True(game.Until(() => Settled && !Ladder.Visible));
+
+            Assert.Equal(GameState.Normal, State);
+            Assert.Equal(credits + won, Logic.PunkteKonto);
+        }
+
+        [Fact]
+        public void LadderLostTakesTheWin()
+        {
+            int credits = StartLadder(0);
+
+            for (int i = 0; i < 15 && !Ladder.GameOver; i++)
+                Tap("btnGamble");
+            Assert.True(Ladder.GameOver);
+            Assert.Equal(0, Logic.PunkteGewinn);
+
+            Assert.True(game.Until(() => Settled && !Ladder.Visible));
+            Assert.Equal(GameState.Normal, State);
+            Assert.Equal(credits, Logic.PunkteKonto);
+        }
+
+        [Fact]
+        public void CreditsUnderTheMinimumBetAreRefilled()
+        {
+            NewGame(Logic.minBet);
+            game.Step(120);
+            Assert.Equal(Logic.minBet, Logic.PunkteKonto);
+
+            Player.UpdatePunkteKonto(Logic.minBet - 1);
+            Assert.True(game.Until(() => State == GameState.Refilling));
+            Assert.True(game.Until(() => Settled));
+
+            Assert.Equal(Logic.minBet - 1 + 2500, Logic.PunkteKonto);
+            Assert.Equal(Logic.minBet - 1 + 2500, Bar.Punktespeicher);
+        }
+
+        [Fact]
+        public void TheDiamondFeatureShowsItsDialogAndRespinsFree()
+        {
+            NewGame();
+            DialogBox dialog = Field<DialogBox>(game.Screen, "dialogbox");
+
+            for (int i = 0; i < 150; i++)
+            {
+                Click(SlotGameBarButton.Start);
+                Assert.True(game.Until(() => Settled || State == GameState.RespinDialog));
+                if (State == GameState.RespinDialog)
+                {
+                    int credits = Logic.PunkteKonto;
+                    Assert.True(game.Until(() => dialog.Visible));
+                    Assert.True(game.Until(() => State == GameState.Normal));
+
+                    Assert.NotEqual(SlotMachineState.Ready, Slot.SlotState);
+                    Assert.Equal(credits, Logic.PunkteKonto);
+                    WaitSettled();
+                    return;
+                }
+                NewGame();
+            }
+            Assert.Fail("the reels brought no diamond in 150 games");
+        }
+    }
+}

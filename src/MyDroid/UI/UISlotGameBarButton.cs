@@ -172,8 +172,8 @@ namespace RENNONEX.UI
             sheet = content.Load<SpriteSheet>(MultiLanguageSupport.FormatLocalizedTexture("Gamebar", "gamebar"));
             switch (Button)
             {
-                case SlotGameBarButton.Spin:
-                case SlotGameBarButton.AutoPlay:
+                case SlotGameBarButton.Start:
+                case SlotGameBarButton.Autostart:
                     sheetIndex = 2;
                     break;
                 case SlotGameBarButton.Paytable:

@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Input;
 using RENNONEX.Core.SpriteBatchExt;
 using RENNONEX.Core.Widgets;
 using RENNONEX.Core.Interfaces;
+using PowerDiamonds.Core.Particles;
 
 namespace RENNONEX.Core.Particles
 {

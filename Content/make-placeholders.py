@@ -141,10 +141,10 @@ ASSETS = [
     # Song: milliseconds of silence
     ("Song", "Games/Fruits/Sounds/winsounds/creditrack", 1000),
     ("Song", "Core/Sounds/Ladder/ladder_win", 1000),
-    ("Song", "Games/Fruits/Sounds/winlines/output0_50", 1000),
-    ("Song", "Games/Fruits/Sounds/winlines/output50_200", 1000),
-    ("Song", "Games/Fruits/Sounds/winlines/output200_1000", 1000),
-    ("Song", "Games/Fruits/Sounds/winlines/output1000", 1000),
+    ("Song", "Games/Fruits/Sounds/winlines/output0_50", 6000),
+    ("Song", "Games/Fruits/Sounds/winlines/output50_200", 6000),
+    ("Song", "Games/Fruits/Sounds/winlines/output200_1000", 6000),
+    ("Song", "Games/Fruits/Sounds/winlines/output1000", 6000),
 ]
 
 GREY = bytes((128, 128, 128, 255))
@@ -356,8 +356,12 @@ def silent_ogg(ms):
     vendor = b"make-placeholders.py"
     comment = b"\x03vorbis" + u32(len(vendor)) + vendor + u32(0) + b"\x01"
     audio = [b"\x00"] * (samples // 128 + 2)          # each short block adds 128 samples
-    return (ogg_page([ident], 0x02, 0, 0) + ogg_page([comment, vorbis_setup()], 0, 0, 1)
-            + ogg_page(audio, 0x04, samples, 2))
+    out = ogg_page([ident], 0x02, 0, 0) + ogg_page([comment, vorbis_setup()], 0, 0, 1)
+    for seq, i in enumerate(range(0, len(audio), 250), 2):  # a page holds at most 255 packets
+        chunk = audio[i:i + 250]
+        last = i + 250 >= len(audio)
+        out += ogg_page(chunk, 0x04 if last else 0, samples if last else (i + len(chunk) - 1) * 128, seq)
+    return out
 
 # ----------------------------------------------------------------------------- fonts (mgcb)
 

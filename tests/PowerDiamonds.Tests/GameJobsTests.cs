@@ -47,6 +47,9 @@ namespace PowerDiamonds.Tests
                 Threading.GetField("_mainThreadId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Thread.CurrentThread.ManagedThreadId);
                 GameSettings.ServerAddress = ServerFixture.FreeAddress();
                 PlayerAccount.ReleaseInstance();
+                // a Game disposed by an earlier test has shut OpenAL down and SoundEffect.Initialize() won't start it again
+                typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Audio.OpenALSoundController")
+                    .GetMethod("EnsureInitialized", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
                 Game = new Game1();
                 Game.RunOneFrame();
                 Manager = Game.Components.OfType<WidgetManager>().Single();
@@ -90,7 +93,7 @@ namespace PowerDiamonds.Tests
         /// <summary>
         /// Steps until done (loading runs on pool threads, so real time passes too)
         /// </summary>
-        public bool Until(Func<bool> done, int seconds = 60)
+        public bool Until(Func<bool> done, int seconds = 30)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!done())
@@ -191,6 +194,8 @@ namespace PowerDiamonds.Tests
         /// </summary>
         void NewGame(int credits = 2500)
         {
+            if (State == GameState.GambleCards && !Ladder.GameOver)
+                Tap("btnCollect");
             WaitSettled();
             if (State == GameState.Choose)
                 Click(SlotGameBarButton.Collect);

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using PowerDiamonds.GameScreens;
@@ -22,8 +23,8 @@ using Xunit;
 namespace PowerDiamonds.Tests
 {
     /// <summary>
-    /// The game as the program starts it (Game1 under xvfb-run), its widget manager stepped frame by frame on one thread
-    /// that owns the window, as the game loop does (the content loaded on pool threads is created on it).
+    /// The game as the program starts it (Game1 under xvfb-run), its widget manager updated frame by frame (and drawn twice
+    /// a second) on one thread that owns the window, as the game loop does (the content loaded on pool threads is created on it).
     /// No server answers, so the login fails and unlocks the game. Runs alone: it holds the window and the account.
     /// </summary>
     public class GameFixture : IDisposable
@@ -31,6 +32,7 @@ namespace PowerDiamonds.Tests
         static readonly TimeSpan Frame = TimeSpan.FromMilliseconds(1000.0 / 60);
         static readonly Type Threading = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading");
         TimeSpan time = TimeSpan.Zero;
+        int frame;
         BlockingCollection<Action> work = new BlockingCollection<Action>();
         Thread thread;
 
@@ -41,6 +43,7 @@ namespace PowerDiamonds.Tests
         public GameFixture()
         {
             thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); });
+            thread.IsBackground = true;
             thread.Start();
             Invoke(() =>
             {
@@ -84,6 +87,8 @@ namespace PowerDiamonds.Tests
                 {
                     time += Frame;
                     Manager.Update(new GameTime(time, Frame));
+                    if (++frame % 30 == 0)
+                        Manager.Draw(new GameTime(time, Frame));
                     FrameworkDispatcher.Update();
                     Threading.GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, null);
                 }
@@ -93,7 +98,7 @@ namespace PowerDiamonds.Tests
         /// <summary>
         /// Steps until done (loading runs on pool threads, so real time passes too)
         /// </summary>
-        public bool Until(Func<bool> done, int seconds = 30)
+        public bool Until(Func<bool> done, int seconds = 60)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!done())
@@ -108,9 +113,9 @@ namespace PowerDiamonds.Tests
 
         public void Dispose()
         {
-            Invoke(() => Game.Dispose());
+            // SDL now and then never returns from closing the window under Xvfb: the test run ends without waiting for it
+            Task.Run(() => Invoke(() => Game.Dispose())).Wait(TimeSpan.FromSeconds(10));
             work.CompleteAdding();
-            thread.Join();
         }
     }
 
@@ -120,7 +125,7 @@ namespace PowerDiamonds.Tests
     }
 
     /// <summary>
-    /// One test per job of the game screen: spin, bet, collect, ladder gamble, refill, diamond feature.
+    /// One test per job of the game screen: spin, bet, stop, autospin, pay table, collect, ladder gamble, refill, diamond feature.
     /// </summary>
     [Collection("Game")]
     public class GameJobsTests
@@ -260,6 +265,61 @@ namespace PowerDiamonds.Tests
             }
             Assert.Equal(Logic.MaxBet, Logic.Einsatz);
             Assert.Equal(Logic.MaxBet, Bar.Einsatz);
+        }
+
+        [Fact]
+        public void SkipStopsTheSpinningReels()
+        {
+            NewGame();
+            Click(SlotGameBarButton.Start);
+            Assert.True(game.Until(() => Slot.SlotState == SlotMachineState.Spinning));
+            game.Step();
+
+            Click(SlotGameBarButton.Skip);
+
+            Assert.True(Slot.Stopped);
+            WaitSettled();
+        }
+
+        [Fact]
+        public void AutospinPlaysOnItsOwnUntilSwitchedOff()
+        {
+            NewGame();
+            Notifier notifier = Field<Notifier>(game.Screen, "playerNotifier");
+
+            Click(SlotGameBarButton.Autostart);
+            Assert.Equal("AUTOSPIN ACTIVATED", Field<string>(notifier, "text"));
+            Assert.True(notifier.Visible);
+            Assert.True(game.Until(() => Slot.SlotState == SlotMachineState.Spinning));
+            Assert.True(game.Until(() => Slot.SlotState != SlotMachineState.Spinning));
+            // the next game starts by itself, unless the diamond feature has switched autospin off
+            Assert.True(game.Until(() => Slot.SlotState == SlotMachineState.Spinning || !Field<bool>(game.Screen, "autoStart")));
+
+            if (Field<bool>(game.Screen, "autoStart"))
+            {
+                Click(SlotGameBarButton.Stop);
+                Assert.Equal("AUTOSPIN DEACTIVATED", Field<string>(notifier, "text"));
+            }
+            NewGame();
+            game.Step(120);
+            Assert.False(Field<bool>(game.Screen, "gameStarted"));
+            Assert.Equal(SlotMachineState.Ready, Slot.SlotState);
+        }
+
+        [Fact]
+        public void PayTableOpensAndCloses()
+        {
+            NewGame();
+            PayTableScreen table = Field<PayTableScreen>(game.Screen, "payTableScreen");
+
+            Click(SlotGameBarButton.Paytable);
+            Assert.True(game.Until(() => State == GameState.PayTable && !table.InTransition));
+            Assert.True(table.Visible);
+            game.Step();
+
+            Click(SlotGameBarButton.Paytable);
+            Assert.True(game.Until(() => !table.Visible));
+            Assert.Equal(GameState.Normal, State);
         }
 
         [Fact]

@@ -12,6 +12,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 using PowerDiamonds.GameScreens;
 using PowerDiamonds.Objects;
 using PowerDiamonds.Reels;
+using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.Logic;
 using RENNONEX.Core.Objects;
 using RENNONEX.Core.Widgets;
@@ -155,12 +156,23 @@ namespace PowerDiamonds.Tests
         }
 
         /// <summary>
-        /// A click on the bar: only a shown and enabled button takes it
+        /// A tap at this position, given to the widget as the widget manager gives it input from the mouse:
+        /// pressed on one frame, released with the tap on the next
+        /// </summary>
+        static void TapAt(IWidget widget, Vector2 position)
+        {
+            widget.HandleInput(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Pressed, position) }), new List<GestureSample>());
+            widget.HandleInput(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Released, position) }), new List<GestureSample> {
+                new GestureSample(GestureType.Tap, TimeSpan.Zero, position, Vector2.Zero, Vector2.Zero, Vector2.Zero) });
+        }
+
+        /// <summary>
+        /// A click on the bar, a tap at the button's centre: only a shown and enabled button takes it
         /// </summary>
         void Click(SlotGameBarButton button)
         {
             Assert.True(Button(button).Visible && Button(button).Enabled, button + " cannot be clicked");
-            Button(button).SimulateClick();
+            TapAt(Bar, Button(button).Bounds.Center.ToVector2());
         }
 
         /// <summary>
@@ -170,9 +182,7 @@ namespace PowerDiamonds.Tests
         {
             LadderButton button = Field<LadderButton>(Ladder, ladderButton);
             Assert.True(game.Until(() => button.Enabled && Ladder.IsActive && !Ladder.InTransition));
-            Vector2 position = button.Bounds.Center.ToVector2();
-            Ladder.HandleInput(new TouchCollection(new TouchLocation[0]), new List<GestureSample> {
-                new GestureSample(GestureType.Tap, TimeSpan.Zero, position, Vector2.Zero, Vector2.Zero, Vector2.Zero) });
+            TapAt(Ladder, button.Bounds.Center.ToVector2());
             game.Step(60);
         }
 

@@ -234,11 +234,13 @@ namespace RENNONEX.Core.Widgets
 
         public override void HandleInput(TouchCollection touchState, List<GestureSample> gestures)
         {
+            // only the children active when the input began: a click that shows another child at its place doesn't click that too
+            List<IWidget> active = children.FindAll(child => child.IsActive && !child.InTransition);
+
             DoHandleInput(touchState, gestures);
 
-            for (int i = 0; i < children.Count; i++)
-                if (children[i].IsActive && !children[i].InTransition)
-                    children[i].HandleInput(touchState, gestures);
+            foreach (IWidget child in active)
+                child.HandleInput(touchState, gestures);
         }
 
         protected virtual void DoHandleInput(TouchCollection touchState, List<GestureSample> gestures)

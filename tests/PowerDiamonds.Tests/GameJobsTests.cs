@@ -61,6 +61,7 @@ namespace PowerDiamonds.Tests
             });
             Assert.True(Until(() => PlayerAccount.Instance.Enabled && Screen.IsActive && !Manager.InGameLoading),
                 "enabled " + PlayerAccount.Instance.Enabled + ", screen " + Screen.State + ", loading " + Manager.InGameLoading);
+            Step(30); // a drawn frame: SpriteBatchExtension maps the taps with the device it last drew with
         }
 
         void Invoke(Action action)

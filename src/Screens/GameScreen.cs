@@ -768,7 +768,7 @@ namespace PowerDiamonds.GameScreens
           AbortGewinnbuchung();
           
 
-          if (!gameStarted && this.player.CanPlay && GameStateIs(GameState.Normal))
+          if (!gameStarted && (this.player.CanPlay || this.slotMachine.Respin) && GameStateIs(GameState.Normal))
           {
             this.slotMachine.StopWinAnimation();
             this.player.ActionStartGame(this.slotMachine.Respin);
@@ -998,7 +998,7 @@ namespace PowerDiamonds.GameScreens
         case GameState.Normal:
           if (player.Logic.PunkteGewinn > 0)
           {              
-            if (autoStart || player.Logic.PunkteGewinn > 12000)
+            if (autoStart || player.Logic.PunkteGewinn >= 12000)
             {
               gameState = GameState.Normal;
               Collect(autoStart);

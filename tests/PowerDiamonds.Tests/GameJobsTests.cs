@@ -417,29 +417,71 @@ namespace PowerDiamonds.Tests
         }
 
         [Fact]
-        public void TheDiamondFeatureShowsItsDialogAndRespinsFree()
+        public void AWinAtTheLaddersTopIsCollectedWithoutTheLadder()
         {
             NewGame();
-            DialogBox dialog = Field<DialogBox>(game.Screen, "dialogbox");
-
-            for (int i = 0; i < 150; i++)
+            bool won = false;
+            EventHandler top = (sender, e) => { won = true; Logic.UpdatePunkteGewinn(12000); };
+            Slot.OnPlayLineFinal += top;
+            try
             {
+                int credits = 0;
+                for (int i = 0; i < 100 && !won; i++)
+                {
+                    credits = Logic.PunkteKonto - Logic.Einsatz;
+                    Click(SlotGameBarButton.Start);
+                    WaitSettled();
+                }
+                Assert.True(won);
+                Assert.Equal(GameState.Normal, State);
+                Assert.Equal(credits + 12000, Logic.PunkteKonto);
+                Assert.False(Ladder.Visible);
+            }
+            finally
+            {
+                Slot.OnPlayLineFinal -= top;
+            }
+        }
+
+        /// <summary>
+        /// Plays games until the reels bring the diamond feature and its dialog is due
+        /// </summary>
+        void SpinToRespinDialog()
+        {
+            for (int i = 0; i < 150 && State != GameState.RespinDialog; i++)
+            {
+                NewGame();
                 Click(SlotGameBarButton.Start);
                 Assert.True(game.Until(() => Settled || State == GameState.RespinDialog));
-                if (State == GameState.RespinDialog)
-                {
-                    int credits = Logic.PunkteKonto;
-                    Assert.True(game.Until(() => dialog.Visible));
-                    Assert.True(game.Until(() => State == GameState.Normal));
-
-                    Assert.NotEqual(SlotMachineState.Ready, Slot.SlotState);
-                    Assert.Equal(credits, Logic.PunkteKonto);
-                    WaitSettled();
-                    return;
-                }
-                NewGame();
             }
-            Assert.Fail("the reels brought no diamond in 150 games");
+            Assert.Equal(GameState.RespinDialog, State);
+        }
+
+        [Fact]
+        public void TheDiamondFeatureShowsItsDialogAndRespinsFree()
+        {
+            DialogBox dialog = Field<DialogBox>(game.Screen, "dialogbox");
+            SpinToRespinDialog();
+            int credits = Logic.PunkteKonto;
+
+            Assert.True(game.Until(() => dialog.Visible));
+            Assert.True(game.Until(() => State == GameState.Normal));
+
+            Assert.NotEqual(SlotMachineState.Ready, Slot.SlotState);
+            Assert.Equal(credits, Logic.PunkteKonto);
+            WaitSettled();
+        }
+
+        [Fact]
+        public void TheRespinIsPlayedWithCreditsUnderTheBet()
+        {
+            SpinToRespinDialog();
+            Player.UpdatePunkteKonto(10);
+
+            Assert.True(game.Until(() => Slot.SlotState == SlotMachineState.Spinning));
+            Assert.Equal(10, Logic.PunkteKonto);
+            WaitSettled();
+            Assert.False(Slot.Respin);
         }
     }
 }

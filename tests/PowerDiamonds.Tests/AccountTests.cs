@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Billing;
 using CasinoServer;
@@ -129,7 +130,8 @@ namespace PowerDiamonds.Tests
             GameSettings.ServerAddress = ServerFixture.FreeAddress();
             account.Punktekonto = 777;
             account.Net_UpdateCredits(true);
-            Thread.Sleep(500);
+            FieldInfo failed = typeof(PlayerAccount).GetField("creditsUpdateFailed", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.True(SpinWait.SpinUntil(() => (bool)failed.GetValue(account), 5000));
 
             GameSettings.ServerAddress = server.Address;
             account.Net_UpdateWait(0);

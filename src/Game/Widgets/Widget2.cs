@@ -18,6 +18,7 @@ namespace RENNONEX.Core.Widgets
     {
         private Vector2 topLeft = Vector2.Zero;
         private List<IWidget> children = new List<IWidget>();
+        private List<IWidget> childrenToHandle = new List<IWidget>();
         private Widget2Transition transition = null;
 
         protected bool isLoaded = false;
@@ -235,11 +236,14 @@ namespace RENNONEX.Core.Widgets
         public override void HandleInput(TouchCollection touchState, List<GestureSample> gestures)
         {
             // only the children active when the input began: a click that shows another child at its place doesn't click that too
-            List<IWidget> active = children.FindAll(child => child.IsActive && !child.InTransition);
+            childrenToHandle.Clear();
+            foreach (IWidget child in children)
+                if (child.IsActive && !child.InTransition)
+                    childrenToHandle.Add(child);
 
             DoHandleInput(touchState, gestures);
 
-            foreach (IWidget child in active)
+            foreach (IWidget child in childrenToHandle)
                 child.HandleInput(touchState, gestures);
         }
 

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
 using RENNONEX.Core.Info;
 using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.Localization;
@@ -50,6 +54,44 @@ namespace PowerDiamonds.Tests
         void Click(string button)
         {
             typeof(MainMenuButton).GetMethod("DoClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Field<MainMenuButton>(button), null);
+        }
+
+        SoundEffectInstance Instance(string bank, string name)
+        {
+            object sounds = typeof(SoundManager).GetField(bank, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager.SoundManager);
+            return ((Dictionary<string, SoundEffectInstance>)sounds)[name];
+        }
+
+        [Fact]
+        public void ASoundLoadedFromAFolderUnderANewNameLoopsUntilStoppedWithTheSoundOff()
+        {
+            GameSettings.SoundOn = true;
+            manager.SoundManager.SoundOn = true;
+            menu.Show();
+            manager.SoundManager.LoadSoundAs(new ContentManager(new GameServiceContainer(), "Content"), "Games/Fruits/Sounds/reelstop", "reelstop1");
+            manager.SoundManager.PlaySound("reelstop1", true);
+            Assert.Equal(SoundState.Playing, Instance("soundBank", "reelstop1").State);
+
+            Click("btnSound");
+            manager.SoundManager.StopSound("reelstop1");
+
+            Assert.Equal(SoundState.Stopped, Instance("soundBank", "reelstop1").State);
+            GameSettings.SoundOn = true;
+        }
+
+        [Fact]
+        public void SwitchingTheMusicOffPausesTheMusicLoopAndOnResumesIt()
+        {
+            SoundManager sound = (SoundManager)manager.SoundManager;
+            sound.SwitchMusic(true);
+            sound.LoadMusic(new ContentManager(new GameServiceContainer(), "Content"), "Games/Fruits/Sounds/reelrun");
+            sound.PlayMusicLoop("reelrun");
+            Assert.Equal(SoundState.Playing, Instance("musicBank", "reelrun").State);
+
+            sound.SwitchMusic(false);
+            Assert.Equal(SoundState.Paused, Instance("musicBank", "reelrun").State);
+            sound.SwitchMusic(true);
+            Assert.Equal(SoundState.Playing, Instance("musicBank", "reelrun").State);
         }
 
         [Fact]

@@ -348,6 +348,7 @@ namespace RENNONEX.Core.Sound
         /// </summary>
         public void LoadSoundAs(ContentManager content, string name, string newName)
         {
+            string asset = name;
             if (name.IndexOf('/') >= 0)
             {
                 name = name.Remove(0, name.LastIndexOf('/') + 1);
@@ -363,7 +364,7 @@ namespace RENNONEX.Core.Sound
             }
             else
             {
-                sound = content.Load<SoundEffect>(name);
+                sound = content.Load<SoundEffect>(asset);
                 AddSound(newName, sound);
             }
         }
@@ -702,7 +703,7 @@ namespace RENNONEX.Core.Sound
         public void StopSound( string name)
 		{
             SoundEffectInstance sound;
-			if (SoundOn && soundBank.TryGetValue(name, out sound))
+			if (soundBank.TryGetValue(name, out sound))
 			{
                 if (sound.State == SoundState.Playing)
                     sound.Stop();
@@ -1337,6 +1338,7 @@ namespace RENNONEX.Core.Sound
             if (!value)
             {
                 musicOn = false;
+                PausePlayQueue();
             }
             else
             {

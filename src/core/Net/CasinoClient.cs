@@ -353,10 +353,23 @@ namespace RENNONEX.Core.Net
         protected void ProcessRequestStream(IAsyncResult r)
         {
             PostRequestObject ro = (PostRequestObject)r.AsyncState;
-            Stream postStream = ro.Request.EndGetRequestStream(r);
-            byte[] byteArray = Encoding.UTF8.GetBytes(ro.Data);
-            postStream.Write(byteArray, 0, byteArray.Length);
-            ro.Request.BeginGetResponse(ProcessDefaultResponse, ro.State);
+            try
+            {
+                using (Stream postStream = ro.Request.EndGetRequestStream(r))
+                {
+                    byte[] byteArray = Encoding.UTF8.GetBytes(ro.Data);
+                    postStream.Write(byteArray, 0, byteArray.Length);
+                }
+                ro.Request.BeginGetResponse(ProcessDefaultResponse, ro.State);
+            }
+            catch
+            {
+                CasinoClientResponse response = ro.State.CreateResponse();
+                response.errorCode = -1;
+                if (ro.State.callback != null)
+                    ro.State.callback(response);
+                System.Threading.Interlocked.Decrement(ref pending);
+            }
         }
 
         public bool ApiUpdateWait(string userID, int waitState, Action<CasinoClientResponse> response)

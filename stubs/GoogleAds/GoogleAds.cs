@@ -12,6 +12,10 @@ namespace Android.Gms.Ads
         {
         }
 
+        public virtual void OnAdFailedToLoad(int errorCode)
+        {
+        }
+
         public virtual void OnAdOpened()
         {
         }

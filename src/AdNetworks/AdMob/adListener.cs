@@ -9,6 +9,7 @@ namespace RENNONEX.Core.AdNetworks.AdMob
         public event EventHandler AdLoaded;
         public event EventHandler AdClosed;
         public event EventHandler AdOpend;
+        public event EventHandler AdFailedToLoad;
 
 
         public override void OnAdLoaded()
@@ -21,6 +22,12 @@ namespace RENNONEX.Core.AdNetworks.AdMob
         {
             if (AdClosed != null)
                 AdClosed(this, EventArgs.Empty);
+        }
+
+        public override void OnAdFailedToLoad(int errorCode)
+        {
+            if (AdFailedToLoad != null)
+                AdFailedToLoad(this, EventArgs.Empty);
         }
 
         public override void OnAdOpened()

@@ -19,6 +19,7 @@ namespace RENNONEX.Core.AdNetworks.AdMob
             listener = new adListener();
             listener.AdLoaded += Listener_AdLoaded;
             listener.AdClosed += listener_AdClosed;
+            listener.AdFailedToLoad += listener_AdClosed;
             ad.AdListener = listener;
         }
 

@@ -17,10 +17,16 @@ using Xunit;
 namespace PowerDiamonds.Tests
 {
     /// <summary>
-    /// The settings menu (MainMenuDialog) as the settings button opens it. It reads the account and the settings,
-    /// so it runs with the account tests. Its manager answers only what the menu asks: the screen and the sounds.
+    /// The settings menu (MainMenuDialog) as the settings button opens it. It reads the account and the settings, and
+    /// plays sounds, which a Game disposed by a parallel test would shut down, so it runs alone. Its manager answers only
+    /// what the menu asks: the screen and the sounds.
     /// </summary>
-    [Collection("PlayerAccount")]
+    [CollectionDefinition("Menu", DisableParallelization = true)]
+    public class MenuCollection
+    {
+    }
+
+    [Collection("Menu")]
     public class MenuTests
     {
         public class Manager : DispatchProxy
@@ -56,6 +62,14 @@ namespace PowerDiamonds.Tests
             typeof(MainMenuButton).GetMethod("DoClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Field<MainMenuButton>(button), null);
         }
 
+        ContentManager Content()
+        {
+            // a Game disposed by an earlier test has shut OpenAL down (as in GameFixture)
+            typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Audio.OpenALSoundController")
+                .GetMethod("EnsureInitialized", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
+            return new ContentManager(new GameServiceContainer(), "Content");
+        }
+
         SoundEffectInstance Instance(string bank, string name)
         {
             object sounds = typeof(SoundManager).GetField(bank, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager.SoundManager);
@@ -68,7 +82,7 @@ namespace PowerDiamonds.Tests
             GameSettings.SoundOn = true;
             manager.SoundManager.SoundOn = true;
             menu.Show();
-            manager.SoundManager.LoadSoundAs(new ContentManager(new GameServiceContainer(), "Content"), "Games/Fruits/Sounds/reelstop", "reelstop1");
+            manager.SoundManager.LoadSoundAs(Content(), "Games/Fruits/Sounds/reelstop", "reelstop1");
             manager.SoundManager.PlaySound("reelstop1", true);
             Assert.Equal(SoundState.Playing, Instance("soundBank", "reelstop1").State);
 
@@ -84,7 +98,7 @@ namespace PowerDiamonds.Tests
         {
             SoundManager sound = (SoundManager)manager.SoundManager;
             sound.SwitchMusic(true);
-            sound.LoadMusic(new ContentManager(new GameServiceContainer(), "Content"), "Games/Fruits/Sounds/reelrun");
+            sound.LoadMusic(Content(), "Games/Fruits/Sounds/reelrun");
             sound.PlayMusicLoop("reelrun");
             Assert.Equal(SoundState.Playing, Instance("musicBank", "reelrun").State);
 

@@ -74,7 +74,7 @@ namespace PowerDiamonds.Reels
 
       if (counter > 1)
       {
-        max += WinLineDuration * counter - 1f;
+        max += WinLineDuration * (counter - 1f);
         max += 600f - WinLineDuration;
       }
       else

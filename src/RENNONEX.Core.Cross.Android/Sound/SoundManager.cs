@@ -219,7 +219,7 @@ namespace RENNONEX.Core.Sound
             try
             {
                 if (activeSong != null)
-                    MediaPlayer.Play(activeSong);
+                    MediaPlayer.Resume();
 
                 if (activeLoop != null)
                     activeLoop.Resume();
@@ -290,6 +290,8 @@ namespace RENNONEX.Core.Sound
                         cache.RemoveAt(ii);
                         sound = null;
                     }
+                    else
+                        sound.Dispose();
                 }
             }
             
@@ -941,6 +943,7 @@ namespace RENNONEX.Core.Sound
                             return;
                         }
 
+                        musicBank.Add(name, sound);
                         activeLoop = sound;
                     }
                 }
@@ -1324,6 +1327,7 @@ namespace RENNONEX.Core.Sound
                 musicOn = false;
             }
 
+            GameSettings.MusicOn = musicOn;
             userRequest = false;
         }
 

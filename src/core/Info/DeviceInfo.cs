@@ -6,6 +6,7 @@ namespace RENNONEX.Core.Info
     public class DeviceInfo
     {
         private static string gamePraefix = ":JS";
+        private static Guid fallbackID = Guid.NewGuid();
 
         public static bool IsLowMemoryDevice
         {
@@ -35,7 +36,7 @@ namespace RENNONEX.Core.Info
 #endif
                     if (an == null || an == "")
                     {
-                        Guid myGUID = Guid.NewGuid();
+                        Guid myGUID = fallbackID;
                         return myGUID.ToString() + gamePraefix;
                     }
                     else
@@ -45,7 +46,7 @@ namespace RENNONEX.Core.Info
                 }
                 catch
                 {
-                    Guid myGUID = Guid.NewGuid();
+                    Guid myGUID = fallbackID;
                     return myGUID.ToString() + gamePraefix;
                 }
             }

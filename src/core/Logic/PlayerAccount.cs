@@ -159,6 +159,7 @@ namespace RENNONEX.Core.Logic
             {
                 waittime -= TimeSpan.FromTicks(DateTime.Now.Ticks) - timestamp;
             }
+            timestamp = TimeSpan.FromTicks(DateTime.Now.Ticks);
         }
 
         public static PlayerAccount Instance

@@ -47,7 +47,7 @@ namespace RENNONEX.Core.Net
             return new Uri(localpath);
         }
 
-        protected void ExecuteMethod(string method, string[] names, string[] values, AsyncCallback callback, object state)
+        protected bool ExecuteMethod(string method, string[] names, string[] values, AsyncCallback callback, object state)
         {
             try
             {
@@ -57,9 +57,14 @@ namespace RENNONEX.Core.Net
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
                     request.Method = "POST";
                     IAsyncResult async = request.BeginGetResponse(callback, state);
+                    return true;
                 }
+                return false;
             }
-            catch { }
+            catch
+            {
+                return false;
+            }
         }
 
         public bool ApiLogin(string userID, string userName, string culture, Action<CasinoClientResponse> response)

@@ -327,7 +327,7 @@ namespace PowerDiamonds.GameScreens
 						ExitGame();
 					}
 				}
-				else 
+				else if (!gameStarted && GameStateIs(GameState.Normal))
 				{ 
           ShowMenu();
 				}

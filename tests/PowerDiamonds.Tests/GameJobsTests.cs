@@ -4,10 +4,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using PowerDiamonds.GameScreens;
 using PowerDiamonds.Objects;
@@ -251,6 +253,44 @@ namespace PowerDiamonds.Tests
             Assert.True(Slot.TotalWin > 0);
             Assert.Equal(Slot.TotalWin, Logic.PunkteGewinn);
             Assert.Equal(Slot.TotalWin, Bar.Punktegewinn);
+        }
+
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickAttachVirtual(int type, int axes, int buttons, int hats);
+        [DllImport("libSDL2-2.0.so.0")] static extern IntPtr SDL_JoystickOpen(int index);
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport("libSDL2-2.0.so.0")] static extern void SDL_JoystickUpdate();
+        static IntPtr pad;
+
+        /// <summary>
+        /// The Back button of a game controller (a virtual one, as SDL makes it) held for one frame
+        /// </summary>
+        void PressBack()
+        {
+            if (pad == IntPtr.Zero)
+            {
+                int index = SDL_JoystickAttachVirtual(1, 6, 15, 0); // a game controller: its button 4 is Back
+                typeof(GamePad).GetMethod("AddDevice", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { index });
+                pad = SDL_JoystickOpen(index);
+            }
+            SDL_JoystickSetVirtualButton(pad, 4, 1);
+            SDL_JoystickUpdate();
+            Assert.Equal(ButtonState.Pressed, GamePad.GetState(PlayerIndex.One).Buttons.Back);
+            game.Step();
+            SDL_JoystickSetVirtualButton(pad, 4, 0);
+            SDL_JoystickUpdate();
+        }
+
+        [Fact]
+        public void BackWhileTheReelsSpinLeavesTheGameToEnd()
+        {
+            NewGame();
+            Click(SlotGameBarButton.Start);
+            Assert.True(game.Until(() => Slot.SlotState == SlotMachineState.Spinning));
+
+            PressBack();
+
+            Assert.Equal(GameState.Normal, State);
+            WaitSettled();
         }
 
         [Fact]

@@ -833,7 +833,7 @@ namespace SevensUp.Reels
 
             payLines.ToAnimationMap(ref animationMap);
 
-            for (int i = animationMap.GetLowerBound(0); i <= animationMap.GetUpperBound(0); i++)
+            for (int i = animationMap.GetLowerBound(0); i < slotLines.Count; i++)
             {
                 for (int j = animationMap.GetLowerBound(1); j <= animationMap.GetUpperBound(1); j++)
                 {
@@ -848,7 +848,7 @@ namespace SevensUp.Reels
 
             line.ToAnimationMap(ref animationMap,true);
 
-            for (int i = animationMap.GetLowerBound(0); i <= animationMap.GetUpperBound(0); i++)
+            for (int i = animationMap.GetLowerBound(0); i < slotLines.Count; i++)
             {
                 for (int j = animationMap.GetLowerBound(1); j <= animationMap.GetUpperBound(1); j++)
                 {

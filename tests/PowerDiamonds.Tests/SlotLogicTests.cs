@@ -156,6 +156,22 @@ namespace PowerDiamonds.Tests
         }
 
         [Fact]
+        public void EveryStopOfTheReelCanBeTheFirstShown()
+        {
+            var pars = new PARS();
+            pars.Initialize(5, 3);
+            var matrix = new SlotMatrix();
+            var firsts = new HashSet<int>();
+            for (int spin = 0; spin < 3000; spin++)
+            {
+                matrix.Generate(pars, false);
+                firsts.Add(matrix.ReelIndex[0]);
+            }
+            var reels = (List<int>[])typeof(PARS).GetField("vReels", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pars);
+            Assert.Equal(reels[0].Count, firsts.Count);
+        }
+
+        [Fact]
         public void TheWinLineSongFollowsThePayoutBrackets()
         {
             Assert.Equal("output0_50", WinLineHelper.GetWinAnimationSoundAssetName(49));

@@ -444,7 +444,7 @@ namespace PowerDiamonds.Logic
         void Generate(int line, int[] slotLine, ref int reelIndex, bool feature)
         {
             int number = 0;
-            number = RENNONEX.Core.RNG.CasinoRNG.GetNumber(0, vReels[line].Count - 3);
+            number = RENNONEX.Core.RNG.CasinoRNG.GetNumber(0, vReels[line].Count);
             reelIndex = number;
             for (int i = 0; i < 3; i++)
             {

@@ -12,6 +12,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using PowerDiamonds.GameScreens;
+using PowerDiamonds.Logic;
 using PowerDiamonds.Objects;
 using PowerDiamonds.Reels;
 using RENNONEX.Core.Interfaces;
@@ -355,6 +356,24 @@ namespace PowerDiamonds.Tests
             game.Step(120);
             Assert.False(Field<bool>(game.Screen, "gameStarted"));
             Assert.Equal(SlotMachineState.Ready, Slot.SlotState);
+        }
+
+        [Fact]
+        public void AReelLineCopiedFromAMatrixShowsItsSymbols()
+        {
+            NewGame();
+            SlotLine line = Slot.SlotLines[0];
+            var shown = new SlotMatrix();
+            line.CopyTo(shown);
+            var saved = new SlotMatrix();
+            for (int row = 0; row < 3; row++)
+                saved.SetValues(0, row, shown.GetValues(0, row) == SlotSymbol.Bell ? SlotSymbol.Plum : SlotSymbol.Bell);
+
+            line.CopyFrom(saved);
+
+            line.CopyTo(shown);
+            for (int row = 0; row < 3; row++)
+                Assert.Equal(saved.GetValues(0, row), shown.GetValues(0, row));
         }
 
         [Fact]

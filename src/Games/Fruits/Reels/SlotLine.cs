@@ -433,7 +433,7 @@ namespace PowerDiamonds.Reels {
 		{
 			// save visible stopps
 			for (int i = 0; i < ReelInfo.ReelCount; i++) {
-				this.slots[i] = (int)matrix.GetValues(this.lineIndex, i);
+				this.stops[i] = (int)matrix.GetValues(this.lineIndex, i);
 			}
 
 			// generated slots w/o LineRequests

@@ -394,7 +394,7 @@ namespace SevensUp.Reels
                                     DrawLight(spriteBatch, i, false);
                                 }
 
-                                winAnimation.Position = position;
+                                winAnimation.Position = pos;
 
                                 winAnimation.Symbol = (SlotSymbol)value;
                                 winAnimation.Draw(spriteBatch);
@@ -445,7 +445,7 @@ namespace SevensUp.Reels
         {
             for (int i = 0; i < ReelInfo.ReelCount; i++)
             {
-                slots[i] = (int)matrix.GetValues(lineIndex, i);
+                stops[i] = (int)matrix.GetValues(lineIndex, i);
             }
             int[] tmpSlots = new int[virtualReel.SlotCount];
             slotMachine.PARSheet.GenerateStripe(tmpSlots, LineIndex, ReelInfo.ReelCount, ref reelIndex);

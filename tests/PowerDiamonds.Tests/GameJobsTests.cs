@@ -295,6 +295,20 @@ namespace PowerDiamonds.Tests
         }
 
         [Fact]
+        public void AnUpdatedWinIsShownAsItIsHeld()
+        {
+            NewGame();
+            Player.ActionPunkteGewinn(100, false);
+
+            Player.ActionUpdatePunkteGewinn(300, TimeSpan.FromMilliseconds(100));
+
+            Assert.Equal(300, Logic.PunkteGewinn);
+            Assert.Equal(300, Bar.Punktegewinn);
+            Assert.True(game.Until(() => Player.CollectingDone));
+            Player.ActionPunkteGewinn(0, false);
+        }
+
+        [Fact]
         public void BetStepsDownToTheMinimumAndUpToTheMaximum()
         {
             NewGame();

@@ -124,7 +124,7 @@ namespace RENNONEX.Objects
         public void ActionUpdatePunkteGewinn(int value, TimeSpan duration)
         {
             logic.UpdatePunkteGewinn(value);
-            playerUI.AddPunktegewinn(value, duration);
+            playerUI.AddPunktegewinn(value - playerUI.Punktegewinn, duration);
         }
 
         public void ActionUpdatePunkteKonto(bool delayed)

@@ -133,7 +133,7 @@ namespace PowerDiamonds.Reels
                 {
                     if (slots[index + i] == 8 && teaser.Enabled)
                     {
-                        source = new Rectangle(0, 188 - source.Height, 0, source.Height);
+                        source = new Rectangle(0, 0, 0, source.Height);
                         teaser.Draw(batch, new Vector2(currentRect.Left, currentRect.Top), source, Color.White, false);
                     }
                     else

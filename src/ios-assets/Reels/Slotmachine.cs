@@ -1032,6 +1032,7 @@ namespace PowerDiamonds.Reels
         internal void StopReelRunSound(bool force)
         {
             manager.SoundManager.StopMusic(reelrunAsset);
+            manager.SoundManager.StopMusic("respin");
         }
 
         protected void DoOnWinLineAnimation(object sender, WinLineEventArgs args)

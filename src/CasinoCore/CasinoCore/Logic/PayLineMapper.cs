@@ -51,7 +51,7 @@ namespace PowerDiamonds.Logic
         /// <summary>
         /// Liefert die Auszahlung dieser Linie
         /// </summary>
-        public int LinePayout { get { return (int)Math.Round(Multiplier * payLines.Einsatz, 2); } }
+        public int LinePayout { get { return (int)Math.Round(Multiplier * payLines.Einsatz); } }
         public PayLine(int line, PayLines lines, int lineCount, bool leftToRight)
         {
             this.payLines = lines;

@@ -252,7 +252,7 @@ namespace RENNONEX.Objects
         bool front;
         // pågående animation
         bool animation;
-        public bool Animation { get; set; }
+        public bool Animation { get { return animation; } set { animation = value; } }
         // kort position
         float animationPosition;
         // animationsriktning

@@ -281,7 +281,8 @@ namespace RENNONEX.Logic
 
                 letzterPunkteGewinn = 0;
 
-                PlayerAccount.PayedTotal += Einsatz;
+                if (!feature)
+                    PlayerAccount.PayedTotal += Einsatz;
             }
             PlayerAccount.Instance.Punktekonto = punkteKonto;
         }

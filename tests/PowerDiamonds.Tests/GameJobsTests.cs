@@ -4,12 +4,15 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using PowerDiamonds.GameScreens;
+using PowerDiamonds.Logic;
 using PowerDiamonds.Objects;
 using PowerDiamonds.Reels;
 using RENNONEX.Core.Interfaces;
@@ -253,6 +256,58 @@ namespace PowerDiamonds.Tests
             Assert.Equal(Slot.TotalWin, Bar.Punktegewinn);
         }
 
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickAttachVirtual(int type, int axes, int buttons, int hats);
+        [DllImport("libSDL2-2.0.so.0")] static extern IntPtr SDL_JoystickOpen(int index);
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport("libSDL2-2.0.so.0")] static extern void SDL_JoystickUpdate();
+        static IntPtr pad;
+
+        /// <summary>
+        /// The Back button of a game controller (a virtual one, as SDL makes it) held for one frame
+        /// </summary>
+        void PressBack()
+        {
+            if (pad == IntPtr.Zero)
+            {
+                int index = SDL_JoystickAttachVirtual(1, 6, 15, 0); // a game controller: its button 4 is Back
+                typeof(GamePad).GetMethod("AddDevice", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { index });
+                pad = SDL_JoystickOpen(index);
+            }
+            SDL_JoystickSetVirtualButton(pad, 4, 1);
+            SDL_JoystickUpdate();
+            Assert.Equal(ButtonState.Pressed, GamePad.GetState(PlayerIndex.One).Buttons.Back);
+            game.Step();
+            SDL_JoystickSetVirtualButton(pad, 4, 0);
+            SDL_JoystickUpdate();
+        }
+
+        [Fact]
+        public void BackWhileTheReelsSpinLeavesTheGameToEnd()
+        {
+            NewGame();
+            Click(SlotGameBarButton.Start);
+            Assert.True(game.Until(() => Slot.SlotState == SlotMachineState.Spinning));
+
+            PressBack();
+
+            Assert.Equal(GameState.Normal, State);
+            WaitSettled();
+        }
+
+        [Fact]
+        public void AnUpdatedWinIsShownAsItIsHeld()
+        {
+            NewGame();
+            Player.ActionPunkteGewinn(100, false);
+
+            Player.ActionUpdatePunkteGewinn(300, TimeSpan.FromMilliseconds(100));
+
+            Assert.Equal(300, Logic.PunkteGewinn);
+            Assert.Equal(300, Bar.Punktegewinn);
+            Assert.True(game.Until(() => Player.CollectingDone));
+            Player.ActionPunkteGewinn(0, false);
+        }
+
         [Fact]
         public void BetStepsDownToTheMinimumAndUpToTheMaximum()
         {
@@ -315,6 +370,24 @@ namespace PowerDiamonds.Tests
             game.Step(120);
             Assert.False(Field<bool>(game.Screen, "gameStarted"));
             Assert.Equal(SlotMachineState.Ready, Slot.SlotState);
+        }
+
+        [Fact]
+        public void AReelLineCopiedFromAMatrixShowsItsSymbols()
+        {
+            NewGame();
+            SlotLine line = Slot.SlotLines[0];
+            var shown = new SlotMatrix();
+            line.CopyTo(shown);
+            var saved = new SlotMatrix();
+            for (int row = 0; row < 3; row++)
+                saved.SetValues(0, row, shown.GetValues(0, row) == SlotSymbol.Bell ? SlotSymbol.Plum : SlotSymbol.Bell);
+
+            line.CopyFrom(saved);
+
+            line.CopyTo(shown);
+            for (int row = 0; row < 3; row++)
+                Assert.Equal(saved.GetValues(0, row), shown.GetValues(0, row));
         }
 
         [Fact]

@@ -51,7 +51,7 @@ namespace PowerDiamonds.Logic
         /// <summary>
         /// Liefert die Auszahlung dieser Linie
         /// </summary>
-        public int LinePayout { get { return (int)Math.Round(Multiplier * payLines.Einsatz, 2); } }
+        public int LinePayout { get { return (int)Math.Round(Multiplier * payLines.Einsatz); } }
         public PayLine(int line, PayLines lines, int lineCount, bool leftToRight)
         {
             this.payLines = lines;
@@ -444,7 +444,7 @@ namespace PowerDiamonds.Logic
         void Generate(int line, int[] slotLine, ref int reelIndex, bool feature)
         {
             int number = 0;
-            number = RENNONEX.Core.RNG.CasinoRNG.GetNumber(0, vReels[line].Count - 3);
+            number = RENNONEX.Core.RNG.CasinoRNG.GetNumber(0, vReels[line].Count);
             reelIndex = number;
             for (int i = 0; i < 3; i++)
             {

@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using PowerDiamonds.GameScreens;
 using RENNONEX.Core.SpriteBatchExt;
 using RENNONEX.Core.Timer;
+using RENNONEX.Core.UI;
+using RENNONEX.Core.Widgets;
 using RENNONEX.Menu;
 using RENNONEX.UI;
 using Xunit;
@@ -117,6 +121,63 @@ namespace PowerDiamonds.Tests
             Run(bar.Update, TimeSpan.FromMilliseconds(600));
             Assert.False(bar.InAnimation);
             Assert.Equal(150, bar.Punktespeicher);
+        }
+
+        [Fact]
+        public void ExitWithoutFadeIsHandledOnce()
+        {
+            var widget = new SpriteText(null, null, "");
+            int exits = 0;
+            widget.OnExitWidget += (s, e) => exits++;
+
+            widget.ExitWidget(false, false, TimeSpan.Zero);
+            Run(widget.Update, TimeSpan.FromMilliseconds(100));
+            Assert.Equal(1, exits);
+        }
+    }
+
+    /// <summary>
+    /// Buttons, texts and the manager on loaded placeholder content.
+    /// </summary>
+    [Collection("GraphicsDevice")]
+    public class WidgetContentTests : IClassFixture<ContentFixture>
+    {
+        Game game;
+        ContentManager content;
+
+        public WidgetContentTests(ContentFixture fixture)
+        {
+            game = fixture.Game;
+            content = new ContentManager(game.Services, "Content");
+        }
+
+        [Fact]
+        public void IgnoreLowMemoryHolds()
+        {
+            var manager = new WidgetManager(game, "Content");
+            var loaded = new ManualResetEventSlim();
+            manager.OnLoadingComplete += (s, e) => loaded.Set();
+            manager.IgnoreLowMemory = true;
+
+            manager.Initialize();
+            Assert.True(loaded.Wait(TimeSpan.FromSeconds(10)));
+            Assert.False(manager.IsLowMemoryDevice);
+        }
+
+        /// <summary>The first and last painted pixel of the top row drawn by draw.</summary>
+        int[] PaintedRow(int width, Action<SpriteBatch> draw)
+        {
+            var painted = new Color[width * 300];
+            using (var target = new RenderTarget2D(game.GraphicsDevice, width, 300))
+            using (var batch = new SpriteBatch(game.GraphicsDevice))
+            {
+                game.GraphicsDevice.SetRenderTarget(target);
+                game.GraphicsDevice.Clear(Color.Transparent);
+                draw(batch);
+                game.GraphicsDevice.SetRenderTarget(null);
+                target.GetData(painted);
+            }
+            return new[] { Array.FindIndex(painted, 0, width, c => c.A > 0), Array.FindLastIndex(painted, width - 1, width, c => c.A > 0) };
         }
     }
 

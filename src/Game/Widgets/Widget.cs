@@ -176,7 +176,7 @@ namespace RENNONEX.Core.Widgets
         {                        
             exitFlag = true;
             removeOnExit = remove;
-            exitFade = fadeOut;
+            exitFade = fadeOut && Visible;
             if (fadeOut == true)
             {
                 FadeOutTransition(fadeTime);
@@ -321,7 +321,7 @@ namespace RENNONEX.Core.Widgets
 
             if ((direction < 0 && transitionPosition <= 0.0f) || (direction > 0 && transitionPosition >= 1.0f))
             {
-                transitionPosition = MathHelper.Clamp(transitionPosition, 1, -1);
+                transitionPosition = MathHelper.Clamp(transitionPosition, 0, 1);
                 return false;
             }
 
@@ -405,6 +405,7 @@ namespace RENNONEX.Core.Widgets
             }
             else if (exitFlag && exitFade == false)
             {                    
+                exitFlag = false;
                 DoAfterOutTransition();
                 DoDoneWidget();
                 DoExitWidget();

@@ -361,7 +361,6 @@ namespace RENNONEX.Core.Widgets
         {
             isLowMemoryDevice = DeviceInfo.IsLowMemoryDevice && !IgnoreLowMemory;
 
-			isLowMemoryDevice = true;
             isTrial = Guide.IsTrialMode;
 
             foreach (IWidget widget in widgets)

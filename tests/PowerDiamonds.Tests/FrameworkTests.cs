@@ -152,6 +152,34 @@ namespace PowerDiamonds.Tests
         }
 
         [Fact]
+        public void SheetButtonLetGoWithoutATapIsNormalAgain()
+        {
+            var button = new SimpleSheetButton(null, null, "Menu/menu_base", 1);
+            button.LoadContent(content);
+            button.X = 100;
+            button.Y = 100;
+            Vector2 point = new Vector2(120, 120) / SpriteBatchExtension.Transform(Vector2.One);
+            var none = new List<GestureSample>();
+
+            button.HandleInput(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Pressed, point) }), none);
+            Assert.Equal(SimpleButtonState.Pressed, button.ButtonState);
+            button.HandleInput(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Released, point + new Vector2(500, 0)) }), none);
+            Assert.Equal(SimpleButtonState.Normal, button.ButtonState);
+        }
+
+        [Fact]
+        public void ScaledSheetButtonIsDrawnOnItsBounds()
+        {
+            var button = new SimpleSheetButton(null, null, "Menu/menu_base", 1);   // 300 wide
+            button.LoadContent(content);
+            button.BatchDraw = false;
+            button.Scale = 2;
+
+            int[] row = PaintedRow(700, batch => { batch.Begin(); button.Draw(batch); batch.End(); });
+            Assert.Equal(new[] { 0, button.Bounds.Right - 1 }, row);
+        }
+
+        [Fact]
         public void IgnoreLowMemoryHolds()
         {
             var manager = new WidgetManager(game, "Content");

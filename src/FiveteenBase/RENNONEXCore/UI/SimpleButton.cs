@@ -178,6 +178,8 @@ namespace RENNONEX.Core.UI
                 {
                     ButtonState = SimpleButtonState.Pressed;
                 }
+                else if (ButtonState == SimpleButtonState.Pressed)
+                    ButtonState = SimpleButtonState.Normal;
 
                 if (gestures.Count > 0)
                 {
@@ -213,8 +215,8 @@ namespace RENNONEX.Core.UI
                 SpriteBatchExtension.Begin(spriteBatch);
             try
             {
-                Vector2 finalOrigin = new Vector2(Width / 2, Height / 2) * Scale;
-                spriteBatch.Draw(texture, new Vector2(X, Y) + finalOrigin, SrcRect, FadeColor, 0f, finalOrigin, Scale, SpriteEffects.None, 0f);
+                Vector2 finalOrigin = new Vector2(Width / 2, Height / 2);
+                spriteBatch.Draw(texture, new Vector2(X, Y) + finalOrigin * Scale, SrcRect, FadeColor, 0f, finalOrigin, Scale, SpriteEffects.None, 0f);
             }
             finally
             {
@@ -228,11 +230,8 @@ namespace RENNONEX.Core.UI
         public override void Update(GameTime gameTime)
         {
             animation.Update(gameTime);
-            if (!animation.Enabled && !isKeyDown)
+            if (!animation.Enabled && !isKeyDown && ButtonState != SimpleButtonState.Pressed)
             {
-                if (ButtonState == SimpleButtonState.Pressed)
-                    return; ;
-
                 if (ButtonState == SimpleButtonState.Down)
                     ButtonState = SimpleButtonState.Normal;
                 else

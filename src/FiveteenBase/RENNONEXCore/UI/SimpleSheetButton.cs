@@ -199,6 +199,8 @@ namespace RENNONEX.Core.UI
                 {
                     ButtonState = SimpleButtonState.Pressed;
                 }
+                else if (ButtonState == SimpleButtonState.Pressed)
+                    ButtonState = SimpleButtonState.Normal;
 
                 if (gestures.Count > 0)
                 {
@@ -234,8 +236,8 @@ namespace RENNONEX.Core.UI
                 SpriteBatchExtension.Begin(spriteBatch);
             try
             {
-                Vector2 finalOrigin = new Vector2(Width / 2, Height / 2) * Scale;
-                spriteBatch.Draw(sheet.Texture, new Vector2(X, Y) + finalOrigin, SrcRect, ButtonState == SimpleButtonState.Disabled ? FadeColor * 0.6f : FadeColor, 0f, finalOrigin, Scale, SpriteEffects.None, 0f);
+                Vector2 finalOrigin = new Vector2(Width / 2, Height / 2);
+                spriteBatch.Draw(sheet.Texture, new Vector2(X, Y) + finalOrigin * Scale, SrcRect, ButtonState == SimpleButtonState.Disabled ? FadeColor * 0.6f : FadeColor, 0f, finalOrigin, Scale, SpriteEffects.None, 0f);
             }
             finally
             {

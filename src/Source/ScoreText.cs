@@ -66,6 +66,7 @@ namespace RENNONEX.Core.UI
                 if (position != value)
                 {
                     position = value;
+                    UpdateTextPosition();
                 }
             }
         }
@@ -73,12 +74,12 @@ namespace RENNONEX.Core.UI
         public float X
         {
             get { return position.X; }
-            set { position.X = value; }
+            set { position.X = value; UpdateTextPosition(); }
         }
         public float Y
         {
             get { return position.Y; }
-            set { position.Y = value; }
+            set { position.Y = value; UpdateTextPosition(); }
         }
 
         public int Width;
@@ -261,10 +262,10 @@ namespace RENNONEX.Core.UI
             switch (Alignment)
             {
                 case TextAlignment.taLeft:
-                    position = new Vector2(position.X, position.Y - fontDimL.Y);
+                    position = new Vector2(position.X, position.Y - fontDimL.Y*Scale);
                     break;
                 case TextAlignment.taRight:
-                    position = new Vector2(position.X - textDimension.X, position.Y - fontDimL.Y);
+                    position = new Vector2(position.X - textDimension.X, position.Y - fontDimL.Y*Scale);
                     break;
                 case TextAlignment.taCenter:
                     int X = (int)(position.X - (textDimension.X / 2));

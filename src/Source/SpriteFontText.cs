@@ -181,6 +181,7 @@ namespace RENNONEX.Core.UI
                             patternTextPart += textChar;
                         }
                     }
+                    UpdateTextPosition();
                 }
             }
         }
@@ -262,7 +263,7 @@ namespace RENNONEX.Core.UI
                             var txtPos = oldTextPosition;
                             var txtOrig = oldTextOrigin;
 
-                            if (s.Length < Text.Length)
+                            if (s.Length != Text.Length)
                                 return;
 
                             for (int i = 0; i < s.Length; i++)

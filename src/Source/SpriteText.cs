@@ -77,8 +77,10 @@ namespace RENNONEX.Core.UI
 
                         TextScale = tempScale * k;
                     }
+                    else if (tempScale != 0)
+                        TextScale = tempScale;
 
-                    int textWidth = (int)(((Text.Length * itemWidth) + (Text.Length > 1 ? Text.Length - Spacing : 0)) * TextScale) / 2;
+                    int textWidth = (int)(((Text.Length * itemWidth) + (Text.Length > 1 ? (Text.Length - 1) * Spacing : 0)) * TextScale) / 2;
                     int rDrawX = (int)Position.X - textWidth;
 
                     if ((SingleOffset != 0) && (Text.Length == 1))

@@ -105,6 +105,7 @@ namespace RENNONEX.Core.UI
             set
             {
                 position = value;
+                textNeedUpdate = true;
             }
         }
         private string textureName;

@@ -109,9 +109,8 @@ namespace RENNONEX.Core.UI
             {
                 Vector2 s = font.MeasureString(text[i]);
                 if (s.X > size.X)
-                    size.X += s.X;
-                if (s.Y > size.Y)
-                    size.Y += s.Y;
+                    size.X = s.X;
+                size.Y += s.Y;
                 if (i != text.GetUpperBound(0))
                     size.Y += lineSpace;
             }

@@ -168,6 +168,33 @@ namespace PowerDiamonds.Tests
         }
 
         [Fact]
+        public void PatternedLabelFadesToAShorterText()
+        {
+            var label = new SpriteFontText(null, new MenuLight(null, null), "Gamebar/fontScore");
+            label.LoadContent(content);
+            label.UseFade = true;
+            label.TextPattern = "Win {0}";
+            label.Text = "1000";
+            label.Text = "20";
+
+            using (var batch = new SpriteBatch(game.GraphicsDevice))
+                label.Draw(batch);
+        }
+
+        [Fact]
+        public void SpacedDigitsAreCentredOnTheirPosition()
+        {
+            var digits = new SpriteText(null, null, "Menu/tournament_0");   // 400 wide: digits 40 wide
+            digits.LoadContent(content);
+            digits.Text = "11";
+            digits.Spacing = 20;
+            digits.Position = new Vector2(200, 0);
+
+            int[] row = PaintedRow(400, batch => digits.Draw(batch));
+            Assert.Equal(new[] { 150, 249 }, row);
+        }
+
+        [Fact]
         public void ScaledSheetButtonIsDrawnOnItsBounds()
         {
             var button = new SimpleSheetButton(null, null, "Menu/menu_base", 1);   // 300 wide
@@ -177,6 +204,17 @@ namespace PowerDiamonds.Tests
 
             int[] row = PaintedRow(700, batch => { batch.Begin(); button.Draw(batch); batch.End(); });
             Assert.Equal(new[] { 0, button.Bounds.Right - 1 }, row);
+        }
+
+        [Fact]
+        public void LinesMeasureTheWidestAndAllHeights()
+        {
+            SpriteFont font = content.Load<SpriteFont>("Gamebar/fontScore");
+            Vector2 line = font.MeasureString("WWW");
+
+            Vector2 size = TextHelper.MeasureString(new[] { "W", "WWW" }, 0, font);
+            Assert.Equal(line.X, size.X);
+            Assert.Equal(2 * line.Y, size.Y);
         }
 
         [Fact]

@@ -702,7 +702,7 @@ namespace RENNONEX.UI
                     double val = CubicEaseIn(aniProgress.Duration.TotalSeconds * aniProgress.Position, 0, 1, aniProgress.Duration.TotalSeconds);
                     if (aniProgress.Direction > 0)
                     {
-                        dest.Width = sheet.SourceRectangle(8).Width - (int)(sheet.SourceRectangle(8).Width * val);
+                        dest.Width = (int)(Math.Round((((float)sheet.SourceRectangle(8).Width / ProgressMax) * (Progress + (progress_step * (1 - val))))));
                     }
                     else
                     {

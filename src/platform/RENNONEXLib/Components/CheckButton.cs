@@ -197,7 +197,7 @@ namespace RENNONEX.Core.UI2
                         if (Flat)
                             if (isPressed)
                             {
-                                color = new Color(255, 255, 152) * (color.A / 255);
+                                color = new Color(255, 255, 152) * (color.A / 255f);
                                 offset.Y +=2;
                             }
                         spriteBatch.Draw(textureCaption,

@@ -278,6 +278,8 @@ namespace RENNONEX.Core.UI2
                     }
                     Scale = newScale;
                 }
+                else
+                    Scale = 1;
             }
             dimension = TextHelper.DrawScore(
                         spriteBatch: null,

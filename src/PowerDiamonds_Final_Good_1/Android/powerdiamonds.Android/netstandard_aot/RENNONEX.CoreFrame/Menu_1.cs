@@ -100,8 +100,8 @@ namespace RENNONEX.Menu
 
                     spriteBatch.Draw(sheet.Texture, Position + new Vector2(2, 60), sheet.SourceRectangle(2), FadeColor);
 
-                    TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.WinPool.ToString("#,0"), Position + new Vector2(2, 51) + new Vector2(110, 42) + offset, TextAlignment.taCenter, 14 / 20.0f, Color.Lime);
-                    TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.PlayerCount.ToString() + " Players", Position + new Vector2(2, 51) + new Vector2(110, 84) + offset, TextAlignment.taCenter, 10 / 20.0f, Color.White);
+                    TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.WinPool.ToString("#,0"), Position + new Vector2(2, 51) + new Vector2(110, 42) + offset, TextAlignment.taCenter, 14 / 20.0f, Color.Lime * transitionPosition);
+                    TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.PlayerCount.ToString() + " Players", Position + new Vector2(2, 51) + new Vector2(110, 84) + offset, TextAlignment.taCenter, 10 / 20.0f, Color.White * transitionPosition);
 
                     Color color = (TournamentManager.Instance.UserIndex == 0) ? Color.Yellow * transitionPosition : Color.White * transitionPosition;
 
@@ -115,7 +115,7 @@ namespace RENNONEX.Menu
                     TextHelper.DrawTextEx(spriteBatch, fontWidget, "1st", Position + new Vector2(19, 196) + offset, TextAlignment.taLeft, 0.6f, color);
                     TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.Player1Score.ToString("#,0"), Position + new Vector2(206, 196) + offset, TextAlignment.taRight, 0.6f, color);
 
-                    color = (TournamentManager.Instance.UserIndex == 1) ? Color.Yellow : Color.White;
+                    color = (TournamentManager.Instance.UserIndex == 1) ? Color.Yellow * transitionPosition : Color.White * transitionPosition;
 
                     if (TournamentManager.Instance.UserIndex == 1)
                     {
@@ -127,7 +127,7 @@ namespace RENNONEX.Menu
                     TextHelper.DrawTextEx(spriteBatch, fontWidget, "2nd", Position + new Vector2(19, 261) + offset, TextAlignment.taLeft, 0.6f, color);
                     TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.Player2Score.ToString("#,0"), Position + new Vector2(206, 261) + offset, TextAlignment.taRight, 0.6f, color);
 
-                    color = (TournamentManager.Instance.UserIndex == 2) ? Color.Yellow : Color.White;
+                    color = (TournamentManager.Instance.UserIndex == 2) ? Color.Yellow * transitionPosition : Color.White * transitionPosition;
 
                     if (TournamentManager.Instance.UserIndex == 2)
                     {
@@ -139,7 +139,7 @@ namespace RENNONEX.Menu
                     TextHelper.DrawTextEx(spriteBatch, fontWidget, "3rd", Position + new Vector2(19, 326) + offset, TextAlignment.taLeft, 0.6f, color);
                     TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.Player3Score.ToString("#,0"), Position + new Vector2(206, 326) + offset, TextAlignment.taRight, 0.6f, color);
 
-                    color = (TournamentManager.Instance.UserIndex == 3) ? Color.Yellow : Color.White;
+                    color = (TournamentManager.Instance.UserIndex == 3) ? Color.Yellow * transitionPosition : Color.White * transitionPosition;
 
                     if (TournamentManager.Instance.UserIndex == 3)
                     {
@@ -151,7 +151,7 @@ namespace RENNONEX.Menu
                     TextHelper.DrawTextEx(spriteBatch, fontWidget, "4th", Position + new Vector2(19, 391) + offset, TextAlignment.taLeft, 0.6f, color);
                     TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.Player4Score.ToString("#,0"), Position + new Vector2(206, 391) + offset, TextAlignment.taRight, 0.6f, color);
 
-                    color = (TournamentManager.Instance.UserIndex == 4) ? Color.Yellow : Color.White;
+                    color = (TournamentManager.Instance.UserIndex == 4) ? Color.Yellow * transitionPosition : Color.White * transitionPosition;
 
                     if (TournamentManager.Instance.UserIndex == 4)
                     {
@@ -163,13 +163,13 @@ namespace RENNONEX.Menu
                     TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.Player5Rank.ToString() + GetOrdinal(TournamentManager.Instance.Player5Rank), Position + new Vector2(19, 456) + offset, TextAlignment.taLeft, 0.6f, color);
                     TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.Player5Score.ToString("#,0"), Position + new Vector2(206, 456) + offset, TextAlignment.taRight, 0.6f, color);
 
-                    TextHelper.DrawTextEx(spriteBatch, fontWidget, "1" + GetOrdinal(1), Position + new Vector2(8, 51) + new Vector2(10, 480) + offset, TextAlignment.taLeft, 0.6f, Color.White);
-                    TextHelper.DrawTextEx(spriteBatch, fontWidget, "2" + GetOrdinal(2), Position + new Vector2(8, 51) + new Vector2(10, 508) + offset, TextAlignment.taLeft, 0.6f, Color.White);
-                    TextHelper.DrawTextEx(spriteBatch, fontWidget, "3" + GetOrdinal(3), Position + new Vector2(8, 51) + new Vector2(10, 536) + offset, TextAlignment.taLeft, 0.6f, Color.White);
+                    TextHelper.DrawTextEx(spriteBatch, fontWidget, "1" + GetOrdinal(1), Position + new Vector2(8, 51) + new Vector2(10, 480) + offset, TextAlignment.taLeft, 0.6f, Color.White * transitionPosition);
+                    TextHelper.DrawTextEx(spriteBatch, fontWidget, "2" + GetOrdinal(2), Position + new Vector2(8, 51) + new Vector2(10, 508) + offset, TextAlignment.taLeft, 0.6f, Color.White * transitionPosition);
+                    TextHelper.DrawTextEx(spriteBatch, fontWidget, "3" + GetOrdinal(3), Position + new Vector2(8, 51) + new Vector2(10, 536) + offset, TextAlignment.taLeft, 0.6f, Color.White * transitionPosition);
 
-                    TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.Prize1.ToString("#,0"), Position + new Vector2(2, 51) + new Vector2(205, 480) + offset, TextAlignment.taRight, 0.6f, Color.White);
-                    TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.Prize2.ToString("#,0"), Position + new Vector2(2, 51) + new Vector2(205, 508) + offset, TextAlignment.taRight, 0.6f, Color.White);
-                    TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.Prize3.ToString("#,0"), Position + new Vector2(2, 51) + new Vector2(205, 536) + offset, TextAlignment.taRight, 0.6f, Color.White);
+                    TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.Prize1.ToString("#,0"), Position + new Vector2(2, 51) + new Vector2(205, 480) + offset, TextAlignment.taRight, 0.6f, Color.White * transitionPosition);
+                    TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.Prize2.ToString("#,0"), Position + new Vector2(2, 51) + new Vector2(205, 508) + offset, TextAlignment.taRight, 0.6f, Color.White * transitionPosition);
+                    TextHelper.DrawTextEx(spriteBatch, fontWidget, TournamentManager.Instance.Prize3.ToString("#,0"), Position + new Vector2(2, 51) + new Vector2(205, 536) + offset, TextAlignment.taRight, 0.6f, Color.White * transitionPosition);
                 }
 
                 // draw widget

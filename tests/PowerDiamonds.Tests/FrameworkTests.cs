@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using PowerDiamonds.GameScreens;
 using RENNONEX.Core.SpriteBatchExt;
 using RENNONEX.Core.Timer;
+using RENNONEX.Core.UI;
+using RENNONEX.Core.Widgets;
 using RENNONEX.Menu;
 using RENNONEX.UI;
 using Xunit;
@@ -117,6 +121,129 @@ namespace PowerDiamonds.Tests
             Run(bar.Update, TimeSpan.FromMilliseconds(600));
             Assert.False(bar.InAnimation);
             Assert.Equal(150, bar.Punktespeicher);
+        }
+
+        [Fact]
+        public void ExitWithoutFadeIsHandledOnce()
+        {
+            var widget = new SpriteText(null, null, "");
+            int exits = 0;
+            widget.OnExitWidget += (s, e) => exits++;
+
+            widget.ExitWidget(false, false, TimeSpan.Zero);
+            Run(widget.Update, TimeSpan.FromMilliseconds(100));
+            Assert.Equal(1, exits);
+        }
+    }
+
+    /// <summary>
+    /// Buttons, texts and the manager on loaded placeholder content.
+    /// </summary>
+    [Collection("GraphicsDevice")]
+    public class WidgetContentTests : IClassFixture<ContentFixture>
+    {
+        Game game;
+        ContentManager content;
+
+        public WidgetContentTests(ContentFixture fixture)
+        {
+            game = fixture.Game;
+            content = new ContentManager(game.Services, "Content");
+        }
+
+        [Fact]
+        public void SheetButtonLetGoWithoutATapIsNormalAgain()
+        {
+            var button = new SimpleSheetButton(null, null, "Menu/menu_base", 1);
+            button.LoadContent(content);
+            button.X = 100;
+            button.Y = 100;
+            Vector2 point = new Vector2(120, 120) / SpriteBatchExtension.Transform(Vector2.One);
+            var none = new List<GestureSample>();
+
+            button.HandleInput(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Pressed, point) }), none);
+            Assert.Equal(SimpleButtonState.Pressed, button.ButtonState);
+            button.HandleInput(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Released, point + new Vector2(500, 0)) }), none);
+            Assert.Equal(SimpleButtonState.Normal, button.ButtonState);
+        }
+
+        [Fact]
+        public void PatternedLabelFadesToAShorterText()
+        {
+            var label = new SpriteFontText(null, new MenuLight(null, null), "Gamebar/fontScore");
+            label.LoadContent(content);
+            label.UseFade = true;
+            label.TextPattern = "Win {0}";
+            label.Text = "1000";
+            label.Text = "20";
+
+            using (var batch = new SpriteBatch(game.GraphicsDevice))
+                label.Draw(batch);
+        }
+
+        [Fact]
+        public void SpacedDigitsAreCentredOnTheirPosition()
+        {
+            var digits = new SpriteText(null, null, "Menu/tournament_0");   // 400 wide: digits 40 wide
+            digits.LoadContent(content);
+            digits.Text = "11";
+            digits.Spacing = 20;
+            digits.Position = new Vector2(200, 0);
+
+            int[] row = PaintedRow(400, batch => digits.Draw(batch));
+            Assert.Equal(new[] { 150, 249 }, row);
+        }
+
+        [Fact]
+        public void ScaledSheetButtonIsDrawnOnItsBounds()
+        {
+            var button = new SimpleSheetButton(null, null, "Menu/menu_base", 1);   // 300 wide
+            button.LoadContent(content);
+            button.BatchDraw = false;
+            button.Scale = 2;
+
+            int[] row = PaintedRow(700, batch => { batch.Begin(); button.Draw(batch); batch.End(); });
+            Assert.Equal(new[] { 0, button.Bounds.Right - 1 }, row);
+        }
+
+        [Fact]
+        public void LinesMeasureTheWidestAndAllHeights()
+        {
+            SpriteFont font = content.Load<SpriteFont>("Gamebar/fontScore");
+            Vector2 line = font.MeasureString("WWW");
+
+            Vector2 size = TextHelper.MeasureString(new[] { "W", "WWW" }, 0, font);
+            Assert.Equal(line.X, size.X);
+            Assert.Equal(2 * line.Y, size.Y);
+        }
+
+        [Fact]
+        public void IgnoreLowMemoryHolds()
+        {
+            var manager = new WidgetManager(game, "Content");
+            var loaded = new ManualResetEventSlim();
+            manager.OnLoadingComplete += (s, e) => loaded.Set();
+            manager.IgnoreLowMemory = true;
+
+            manager.Initialize();
+            Assert.True(loaded.Wait(TimeSpan.FromSeconds(10)));
+            Assert.False(manager.IsLowMemoryDevice);
+        }
+
+        /// <summary>The first and last painted pixel of the top row drawn by draw.</summary>
+        int[] PaintedRow(int width, Action<SpriteBatch> draw)
+        {
+            var painted = new Color[width * 300];
+            using (var target = new RenderTarget2D(game.GraphicsDevice, width, 300))
+            using (var batch = new SpriteBatch(game.GraphicsDevice))
+            {
+                game.GraphicsDevice.SetRenderTarget(target);
+                game.GraphicsDevice.Clear(Color.Transparent);
+                draw(batch);
+                game.GraphicsDevice.SetRenderTarget(null);
+                target.GetData(painted);
+            }
+            return new[] { Array.FindIndex(painted, 0, width, c => c.A > 0), Array.FindLastIndex(painted, width - 1, width, c => c.A > 0) };
         }
     }
 

@@ -114,7 +114,7 @@ namespace PowerDiamonds.GameScreens
     private void Tournament_OnWinTournament(object sender, EventArgs e)
     {
       tournamentWin = true;
-      if (!gameStarted && slotMachine.SlotState == SlotMachineState.Ready && !slotMachine.Respin && !GameStateIs( GameState.PayTable) && !GameStateIs( GameState.PayTableLoading ))
+      if (!gameStarted && slotMachine.SlotState == SlotMachineState.Ready && !slotMachine.Respin && !GameStateIs( GameState.PayTable) && !GameStateIs( GameState.PayTableLoading ) && !GameStateIs( GameState.Menu ) && !GameStateIs( GameState.MenuLoading ))
       {
         CheckTournament();
       }

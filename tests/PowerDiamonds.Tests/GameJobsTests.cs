@@ -20,6 +20,7 @@ using RENNONEX.Core.Logic;
 using RENNONEX.Core.Objects;
 using RENNONEX.Core.Widgets;
 using RENNONEX.Logic;
+using RENNONEX.Menu;
 using RENNONEX.Objects;
 using RENNONEX.UI;
 using Xunit;
@@ -291,6 +292,35 @@ namespace PowerDiamonds.Tests
             PressBack();
 
             Assert.Equal(GameState.Normal, State);
+            WaitSettled();
+        }
+
+        [Fact]
+        public void ATournamentWonWithTheMenuOpenIsShownAfterTheMenu()
+        {
+            NewGame();
+            MainMenuDialog menu = Field<MainMenuDialog>(game.Screen, "menuDialog");
+            PressBack();
+            Assert.True(game.Until(() => State == GameState.Menu && menu.IsActive && !menu.InAnimation));
+
+            typeof(GameScreen).GetMethod("Tournament_OnWinTournament", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(game.Screen, new object[] { null, EventArgs.Empty });
+            game.Step(60);
+            PressBack();
+
+            Assert.True(game.Until(() => State == GameState.Normal && !menu.Visible, 5), State + " " + menu.Visible);
+            MenuManager menus = Field<MenuManager>(game.Screen, "menu");
+            MenuButton2 button = Field<MenuButton2>(Field<MenuDialogTournament>(menus, "dlgTournament"), "btnBack");
+            Click(SlotGameBarButton.Start);
+            Assert.True(game.Until(() => button.Visible || State == GameState.Choose));
+            if (State == GameState.Choose)
+            {
+                WaitSettled();
+                Click(SlotGameBarButton.Collect);
+            }
+            Assert.True(game.Until(() => button.Visible && button.Enabled));
+            game.Step(60);
+            TapAt(menus, button.Bounds.Center.ToVector2());
+            Assert.True(game.Until(() => game.Manager.FocusedWidget == game.Screen));
             WaitSettled();
         }
 

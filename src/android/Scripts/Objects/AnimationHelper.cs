@@ -45,6 +45,9 @@ namespace SevensUp.Objects
             15,
             15,
             15,             
+            15,             //Diamond
+            20,             //WinalertBorder
+            20,             //WinalertBorderLarge
         };
 
         public static string AnimationAssetName(SlotAnimationType type)

@@ -29,7 +29,7 @@ namespace PowerDiamonds.Objects
                                                                            { SlotAnimationType.None, SlotAnimationType.None },
                                                                            { SlotAnimationType.None, SlotAnimationType.None}};
 
-        static int[] frames = new int[] { 0, 15, 15, 15, 15, 15, 15, 15, 15 };
+        static int[] frames = new int[] { 0, 15, 15, 15, 15, 15, 15, 15, 15, 15, 20, 20 };
 
         public static string AnimationAssetName(SlotAnimationType type)
         {

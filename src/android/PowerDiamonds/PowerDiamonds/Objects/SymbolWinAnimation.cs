@@ -70,7 +70,8 @@ namespace PowerDiamonds.Objects
         public override void Draw(SpriteBatch spriteBatch, Vector2 drawPosition, float scale, bool batch)
         {           
                         
-                spriteBatch.Begin();
+                if (batch)
+                    spriteBatch.Begin();
                 try
                 {
                 spriteBatch.Draw(textureSymbol.Texture,
@@ -80,10 +81,12 @@ namespace PowerDiamonds.Objects
                 }
                 finally
                 {
-                    spriteBatch.End();
+                    if (batch)
+                        spriteBatch.End();
                 }
 
-                spriteBatch.Begin();
+                if (batch)
+                    spriteBatch.Begin();
                 try
                 {
                 spriteBatch.Draw(textureSymbolHigh.Texture, 
@@ -93,7 +96,8 @@ namespace PowerDiamonds.Objects
                 }
                 finally
                 {
-                    spriteBatch.End();
+                    if (batch)
+                        spriteBatch.End();
                 }
         }
 

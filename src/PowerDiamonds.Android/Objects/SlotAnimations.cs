@@ -383,7 +383,7 @@ namespace SevensUp.Objects
     protected void InitDrawPositions()
     {
       // positions the animationsOverlay exactly on top of the winning symbols
-      for (int line = 0; line < 1; line++)
+      for (int line = 0; line < 5; line++)
       {
         Vector2 position = new Vector2(slotLines[line].SlotX, slotLines[line].SlotY(0));
         for (int slot = 0; slot < 3; slot++)

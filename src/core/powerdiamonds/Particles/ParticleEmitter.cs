@@ -104,6 +104,8 @@ namespace SevensUp.Core.Particles{
 				var newParticle = (int)(ms * ParticlePerSecond);
 				if (newParticle > 0) {
 					Emitt(newParticle);
+					// take off the time emitted; Emitt makes one particle of two, so an odd one waits
+					ms -= newParticle / 2 * 2 / (float)ParticlePerSecond;
 				}
 				if (ms >= 1) {
 					ms = 0.5f;

@@ -122,7 +122,7 @@ namespace SevensUp.Objects
           // use the height of the source rect but the width of the sheet
           Rectangle sheetRect = sheet.SourceRectangle(animationIndex);
           sheetRect.Height = srcRect.Height;
-          spriteBatch.Draw(sheet.Texture, drawPosition + scaleOffset, sheetRect, Color.White, Rotation, Vector2.Zero, Scale, SpriteEffects.None, 0);
+          spriteBatch.Draw(sheet.Texture, drawPosition + scaleOffset, sheetRect, fadeColor, Rotation, Vector2.Zero, Scale, SpriteEffects.None, 0);
         }
         finally
         {

@@ -154,14 +154,15 @@ namespace RENNONEX.Objects
                     Enabled = prevAnimationIndex <= animationIndex;
                     if (!Enabled)
                     {
-                        animationIndex = AnimationFrameCount;
+                        animationIndex = AnimationFrameCount - 1;
                         UpdateAnimation(gameTime, animationIndex);
+                        prevAnimationIndex = animationIndex;
                     }
                 }
 
                 if (stoppingAt)
                 {
-                    Enabled = (animationIndex != stopAtIndex);
+                    enabled = (animationIndex != stopAtIndex);
                 }
 
                 if (prevAnimationIndex != animationIndex)
@@ -423,7 +424,7 @@ namespace RENNONEX.Objects
                     {
                         animationIndex++;
 
-                        if (animationIndex >= animationFrameCount - 1)
+                        if (animationIndex >= animationFrameCount - (Type == AnimationType.Loop ? 0 : 1))
                         {
                             if (Type == AnimationType.Loop)
                             {
@@ -643,7 +644,7 @@ namespace RENNONEX.Objects
                     r.Y += (srcRect.Y);
                     r.Height = srcRect.Height;
 
-                    spriteBatch.Draw(sheet.Texture, drawPosition + scaleOffset, r, Color.White, Rotation, Vector2.Zero, Scale, SpriteEffects.None, 0);
+                    spriteBatch.Draw(sheet.Texture, drawPosition + scaleOffset, r, fadeColor, Rotation, Vector2.Zero, Scale, SpriteEffects.None, 0);
                 }
                 finally
                 {

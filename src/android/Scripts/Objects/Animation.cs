@@ -94,14 +94,15 @@ namespace SevensUp.Objects
 
 					if (!Enabled)
 					{
-						animationIndex = AnimationFrameCount;
+						animationIndex = AnimationFrameCount - 1;
 						UpdateAnimation(gameTime, animationIndex);
+						index = animationIndex;
 					}
 				}
 
 				if (stoppingAt)
 				{
-					Enabled = animationIndex != stopAtIndex;
+					enabled = animationIndex != stopAtIndex;
 				}
 				
 				if (index != animationIndex)

@@ -137,7 +137,7 @@ namespace SevensUp.Objects
 					{
 						animationIndex++;
 
-						if (animationIndex >= this.animationFrameCount - 1) 
+						if (animationIndex >= this.animationFrameCount - (Type == AnimationType.Loop ? 0 : 1)) 
 						{
 							if(Type == AnimationType.Loop)
 							{

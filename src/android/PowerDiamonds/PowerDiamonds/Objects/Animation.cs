@@ -111,14 +111,15 @@ namespace PowerDiamonds.Objects
 
                     if (Enabled == false)
                     {
-                        animationIndex = AnimationFrameCount;
+                        animationIndex = AnimationFrameCount - 1;
                         UpdateAnimation(gameTime, animationIndex);
+                        oldIndex = animationIndex;
                     }
                 }
 
                 if (stoppingAt)
                 {
-                    Enabled = animationIndex != stopAtIndex;
+                    enabled = animationIndex != stopAtIndex;
                 }
 
                 if (oldIndex != animationIndex)

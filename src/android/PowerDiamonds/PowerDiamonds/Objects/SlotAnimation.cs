@@ -172,7 +172,7 @@ namespace PowerDiamonds.Objects
                     {
                         animationIndex++;
 
-                        if (animationIndex >= animationFrameCount - 1)
+                        if (animationIndex >= animationFrameCount - (Type == AnimationType.Loop ? 0 : 1))
                         {
                             if (Type == AnimationType.Loop)
                             {

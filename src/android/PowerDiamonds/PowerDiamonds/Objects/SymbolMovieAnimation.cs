@@ -165,7 +165,7 @@ namespace PowerDiamonds.Objects
                     spriteBatch.Draw(sheet.Texture,
                                      drawPosition + scaleOffset,
                                      rect,
-                                     Color.White,
+                                     fadeColor,
                                      Rotation,
                                      Vector2.Zero,
                                      Scale,

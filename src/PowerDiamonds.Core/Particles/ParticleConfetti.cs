@@ -40,7 +40,7 @@ namespace PowerDiamonds.Core.Particles
 			Angle = CasinoRNG.GetNumberRange(0, 360);
 			
 			Speed = 2.7f;
-			Scale = CasinoRNG.GetNumberRange(50,101) / 100f;
+			Scale *= CasinoRNG.GetNumberRange(50,101) / 100f;
 			
 			if (CasinoRNG.GetNumberRange(0,10) > 5)
 				effect = SpriteEffects.FlipVertically;

@@ -174,11 +174,11 @@ namespace PowerDiamonds.Objects
 							break;
 						}
 
-						DrawShine (spriteBatch, 0);
+						if (i == 2) DrawShine (spriteBatch, 0);
 						break;
 					case 3:
-						DrawBonusConntected (spriteBatch, 0);
-						DrawShine (spriteBatch, 0);
+						if (i == 2) DrawBonusConntected (spriteBatch, 0);
+						if (i == 2) DrawShine (spriteBatch, 0);
 						break;
 					case 4:
 						switch (i) {

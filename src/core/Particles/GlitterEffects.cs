@@ -269,7 +269,7 @@ namespace PowerDiamonds.Core.Particles
 					{
 						this.AddAreaGlitter(color);
 						emittercount++;
-						if (emittercount > MaxEmitter)
+						if (emittercount >= MaxEmitter)
 							break;
 					}
 				}

@@ -32,7 +32,7 @@ namespace PowerDiamonds.Core.Particles
 		{
 			angle = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, 360);
 			var length = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(10, 30);
-			return new Microsoft.Xna.Framework.Vector2((float)System.Math.Cos(angle) * length, (float)System.Math.Sin(angle) * length);
+			return new Microsoft.Xna.Framework.Vector2((float)System.Math.Cos(Microsoft.Xna.Framework.MathHelper.ToRadians(angle)) * length, (float)System.Math.Sin(Microsoft.Xna.Framework.MathHelper.ToRadians(angle)) * length);
 		}
 
 		protected void CreateParticles()

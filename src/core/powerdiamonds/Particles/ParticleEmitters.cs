@@ -108,7 +108,7 @@ namespace SevensUp.Core.Particles{
 					Enabled = true;
 					emittCounter++;
 				}
-				else if (emittCounter >= EmittCount) {
+				else if (disabled == items.Count && emittCounter >= EmittCount) {
 					Enabled = false;
 					emittCounter = 0;
 				}

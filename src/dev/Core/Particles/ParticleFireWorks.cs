@@ -67,7 +67,7 @@ namespace PowerDiamonds.Core.Particles
 		{
 			a = CasinoRNG.GetNumberRange (0, 360);
 			int r = CasinoRNG.GetNumberRange (10, 30);
-			return new Vector2 ((float)Math.Cos (a) * r, (float)Math.Sin (a) * r);
+			return new Vector2 ((float)Math.Cos (MathHelper.ToRadians (a)) * r, (float)Math.Sin (MathHelper.ToRadians (a)) * r);
 		}
 
 		protected void CreateParticles(Vector2 emitter, Color color)

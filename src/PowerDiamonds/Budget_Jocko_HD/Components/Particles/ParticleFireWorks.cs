@@ -79,7 +79,7 @@ namespace RENNONEX.Core.Particles
 		{
 			a = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, 360);
 			int b =(int)RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(10, 30);
-			return new Vector2((float)Math.Cos(a)*b, (float)Math.Sin(a)*b);
+			return new Vector2((float)Math.Cos(MathHelper.ToRadians(a))*b, (float)Math.Sin(MathHelper.ToRadians(a))*b);
 			
 		}
 

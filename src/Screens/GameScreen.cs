@@ -109,6 +109,7 @@ namespace PowerDiamonds.GameScreens
 			manager.SoundManager.PlaySound("cash", false);
 
       gameStarted = false;
+      SwitchButtons();
     }
 
     private void Tournament_OnWinTournament(object sender, EventArgs e)

@@ -296,7 +296,7 @@ namespace PowerDiamonds.Tests
         }
 
         [Fact]
-        public void ATournamentWonWithTheMenuOpenIsShownAfterTheMenu()
+        public void ATournamentWonWithTheMenuOpenIsShownAfterTheMenuAndTheNextGame()
         {
             NewGame();
             MainMenuDialog menu = Field<MainMenuDialog>(game.Screen, "menuDialog");
@@ -310,17 +310,22 @@ namespace PowerDiamonds.Tests
             Assert.True(game.Until(() => State == GameState.Normal && !menu.Visible, 5), State + " " + menu.Visible);
             MenuManager menus = Field<MenuManager>(game.Screen, "menu");
             MenuButton2 button = Field<MenuButton2>(Field<MenuDialogTournament>(menus, "dlgTournament"), "btnBack");
-            Click(SlotGameBarButton.Start);
-            Assert.True(game.Until(() => button.Visible || State == GameState.Choose));
-            if (State == GameState.Choose)
+            EventHandler lost = (sender, e) => Logic.UpdatePunkteGewinn(0);
+            Slot.OnPlayLineFinal += lost;
+            try
             {
-                WaitSettled();
-                Click(SlotGameBarButton.Collect);
+                Click(SlotGameBarButton.Start);
+                Assert.True(game.Until(() => button.Visible && button.Enabled));
             }
-            Assert.True(game.Until(() => button.Visible && button.Enabled));
+            finally
+            {
+                Slot.OnPlayLineFinal -= lost;
+            }
             game.Step(60);
             TapAt(menus, button.Bounds.Center.ToVector2());
             Assert.True(game.Until(() => game.Manager.FocusedWidget == game.Screen));
+            WaitSettled();
+            Click(SlotGameBarButton.Start);
             WaitSettled();
         }
 

@@ -68,7 +68,7 @@ namespace PowerDiamonds.Tests
             Step(30); // a drawn frame: SpriteBatchExtension maps the taps with the device it last drew with
         }
 
-        void Invoke(Action action)
+        public void Invoke(Action action)
         {
             Exception error = null;
             using (var done = new ManualResetEventSlim())
@@ -162,13 +162,16 @@ namespace PowerDiamonds.Tests
 
         /// <summary>
         /// A tap at this position, given to the widget as the widget manager gives it input from the mouse:
-        /// pressed on one frame, released with the tap on the next
+        /// pressed on one frame, released with the tap on the next (on the game's thread, where a click may load content)
         /// </summary>
-        static void TapAt(IWidget widget, Vector2 position)
+        void TapAt(IWidget widget, Vector2 position)
         {
-            widget.HandleInput(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Pressed, position) }), new List<GestureSample>());
-            widget.HandleInput(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Released, position) }), new List<GestureSample> {
-                new GestureSample(GestureType.Tap, TimeSpan.Zero, position, Vector2.Zero, Vector2.Zero, Vector2.Zero) });
+            game.Invoke(() =>
+            {
+                widget.HandleInput(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Pressed, position) }), new List<GestureSample>());
+                widget.HandleInput(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Released, position) }), new List<GestureSample> {
+                    new GestureSample(GestureType.Tap, TimeSpan.Zero, position, Vector2.Zero, Vector2.Zero, Vector2.Zero) });
+            });
         }
 
         /// <summary>

@@ -55,9 +55,7 @@ namespace PowerDiamonds.Tests
                 Threading.GetField("_mainThreadId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Thread.CurrentThread.ManagedThreadId);
                 GameSettings.ServerAddress = ServerFixture.FreeAddress();
                 PlayerAccount.ReleaseInstance();
-                // a Game disposed by an earlier test has shut OpenAL down and SoundEffect.Initialize() won't start it again
-                typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Audio.OpenALSoundController")
-                    .GetMethod("EnsureInitialized", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
+                StartSound();
                 Game = new Game1();
                 Game.RunOneFrame();
                 Manager = Game.Components.OfType<WidgetManager>().Single();
@@ -66,6 +64,15 @@ namespace PowerDiamonds.Tests
             Assert.True(Until(() => PlayerAccount.Instance.Enabled && Screen.IsActive && !Manager.InGameLoading),
                 "enabled " + PlayerAccount.Instance.Enabled + ", screen " + Screen.State + ", loading " + Manager.InGameLoading);
             Step(30); // a drawn frame: SpriteBatchExtension maps the taps with the device it last drew with
+        }
+
+        /// <summary>
+        /// A Game disposed by an earlier test has shut OpenAL down and SoundEffect.Initialize() won't start it again
+        /// </summary>
+        public static void StartSound()
+        {
+            typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Audio.OpenALSoundController")
+                .GetMethod("EnsureInitialized", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
         }
 
         public void Invoke(Action action)

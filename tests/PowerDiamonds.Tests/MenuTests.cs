@@ -64,9 +64,7 @@ namespace PowerDiamonds.Tests
 
         ContentManager Content()
         {
-            // a Game disposed by an earlier test has shut OpenAL down (as in GameFixture)
-            typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Audio.OpenALSoundController")
-                .GetMethod("EnsureInitialized", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
+            GameFixture.StartSound();
             return new ContentManager(new GameServiceContainer(), "Content");
         }
 

@@ -86,7 +86,8 @@ namespace PowerDiamonds.Reels
 
         public void DrawEx(SpriteBatch batch, bool drawBorder)
         {
-          Render(batch, drawBorder);
+          if (!started || visstate)
+            Render(batch, drawBorder);
         }
 
 

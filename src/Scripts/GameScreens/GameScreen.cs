@@ -278,8 +278,11 @@ namespace PowerFlames.GameScreens
             switch (gameState)
             {
                 case GameState.MenuLoading:
-                case GameState.Menu:
                     return;
+                case GameState.Menu:
+                    if (GamePad.GetState(PlayerIndex.One).Buttons.Back != ButtonState.Pressed)
+                        return;
+                    break;
             }
 
             if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed)

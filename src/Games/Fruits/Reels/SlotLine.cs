@@ -525,8 +525,8 @@ namespace PowerDiamonds.Reels {
 		{
 			int[] newSlots = this.virtualReel.GetSlots;
 			newSlots[this.virtualReel.SlotCount - 5] = (int)matrix.GetValues(this.lineIndex, 0);
-			newSlots[this.virtualReel.SlotCount - 4] = (int)matrix.GetValues(this.lineIndex, 0);
-			newSlots[this.virtualReel.SlotCount - 3] = (int)matrix.GetValues(this.lineIndex, 0);
+			newSlots[this.virtualReel.SlotCount - 4] = (int)matrix.GetValues(this.lineIndex, 1);
+			newSlots[this.virtualReel.SlotCount - 3] = (int)matrix.GetValues(this.lineIndex, 2);
 			newSlots[this.virtualReel.SlotCount - 2] = (int)matrix.GetValues(this.lineIndex, 0);
 			this.virtualReel.SetSlots(newSlots);
 

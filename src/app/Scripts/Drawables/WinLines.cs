@@ -86,6 +86,7 @@ namespace SevensUp.Reels
             InitWinLines(payLines, slotmachine.SlotLines);
 
             this.winSound = new WinSound(manager);
+            this.winSound.OnPlayFinal += winSound_OnPlayFinal;
 
             this.ManualLoading = true;
         }

@@ -527,8 +527,8 @@ namespace SevensUp.Reels
         {
             int[] a = virtualReel.GetSlots;
             a[virtualReel.SlotCount - 5] = (int)matrix.GetValues(lineIndex, 0);
-            a[virtualReel.SlotCount - 4] = (int)matrix.GetValues(lineIndex, 0);
-            a[virtualReel.SlotCount - 3] = (int)matrix.GetValues(lineIndex, 0);
+            a[virtualReel.SlotCount - 4] = (int)matrix.GetValues(lineIndex, 1);
+            a[virtualReel.SlotCount - 3] = (int)matrix.GetValues(lineIndex, 2);
             a[virtualReel.SlotCount - 2] = (int)matrix.GetValues(lineIndex, 0);
             virtualReel.SetSlots(a);
            

@@ -28,6 +28,7 @@ namespace PowerDiamonds.Core.Particles
 			confetti.Position = position;
 			confetti.Texture = textureParticle;
 			confetti.LifeTime = TimeSpan.FromSeconds(7);
+			confetti.Delay = delay;
 			confetti.Start();
 			
 			items.Add(confetti);

@@ -31,6 +31,7 @@ namespace PowerDiamonds.Core.Particles
 		public Vector2 Position;
 		public bool BlendAdditive;
 		public int Layer;
+		public int Delay;
 		
 		public void Start()
 		{
@@ -64,6 +65,12 @@ namespace PowerDiamonds.Core.Particles
 		public void Update(GameTime gameTime)
 		{
 			if (!enabled) return;
+			
+			if (Delay > 0)
+			{
+				Delay--;
+				return;
+			}
 			
 			Position.Y += Speed;
 			Position.X += 0.02f;

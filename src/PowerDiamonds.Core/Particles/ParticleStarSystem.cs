@@ -45,7 +45,6 @@ namespace PowerDiamonds.Core.Particles
 			enabled = true;
 			delta = TimeSpan.Zero;
 			
-			Speed = 4f;
 			rot = 0;
 		}
 		
@@ -144,7 +143,7 @@ namespace PowerDiamonds.Core.Particles
 			
 			for (int i = 0; i < count; i++)
 			{
-				AddParticle(texture, center, start, TimeSpan.FromMilliseconds(560), 2.3f);
+				AddParticle(texture, center, start, TimeSpan.FromMilliseconds(560), 4f);
 				start += angle;
 			}
 			

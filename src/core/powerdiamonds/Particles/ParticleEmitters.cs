@@ -72,10 +72,8 @@ namespace SevensUp.Core.Particles{
 		/// Unloads the content.
 		/// </summary>
 		public override void UnLoadContent() {
-			if (enabled) {
-				foreach (var emitter in items) {
-					emitter.UnLoadContent();
-				}
+			foreach (var emitter in items) {
+				emitter.UnLoadContent();
 			}
 		}
 		/// <summary>

@@ -216,15 +216,11 @@ namespace RENNONEX.Core.Sound
         /// </summary>
         protected void ResumePlayQueue()
         {
-            try
-            {
-                if (activeSong != null)
-                    MediaPlayer.Resume();
+            if (activeSong != null)
+                MediaPlayer.Resume();
 
-                if (activeLoop != null)
-                    activeLoop.Resume();
-            }
-            catch { }
+            if (activeLoop != null)
+                activeLoop.Resume();
         }
 
 		/// <summary>

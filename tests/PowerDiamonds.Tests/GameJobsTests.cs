@@ -18,6 +18,7 @@ using PowerDiamonds.Reels;
 using RENNONEX.Core.Interfaces;
 using RENNONEX.Core.Logic;
 using RENNONEX.Core.Objects;
+using RENNONEX.Core.Sound;
 using RENNONEX.Core.Widgets;
 using RENNONEX.Logic;
 using RENNONEX.Menu;
@@ -60,6 +61,9 @@ namespace PowerDiamonds.Tests
                 Game.RunOneFrame();
                 Manager = Game.Components.OfType<WidgetManager>().Single();
                 Screen = (GameScreen)Manager.FocusedWidget;
+                // songs off: MonoGame 3.8.3 seeks a song played from a position (the win lines' sound) on this thread while
+                // its streaming thread may be reading it, and NVorbis 0.10.4 can then read for ever
+                ((SoundManager)Manager.SoundManager).SwitchMusic(false);
             });
             Assert.True(Until(() => PlayerAccount.Instance.Enabled && Screen.IsActive && !Manager.InGameLoading),
                 "enabled " + PlayerAccount.Instance.Enabled + ", screen " + Screen.State + ", loading " + Manager.InGameLoading);

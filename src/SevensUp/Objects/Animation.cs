@@ -83,20 +83,20 @@ namespace SevensUp.Objects
 			if (Enabled)
 			{
 				time += (float)gameTime.ElapsedGameTime.TotalSeconds;
-				var index = animationIndex;
+				var previousIndex = animationIndex;
 				this.animationIndex = ((int)(time * this.animationFramesPerSecond) % this.animationFrameCount);
 
 				this.totalAnimationFrames += (int)(time * this.animationFramesPerSecond) / AnimationFrameCount;
 
 				if (this.animationType == AnimationType.None)
 				{
-					this.Enabled = (index <= animationIndex);
+					this.Enabled = (previousIndex <= animationIndex);
 
 					if (!Enabled)
 					{
 						animationIndex = AnimationFrameCount - 1;
 						UpdateAnimation(gameTime, animationIndex);
-						index = animationIndex;
+						previousIndex = animationIndex;
 					}
 				}
 
@@ -105,7 +105,7 @@ namespace SevensUp.Objects
 					enabled = animationIndex != stopAtIndex;
 				}
 				
-				if (index != animationIndex)
+				if (previousIndex != animationIndex)
 				{
 					UpdateAnimation(gameTime, animationIndex);
 				}

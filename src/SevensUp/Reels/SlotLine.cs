@@ -302,7 +302,7 @@ namespace SevensUp.Reels
         public void Animate(bool directWin)
         {
             // do not animate "no win"
-            if (stops[0] != (int)SlotSymbol.SLOT_NOWIN)
+            if (stops[0] != (int)SlotSymbol.Blank)
             {
                 winAnimation.DirectWin = directWin;
                 winAnimation.Enabled = true;
@@ -354,7 +354,7 @@ namespace SevensUp.Reels
                 {
                     Vector2 pos = Position;
                     // odd symbol position
-                    if (stops[0] == (int)SlotSymbol.SLOT_NOWIN)
+                    if (stops[0] == (int)SlotSymbol.Blank)
                     {
                         // display bottom of first
                         int value = slots[1];
@@ -562,7 +562,7 @@ namespace SevensUp.Reels
                             slots[i] = tmpSlots[i];
                         }
 
-            if (stops[0] != (int)SlotSymbol.SLOT_NOWIN)
+            if (stops[0] != (int)SlotSymbol.Blank)
             {
                 slots[2] = stops[0];
             }
@@ -572,7 +572,7 @@ namespace SevensUp.Reels
             virtualReel.SetSlots(slots);               
             virtualReel.SpinPosition = ReelInfo.Height * (virtualReel.SlotCount - (ReelInfo.ReelCount + 3));
             stopValue = ReelInfo.ReelCount * ReelInfo.Height;
-            if (stops[0] == (int)SlotSymbol.SLOT_NOWIN)
+            if (stops[0] == (int)SlotSymbol.Blank)
             {
                 stopValue -= ReelInfo.Height / 2;
             }

@@ -525,12 +525,12 @@ namespace SevensUp.Reels
         #region Restore symbol
         public void Restore(SlotMatrix matrix)
         {
-            int[] a = virtualReel.GetSlots;
-            a[virtualReel.SlotCount - 5] = (int)matrix.GetValues(lineIndex, 0);
-            a[virtualReel.SlotCount - 4] = (int)matrix.GetValues(lineIndex, 1);
-            a[virtualReel.SlotCount - 3] = (int)matrix.GetValues(lineIndex, 2);
-            a[virtualReel.SlotCount - 2] = (int)matrix.GetValues(lineIndex, 0);
-            virtualReel.SetSlots(a);
+            int[] reelSlots = virtualReel.GetSlots;
+            reelSlots[virtualReel.SlotCount - 5] = (int)matrix.GetValues(lineIndex, 0);
+            reelSlots[virtualReel.SlotCount - 4] = (int)matrix.GetValues(lineIndex, 1);
+            reelSlots[virtualReel.SlotCount - 3] = (int)matrix.GetValues(lineIndex, 2);
+            reelSlots[virtualReel.SlotCount - 2] = (int)matrix.GetValues(lineIndex, 0);
+            virtualReel.SetSlots(reelSlots);
            
             stops[0] = (int)matrix.GetValues(lineIndex, 0);
             stops[1] = (int)matrix.GetValues(lineIndex, 1);

@@ -101,9 +101,8 @@ namespace SevensUp.Reels
             // texture
             Texture2D tex = slotmachine.sheetMain.Texture;
 
-            int slotc = slotCount;
             // top row
-            float topRow = ((float)slotc * ReelInfo.Height - spinPosition) / ReelInfo.Height;
+            float topRow = ((float)slotCount * ReelInfo.Height - spinPosition) / ReelInfo.Height;
 
             int slotIndex = slotCount - 1 - (int)Math.Ceiling(topRow) + 2;
 

@@ -415,17 +415,17 @@ namespace SevensUp.Reels
             if (slotState == SlotMachineState.Spinning)
             {
                 
-                bool alldone = false;
+                bool stillSpinning = false;
                 foreach (var line in slotLines)
                 {
                     if (!line.Stopped)
                     {
-                        alldone = true;
+                        stillSpinning = true;
                         break;
                     }
                 }
 
-                if (!alldone)
+                if (!stillSpinning)
                 {
                     if (!reelrunstopped)
                     {

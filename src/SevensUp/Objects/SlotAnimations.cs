@@ -606,27 +606,27 @@ namespace SevensUp.Objects
         // background
         if (level == 7)
         {
-          spriteBatch.Draw(sheet.Texture, off, sheet.SourceRectangle(30), FadeColor);
+          spriteBatch.Draw(sheet.Texture, off, sheet.SourceRectangle((int)SheetType.TowerTopField_Hot), FadeColor);
         }
         else
         {
-          spriteBatch.Draw(sheet.Texture, off, sheet.SourceRectangle(29), FadeColor);
+          spriteBatch.Draw(sheet.Texture, off, sheet.SourceRectangle((int)SheetType.TowerTopField), FadeColor);
         }
 
         // double up win amount
         int win = (int)(OddsTable.GetMultiplierLevel(Symbol, 6) * Bet * 0.4f);
         if (level == 7)
         {
-          TextHelper.DrawScore(spriteBatch, sheet, 18, win, off + new Vector2(128, 26), 0, 1, TextAlignment.taCenter, Color.White, false); // title
+          TextHelper.DrawScore(spriteBatch, sheet, (int)SheetType.TowerFont_Hot, win, off + new Vector2(128, 26), 0, 1, TextAlignment.taCenter, Color.White, false); // title
         }
         else
         {
-          TextHelper.DrawScore(spriteBatch, sheet, 17, win, off + new Vector2(128, 26), 0, 1, TextAlignment.taCenter, Color.White, false); // title
+          TextHelper.DrawScore(spriteBatch, sheet, (int)SheetType.TowerFont, win, off + new Vector2(128, 26), 0, 1, TextAlignment.taCenter, Color.White, false); // title
         }
 
-        Vector2 off2 = new Vector2(0, sheet.SourceRectangle(19).Height + 12);
+        Vector2 off2 = new Vector2(0, sheet.SourceRectangle((int)SheetType.TowerArrow).Height + 12);
         // bottom of scale
-        spriteBatch.Draw(sheet.Texture, Position + off2, sheet.SourceRectangle(14), FadeColor);
+        spriteBatch.Draw(sheet.Texture, Position + off2, sheet.SourceRectangle((int)SheetType.Tower), FadeColor);
 
         // the bars to pick
         if (Level > 0)
@@ -634,12 +634,12 @@ namespace SevensUp.Objects
           int ofs = (7 - Level) * 64;
           if (Level > 1)
           {
-            Rectangle src = sheet.SourceRectangle(16);
+            Rectangle src = sheet.SourceRectangle((int)SheetType.Tower_Hot2);
             src.Y += ofs;
             src.Height -= ofs;
             spriteBatch.Draw(sheet.Texture, Position + new Vector2(14, 14 + ofs) + off2, src, FadeColor);
           }
-          spriteBatch.Draw(sheet.Texture, Position - new Vector2(21, 0) + new Vector2(0, ofs + 8) + off2, sheet.SourceRectangle(28), FadeColor);
+          spriteBatch.Draw(sheet.Texture, Position - new Vector2(21, 0) + new Vector2(0, ofs + 8) + off2, sheet.SourceRectangle((int)SheetType.TowerBorder), FadeColor);
         }
         // current picked amounts
         for (int i = 0; i < 7; i++)
@@ -647,43 +647,43 @@ namespace SevensUp.Objects
           int wonCrdts = (int)(OddsTable.GetMultiplierLevel(Symbol, 6 - i) * Bet);
           if (7 - i <= Level)
           {
-            TextHelper.DrawScore(spriteBatch, sheet, 18, wonCrdts, Position + new Vector2(sheet.SourceRectangle(14).Width / 2, 26 + (i * 64)) + off2, 0, 1, TextAlignment.taCenter, Color.White, false);
+            TextHelper.DrawScore(spriteBatch, sheet, (int)SheetType.TowerFont_Hot, wonCrdts, Position + new Vector2(sheet.SourceRectangle((int)SheetType.Tower).Width / 2, 26 + (i * 64)) + off2, 0, 1, TextAlignment.taCenter, Color.White, false);
           }
           else
           {
-            TextHelper.DrawScore(spriteBatch, sheet, 17, wonCrdts, Position + new Vector2(sheet.SourceRectangle(14).Width / 2, 26 + (i * 64)) + off2, 0, 1, TextAlignment.taCenter, Color.White, false);
+            TextHelper.DrawScore(spriteBatch, sheet, (int)SheetType.TowerFont, wonCrdts, Position + new Vector2(sheet.SourceRectangle((int)SheetType.Tower).Width / 2, 26 + (i * 64)) + off2, 0, 1, TextAlignment.taCenter, Color.White, false);
           }
         }
         // title
         if (level == 7)
         {
-          spriteBatch.Draw(sheet.Texture, Position + new Vector2(sheet.SourceRectangle(14).Width / 2 - sheet.SourceRectangle(19).Width / 2, 21), sheet.SourceRectangle(20), FadeColor);
+          spriteBatch.Draw(sheet.Texture, Position + new Vector2(sheet.SourceRectangle((int)SheetType.Tower).Width / 2 - sheet.SourceRectangle((int)SheetType.TowerArrow).Width / 2, 21), sheet.SourceRectangle((int)SheetType.TowerArrow_Hot), FadeColor);
         }
         else
         {
-          spriteBatch.Draw(sheet.Texture, Position + new Vector2(sheet.SourceRectangle(14).Width / 2 - sheet.SourceRectangle(19).Width / 2, 21), sheet.SourceRectangle(19), FadeColor);
+          spriteBatch.Draw(sheet.Texture, Position + new Vector2(sheet.SourceRectangle((int)SheetType.Tower).Width / 2 - sheet.SourceRectangle((int)SheetType.TowerArrow).Width / 2, 21), sheet.SourceRectangle((int)SheetType.TowerArrow), FadeColor);
         }
 
         // draw "x2" title
         if (level == 7)
         {
-          spriteBatch.Draw(sheet.Texture, Position + new Vector2(sheet.SourceRectangle(14).Width / 2 - sheet.SourceRectangle(19).Width / 2 + 40, -86), sheet.SourceRectangle(20), FadeColor, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
+          spriteBatch.Draw(sheet.Texture, Position + new Vector2(sheet.SourceRectangle((int)SheetType.Tower).Width / 2 - sheet.SourceRectangle((int)SheetType.TowerArrow).Width / 2 + 40, -86), sheet.SourceRectangle((int)SheetType.TowerArrow_Hot), FadeColor, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
         }
         else
         {
-          spriteBatch.Draw(sheet.Texture, Position + new Vector2(sheet.SourceRectangle(14).Width / 2 - sheet.SourceRectangle(19).Width / 2 + 40, -86), sheet.SourceRectangle(19), FadeColor, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
+          spriteBatch.Draw(sheet.Texture, Position + new Vector2(sheet.SourceRectangle((int)SheetType.Tower).Width / 2 - sheet.SourceRectangle((int)SheetType.TowerArrow).Width / 2 + 40, -86), sheet.SourceRectangle((int)SheetType.TowerArrow), FadeColor, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
         }
 
         switch (Symbol)
         {
           case SlotSymbol.Seven:
-            spriteBatch.Draw(sheet.Texture, Position + new Vector2(13, 575), sheet.SourceRectangle(31), FadeColor);
+            spriteBatch.Draw(sheet.Texture, Position + new Vector2(13, 575), sheet.SourceRectangle((int)SheetType.Icon_Seven), FadeColor);
             break;
           case SlotSymbol.Bell:
-            spriteBatch.Draw(sheet.Texture, Position + new Vector2(13, 575), sheet.SourceRectangle(32), FadeColor);
+            spriteBatch.Draw(sheet.Texture, Position + new Vector2(13, 575), sheet.SourceRectangle((int)SheetType.Icon_Bell), FadeColor);
             break;
           case SlotSymbol.Bar:
-            spriteBatch.Draw(sheet.Texture, Position + new Vector2(13, 575), sheet.SourceRectangle(33), FadeColor);
+            spriteBatch.Draw(sheet.Texture, Position + new Vector2(13, 575), sheet.SourceRectangle((int)SheetType.Icon_Bar), FadeColor);
             break;
         }
       }

@@ -575,7 +575,7 @@ namespace SevensUp.Reels
 			SpriteBatchExtension.Begin(spriteBatch);
 			try
 			{
-				spriteBatch.Draw(sheetMain.Texture, manager.ScreenRect, sheetMain.SourceRectangle(24), this.FadeColor);
+				spriteBatch.Draw(sheetMain.Texture, manager.ScreenRect, sheetMain.SourceRectangle((int)SheetType.Background), this.FadeColor);
 			}
 			finally
 			{
@@ -608,9 +608,9 @@ namespace SevensUp.Reels
 			SpriteBatchExtension.Begin(spriteBatch);
 			try
 			{
-				spriteBatch.Draw(sheetMain.Texture, new Vector2(118, 343), sheetMain.SourceRectangle(23), this.FadeColor);
-				spriteBatch.Draw(sheetMain.Texture, new Vector2(215, 160), sheetMain.SourceRectangle(34), FadeColor);
-				spriteBatch.Draw(sheetMain.Texture, new Vector2(170, 20), sheetMain.SourceRectangle(15), this.FadeColor);
+				spriteBatch.Draw(sheetMain.Texture, new Vector2(118, 343), sheetMain.SourceRectangle((int)SheetType.ReelCage), this.FadeColor);
+				spriteBatch.Draw(sheetMain.Texture, new Vector2(215, 160), sheetMain.SourceRectangle((int)SheetType.Skull_Info), FadeColor);
+				spriteBatch.Draw(sheetMain.Texture, new Vector2(170, 20), sheetMain.SourceRectangle((int)SheetType.Titel), this.FadeColor);
 			}
 			finally
 			{

@@ -793,7 +793,6 @@ namespace SevensUp.Reels
 
             payLines.ToAnimationMap(ref animationMap);
 
-			var m = PayLines.WinAlert;
             for (int i = animationMap.GetLowerBound(0); i <= animationMap.GetUpperBound(0); i++)
             {
                 for (int j = animationMap.GetLowerBound(1); j <= animationMap.GetUpperBound(1); j++)

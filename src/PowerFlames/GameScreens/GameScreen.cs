@@ -891,7 +891,7 @@ namespace PowerFlames.GameScreens
             }
         }
 
-        protected void PayTableButtonClick(object obj, EventArgs e)
+        protected void PayTableButtonClick(object sender, EventArgs e)
         {
             manager.SoundManager.PlaySoundNew("click");
             if (!GameStateIs(GameState.PayTable))

@@ -1097,7 +1097,7 @@ namespace SevensUp.GameScreens
 
         }
 
-        protected void PayTableButtonClick(object obj, EventArgs e)
+        protected void PayTableButtonClick(object sender, EventArgs e)
         {
             manager.SoundManager.PlaySoundNew("click");
 

@@ -676,12 +676,12 @@ namespace PowerFlames.GameScreens
                 case GameState.Normal:
                 case GameState.GambleCards:
 
-                    bool value = player.CollectingDone && (slotMachine.SlotState == Reels.SlotMachineState.Spinning || slotMachine.SlotState == Reels.SlotMachineState.Starting || slotMachine.SlotState == Reels.SlotMachineState.Animation) && !GameStateIs(GameState.Respin);
-                    if (value)
+                    bool spinButton = player.CollectingDone && (slotMachine.SlotState == Reels.SlotMachineState.Spinning || slotMachine.SlotState == Reels.SlotMachineState.Starting || slotMachine.SlotState == Reels.SlotMachineState.Animation) && !GameStateIs(GameState.Respin);
+                    if (spinButton)
                     {
-                        value = !autoStart || slotMachine.SlotState == Reels.SlotMachineState.Animation;
+                        spinButton = !autoStart || slotMachine.SlotState == Reels.SlotMachineState.Animation;
                     }
-                    playerUI.SwitchButton(value ? SlotGameBarButton.Skip : SlotGameBarButton.Start,
+                    playerUI.SwitchButton(spinButton ? SlotGameBarButton.Skip : SlotGameBarButton.Start,
                                           SlotGameBarButton.BetInc, SlotGameBarButton.BetDec, SlotGameBarButton.Paytable, autoStart ? SlotGameBarButton.Stop : SlotGameBarButton.Autostart);
                     break;
                 case GameState.Choose:

@@ -111,9 +111,9 @@ namespace SevensUp.Reels
             }
             if (this.active)
             {
-                foreach (var x in drawList)
+                foreach (var winLine in drawList)
                 {
-                    x.Update(gameTime);
+                    winLine.Update(gameTime);
                 }
 
                 this.winSound.Update(gameTime);

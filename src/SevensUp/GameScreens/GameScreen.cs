@@ -207,7 +207,7 @@ namespace SevensUp.GameScreens
 
         void SlotMachine_OnPlayLineFinal(object sender, EventArgs e)
         {
-            player.ActionPunkteGewinn(slotMachine.PayLines.CalcTotalWin(), (double)WinLineHelper.WinAnimationDuration(slotMachine.PayLines));
+            player.ActionPunkteGewinn(slotMachine.PayLines.CalcTotalWin(), WinLineHelper.WinAnimationDuration(slotMachine.PayLines));
         }
 
         void SlotMachine_OnAnimation(object sender, EventArgs e)

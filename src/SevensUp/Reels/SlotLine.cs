@@ -238,7 +238,7 @@ namespace SevensUp.Reels
                                 state = 15;
                             }
                             speed = 0;
-                            virtualReel.SpinPosition = stopValue - (int)Math.Round((double)(offs * animation.Position));
+                            virtualReel.SpinPosition = stopValue - (int)Math.Round(offs * animation.Position);
                             break;                     
                         case 15:
                             stopFlag = false;

@@ -117,9 +117,9 @@ namespace SevensUp.Reels
             if (bottomPartial > 0)
             {
                 // if partial display adjust the heigt
-                chopRect.Height = (int)((decimal)ReelInfo.Height * bottomPartial);
+                chopRect.Height = (int)(ReelInfo.Height * bottomPartial);
                 // adjust the y position of each slot height
-                yHeight -= (int)((decimal)ReelInfo.Height * bottomPartial);
+                yHeight -= (int)(ReelInfo.Height * bottomPartial);
             }
             else
             {

@@ -482,17 +482,17 @@ namespace PowerDiamonds.Reels
             if (slotState == SlotMachineState.Spinning)
             {
                 // check if all lines are stopped
-                bool slotstopped = false;
+                bool slotsRunning = false;
                 foreach (SlotLine line in slotLines)
                 {
                     if (!line.Stopped)
                     {
                         // sind nicht alle gestoppet
-                        slotstopped = true;
+                        slotsRunning = true;
                         break;
                     }
                 }
-                if (!slotstopped)
+                if (!slotsRunning)
                 {
                     if (!reelrunstopped)
                     {
@@ -778,10 +778,9 @@ namespace PowerDiamonds.Reels
         protected void StartSlotsSpinning()
         {
             int reelorder = 1;
-            SlotMatrix tmpstopValues = stopValues;
             for (int i = 0; i < SlotLines.Count; i++)
             {
-                if (!Respin || !tmpstopValues.IsLocked(i))
+                if (!Respin || !stopValues.IsLocked(i))
                 {
                     slotLines[i].Spin(stopValues, reelorder);
                     if (i < slotLines.Count - 1)

@@ -118,7 +118,7 @@ namespace PowerDiamonds.Reels
 
     protected void InitDrawPositions()
     {
-      Vector2 offsetX = new Vector2(0, 38);
+      Vector2 offsetY = new Vector2(0, 38);
 
       drawPositions[0] = new Vector2(leftX, 310) + ReelInfo.ReelOffset;
       drawPositions[2] = new Vector2(leftX, 497) + ReelInfo.ReelOffset;
@@ -126,15 +126,15 @@ namespace PowerDiamonds.Reels
       drawPositions[4] = new Vector2(leftX, 573) + ReelInfo.ReelOffset;
 
       drawPositions[5] = new Vector2(leftX, 47) +
-        offsetX + ReelInfo.ReelOffset;
+        offsetY + ReelInfo.ReelOffset;
 
-      drawPositions[1] = drawPositions[5] + offsetX;
-      drawPositions[6] = drawPositions[2] + offsetX;
+      drawPositions[1] = drawPositions[5] + offsetY;
+      drawPositions[6] = drawPositions[2] + offsetY;
 
-      drawPositions[7] = drawPositions[0] - offsetX;
-      drawPositions[8] = drawPositions[0] + offsetX;
+      drawPositions[7] = drawPositions[0] - offsetY;
+      drawPositions[8] = drawPositions[0] + offsetY;
 
-      drawPositions[9] = drawPositions[1] + offsetX;
+      drawPositions[9] = drawPositions[1] + offsetY;
 
       drawPositions[10] = drawPositions[0] + new Vector2(rightX - leftX, 0);
       drawPositions[12] = drawPositions[2] + new Vector2(rightX - leftX, 0);

@@ -352,7 +352,7 @@ namespace PowerDiamonds.Reels {
 							Texture2D texture = this.slotMachine.sheetSymbols.Texture;
 							Rectangle sourceRectDesign = this.slotMachine.sheetSymbols.SourceRectangle(this.stops[i]);
 
-							if (stopV == 8 && teaser.Enabled)
+							if (stopV == (int)SlotSymbol.Diamond && teaser.Enabled)
 							{
 								// Draw teaser symbol
 								teaser.Draw(spriteBatch, destRectDesign, Color.White, false);

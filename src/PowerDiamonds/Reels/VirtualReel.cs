@@ -103,9 +103,9 @@ namespace PowerDiamonds.Reels
 
             if (!SlotInfo.IsBonus((SlotSymbol)slots[index]))
             {
-                if (slots[index] == 8 && teaser.Enabled)
+                if (slots[index] == (int)SlotSymbol.Diamond && teaser.Enabled)
                 {
-                    source = new Rectangle(0, 188 - source.Height, 0, source.Height);
+                    source = new Rectangle(0, ReelInfo.Height - source.Height, 0, source.Height);
 
                     teaser.Draw(batch, new Vector2(currentRect.Left, currentRect.Top), source, Color.White, false);
                 }
@@ -131,7 +131,7 @@ namespace PowerDiamonds.Reels
 
                 if (!SlotInfo.IsBonus((SlotSymbol)slots[index + i]))
                 {
-                    if (slots[index + i] == 8 && teaser.Enabled)
+                    if (slots[index + i] == (int)SlotSymbol.Diamond && teaser.Enabled)
                     {
                         source = new Rectangle(0, 0, 0, source.Height);
                         teaser.Draw(batch, new Vector2(currentRect.Left, currentRect.Top), source, Color.White, false);

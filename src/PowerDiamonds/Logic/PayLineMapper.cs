@@ -69,7 +69,7 @@ namespace PowerDiamonds.Logic
                 {
                     if (Map[row, column] != 0)
                     {
-                        slots[slotIndex] = (SlotSymbol)matrix.GetValues(row, column);
+                        slots[slotIndex] = matrix.GetValues(row, column);
                         slotIndex++;
                     }
                 }
@@ -402,7 +402,6 @@ namespace PowerDiamonds.Logic
         public void GenerateStripe(int[] stripe, int line, int reelLength, ref int reelIndex)
         {
             int c = 0;
-            int[] line1 = new int[reelLength];
             int last = -1;
             while (c <= stripe.GetUpperBound(0))
             {
@@ -443,8 +442,7 @@ namespace PowerDiamonds.Logic
         }
         void Generate(int line, int[] slotLine, ref int reelIndex, bool feature)
         {
-            int number = 0;
-            number = RENNONEX.Core.RNG.CasinoRNG.GetNumber(0, vReels[line].Count);
+            int number = RENNONEX.Core.RNG.CasinoRNG.GetNumber(0, vReels[line].Count);
             reelIndex = number;
             for (int i = 0; i < 3; i++)
             {

@@ -19,9 +19,9 @@ namespace PowerDiamonds.GameScreens
 			new Vector2(784, 536),
 		};
 		
-		public static Vector2 TextPosition(int a)
+		public static Vector2 TextPosition(int index)
 		{
-			return new Vector2(Position[a].X, Position[a].Y);
+			return new Vector2(Position[index].X, Position[index].Y);
 		}
 
 		public static int[] TextCount = new int[] { 3,3,3,3,3,3,4 };
@@ -36,9 +36,9 @@ namespace PowerDiamonds.GameScreens
 			return payout.ToString();
 		}
 		
-		public static Vector2 TextPosition(int a, int b)
+		public static Vector2 TextPosition(int index, int line)
 		{
-			return new Vector2(Position[a].X, Position[a].Y+(b*TextLineOffset[a]));
+			return new Vector2(Position[index].X, Position[index].Y+(line*TextLineOffset[index]));
 		}
 		
 		public static SlotSymbol[] symbolMap = new SlotSymbol[]

@@ -184,22 +184,22 @@ namespace PowerDiamonds.GameScreens
 			{
 				for (int j = 0; j < PayTableHelper.TextCount[i]; j++)
 				{
-					int temp = (int)(OddsTable.GetMultiplier(
+					int payout = (int)(OddsTable.GetMultiplier(
 						PayTableHelper.symbolMap[i],
 						(5-j)) * value);
-					text[i,j] = temp.ToString();
+					text[i,j] = payout.ToString();
 				}	
 			}
 		}
 		
-		protected void DrawScore(SpriteBatch batch, int a, int b, Color color)
+		protected void DrawScore(SpriteBatch batch, int index, int line, Color color)
 		{
 			font.Spacing = 1f;			
 			
 			TextHelper.DrawTextEx
-			(batch, font, text[a,b],
-			 PayTableHelper.TextPosition(a,b) + Position + new Vector2(0,-1),
-				 TextAlignment.taRight, PayTableHelper.TextScale[a],
+			(batch, font, text[index,line],
+			 PayTableHelper.TextPosition(index,line) + Position + new Vector2(0,-1),
+				 TextAlignment.taRight, PayTableHelper.TextScale[index],
 				Color.White);
 		}
 		

@@ -911,7 +911,7 @@ namespace PowerDiamonds.GameScreens
       }
     }
 
-    protected void PayTableButtonClick( object obj, EventArgs e)
+    protected void PayTableButtonClick( object sender, EventArgs e)
     {
 	    manager.SoundManager.PlaySoundNew("click");
 	    if ( !GameStateIs( GameState.PayTable ) )

@@ -218,8 +218,7 @@ namespace PowerDiamonds.Logic
             {
                 if (item.LineWon)
                 {
-                    int ausz = (int)Math.Round(item.Multiplier * Einsatz);
-                    ret += ausz;
+                    ret += (int)Math.Round(item.Multiplier * Einsatz);
                 }
             }
             return ret;

@@ -356,7 +356,6 @@ namespace PowerDiamonds.Reels
             gameBoard = null;
             textureBlank = null;
             sheetSymbols = null;
-            sheetSymbols = null;
 
             foreach (SlotLine line in slotLines)
             {

@@ -56,7 +56,7 @@ namespace RENNONEX.Core.Net
                 {
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
                     request.Method = "POST";
-                    IAsyncResult async = request.BeginGetResponse(callback, state);
+                    request.BeginGetResponse(callback, state);
                     return true;
                 }
                 return false;
@@ -82,7 +82,7 @@ namespace RENNONEX.Core.Net
                     state.request = request;
                     state.callback = response;
                     state.methodName = "apiLogin";
-                    IAsyncResult async = request.BeginGetResponse(ProcessApiLoginResponse, state);
+                    request.BeginGetResponse(ProcessApiLoginResponse, state);
                     return true;
                 }
                 return false;
@@ -108,7 +108,7 @@ namespace RENNONEX.Core.Net
                     state.request = request;
                     state.callback = response;
                     state.methodName = "apiUpdateCredits";
-                    IAsyncResult async = request.BeginGetResponse(ProcessDefaultResponse, state);
+                    request.BeginGetResponse(ProcessDefaultResponse, state);
                     return true;
                 }
                 return false;
@@ -134,7 +134,7 @@ namespace RENNONEX.Core.Net
                     state.request = request;
                     state.callback = response;
                     state.methodName = "apiLogPurchase";
-                    IAsyncResult async = request.BeginGetResponse(ProcessDefaultResponse, state);
+                    request.BeginGetResponse(ProcessDefaultResponse, state);
                     return true;
                 }
                 return false;
@@ -161,7 +161,7 @@ namespace RENNONEX.Core.Net
                     state.methodName = "apiLogPurchase2";
 
                     string data = Convert.ToBase64String(Encoding.UTF8.GetBytes(command));
-                    IAsyncResult async = request.BeginGetRequestStream(ProcessRequestStream, new PostRequestObject(request, state, data));
+                    request.BeginGetRequestStream(ProcessRequestStream, new PostRequestObject(request, state, data));
 
                     return true;
                 }
@@ -188,7 +188,7 @@ namespace RENNONEX.Core.Net
                     state.request = request;
                     state.callback = response;
                     state.methodName = "apiUpdateUnlocked";
-                    IAsyncResult async = request.BeginGetResponse(ProcessDefaultResponse, state);
+                    request.BeginGetResponse(ProcessDefaultResponse, state);
                     return true;
                 }
                 return false;
@@ -214,7 +214,7 @@ namespace RENNONEX.Core.Net
                     state.request = request;
                     state.callback = response;
                     state.methodName = "apiUpdateProducts";
-                    IAsyncResult async = request.BeginGetResponse(ProcessDefaultResponse, state);
+                    request.BeginGetResponse(ProcessDefaultResponse, state);
                     return true;
                 }
                 return false;
@@ -240,7 +240,7 @@ namespace RENNONEX.Core.Net
                     state.request = request;
                     state.callback = response;
                     state.methodName = "apiUpdateUserID";
-                    IAsyncResult async = request.BeginGetResponse(ProcessDefaultResponse, state);
+                    request.BeginGetResponse(ProcessDefaultResponse, state);
                     return true;
                 }
                 return false;
@@ -266,7 +266,7 @@ namespace RENNONEX.Core.Net
                     state.request = request;
                     state.callback = response;
                     state.methodName = "apiEnterTournament";
-                    IAsyncResult async = request.BeginGetResponse(ProcessTournamentResponse, state);
+                    request.BeginGetResponse(ProcessTournamentResponse, state);
                     return true;
                 }
                 return false;
@@ -292,7 +292,7 @@ namespace RENNONEX.Core.Net
                     state.request = request;
                     state.callback = response;
                     state.methodName = "apiLeaveTournament";
-                    IAsyncResult async = request.BeginGetResponse(ProcessTournamentResponse, state);
+                    request.BeginGetResponse(ProcessTournamentResponse, state);
                     return true;
                 }
                 return false;
@@ -318,7 +318,7 @@ namespace RENNONEX.Core.Net
                     state.request = request;
                     state.callback = response;
                     state.methodName = "apiGetTournamentInfo";
-                    IAsyncResult async = request.BeginGetResponse(ProcessTournamentResponse, state);
+                    request.BeginGetResponse(ProcessTournamentResponse, state);
                     return true;
                 }
                 return false;
@@ -344,7 +344,7 @@ namespace RENNONEX.Core.Net
                     state.request = request;
                     state.callback = response;
                     state.methodName = "apiUpdateTournament";
-                    IAsyncResult async = request.BeginGetResponse(ProcessTournamentResponse, state);
+                    request.BeginGetResponse(ProcessTournamentResponse, state);
                     return true;
                 }
                 return false;
@@ -392,7 +392,7 @@ namespace RENNONEX.Core.Net
                     state.request = request;
                     state.callback = response;
                     state.methodName = "apiUpdateWait";
-                    IAsyncResult async = request.BeginGetResponse(ProcessDefaultResponse, state);
+                    request.BeginGetResponse(ProcessDefaultResponse, state);
                     return true;
                 }
                 return false;
@@ -417,7 +417,7 @@ namespace RENNONEX.Core.Net
                     state.callback = response;
                     state.methodName = "QueryRandom";
                     state.dwUser = user;
-                    IAsyncResult async = request.BeginGetResponse(ProcessQueryRandomResponse, state);
+                    request.BeginGetResponse(ProcessQueryRandomResponse, state);
                     return true;
                 }
                 return false;

@@ -577,17 +577,17 @@ namespace RENNONEX.Core.Sound
         {
             if (SoundOn)
             {
-                bool found = true;
+                bool playNew = true;
                 // Try and get sound from sound bank!
                 SoundEffectInstance sound;
                 if (soundBank.TryGetValue(name, out sound) && (sound.State != SoundState.Playing))
                 {
                     sound.Volume = SoundVolume;
                     sound.Play();
-                    found = false;
+                    playNew = false;
                 }
 
-                if (found)
+                if (playNew)
                 {
                     // it does not exist yet, lookup the soundeffect..
                     SoundEffect sndEffect;
@@ -610,17 +610,17 @@ namespace RENNONEX.Core.Sound
         {
             if (SoundOn)
             {
-                bool found = true;
+                bool playNew = true;
                 // Try and get sound from sound bank!
                 SoundEffectInstance sound;
                 if (soundBank.TryGetValue(name, out sound) && (sound.State != SoundState.Playing))
                 {
                     sound.Volume = SoundVolume * volume;
                     sound.Play();
-                    found = false;
+                    playNew = false;
                 }
 
-                if (found)
+                if (playNew)
                 {
                     // it does not exist yet, lookup the soundeffect..
                     SoundEffect sndEffect;
@@ -1014,7 +1014,7 @@ namespace RENNONEX.Core.Sound
         {
             if (MusicOn)
             {
-                bool found = true;
+                bool playNew = true;
 
                 // Try and get sound from sound bank!
                 SoundEffectInstance sound;
@@ -1023,12 +1023,12 @@ namespace RENNONEX.Core.Sound
                     // Play the new sound instance
                     sound.Volume = MusicVolume;
                     sound.Play();
-                    found = false;
+                    playNew = false;
                 }
 
                 // if the sound already was playing, a new instance
                 // is created and played.
-                if (found)
+                if (playNew)
                 {
                     // it does not exist yet, lookup the soundeffect..
                     SoundEffect sndEffect;

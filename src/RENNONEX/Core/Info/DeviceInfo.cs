@@ -36,8 +36,7 @@ namespace RENNONEX.Core.Info
 #endif
                     if (an == null || an == "")
                     {
-                        Guid myGUID = fallbackID;
-                        return myGUID.ToString() + gamePraefix;
+                        return fallbackID.ToString() + gamePraefix;
                     }
                     else
                     {
@@ -46,8 +45,7 @@ namespace RENNONEX.Core.Info
                 }
                 catch
                 {
-                    Guid myGUID = fallbackID;
-                    return myGUID.ToString() + gamePraefix;
+                    return fallbackID.ToString() + gamePraefix;
                 }
             }
         }

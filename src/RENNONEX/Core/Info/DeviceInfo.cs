@@ -30,17 +30,17 @@ namespace RENNONEX.Core.Info
                 try
                 {
 #if PLATFORM_ANDROID
-                    string an = Android.Provider.Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, "android_id");
+                    string androidID = Android.Provider.Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, "android_id");
 #else
-                    string an = null;
+                    string androidID = null;
 #endif
-                    if (an == null || an == "")
+                    if (androidID == null || androidID == "")
                     {
                         return fallbackID.ToString() + gamePraefix;
                     }
                     else
                     {
-                        return an + gamePraefix;
+                        return androidID + gamePraefix;
                     }
                 }
                 catch

@@ -40,14 +40,14 @@ namespace RENNONEX.Core.Logic
         public int Punktekonto = 2500;
         public int Einsatz = 40;
 
-        private static float rpt = 0.8658f;
+        private static float rtp = 0.8658f;
 
         public static float PayedTotal = 0;
         public static float WinTotal = 0;
 
         public PlayerAccount()
         {
-            rpt = new Random().Next(6100, 9200) / 10000f;
+            rtp = new Random().Next(6100, 9200) / 10000f;
         }
 
         public string PlayerName

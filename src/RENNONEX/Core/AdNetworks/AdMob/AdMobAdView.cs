@@ -51,8 +51,8 @@ namespace RENNONEX.Core.AdNetworks.AdMob
             linearLayout.AddView(ad);
             try
             {
-                AdRequest builder = new AdRequest.Builder().Build();
-                ad.LoadAd(builder);
+                AdRequest request = new AdRequest.Builder().Build();
+                ad.LoadAd(request);
             }
             catch { }
         }

@@ -12,9 +12,9 @@ namespace RENNONEX.Core.AdNetworks.AdMob
         static bool active;
         static int counter = 0;
 
-        public static void Initialize(Android.Content.Context c, string adId)
+        public static void Initialize(Android.Content.Context context, string adId)
         {
-            ad = new InterstitialAd(c);
+            ad = new InterstitialAd(context);
             ad.AdUnitId = adId;
             listener = new adListener();
             listener.AdLoaded += Listener_AdLoaded;

@@ -253,12 +253,12 @@ namespace RENNONEX.Core.Widgets
         {
             get
             {
-                bool test =  manager.FocusedWidget == this;
+                bool focused =  manager.FocusedWidget == this;
                 if (parent != null)
                 {
-                    test = test || parent.HasFocus;
+                    focused = focused || parent.HasFocus;
                 }
-                return test;
+                return focused;
             }
         }
 
@@ -311,13 +311,13 @@ namespace RENNONEX.Core.Widgets
         /// <returns></returns>
         protected bool UpdateTransition(GameTime gameTime, TimeSpan time, int direction)
         {
-            float xx;
+            float delta;
             if (time == TimeSpan.Zero)
-                xx = 1.0f;
+                delta = 1.0f;
             else
-                xx = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / time.TotalMilliseconds);
+                delta = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / time.TotalMilliseconds);
 
-            transitionPosition += xx * direction;
+            transitionPosition += delta * direction;
 
             if ((direction < 0 && transitionPosition <= 0.0f) || (direction > 0 && transitionPosition >= 1.0f))
             {

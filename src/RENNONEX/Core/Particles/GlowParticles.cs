@@ -110,7 +110,7 @@ namespace RENNONEX.Core.Particles
 		{
 			if (enabled) 
 			{
-				int l = 0;
+				int risenCount = 0;
 
 				for(int i=0; i< items.Count; ++i)
 				{
@@ -120,11 +120,11 @@ namespace RENNONEX.Core.Particles
 					}
 
 					if(items[i].ParticleState > 0)
-						++l;
+						++risenCount;
 				}
 
-				if (l > 0) {
-					if (l == items.Count)
+				if (risenCount > 0) {
+					if (risenCount == items.Count)
 						renderFlag = true;
 				}
 

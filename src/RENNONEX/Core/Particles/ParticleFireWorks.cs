@@ -75,11 +75,11 @@ namespace RENNONEX.Core.Particles
 			items.Clear();
 		}
 		
-		protected Vector2 RandomVector(out int a)
+		protected Vector2 RandomVector(out int angle)
 		{
-			a = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, 360);
-			int b =(int)RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(10, 30);
-			return new Vector2((float)Math.Cos(MathHelper.ToRadians(a))*b, (float)Math.Sin(MathHelper.ToRadians(a))*b);
+			angle = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, 360);
+			int length = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(10, 30);
+			return new Vector2((float)Math.Cos(MathHelper.ToRadians(angle))*length, (float)Math.Sin(MathHelper.ToRadians(angle))*length);
 			
 		}
 

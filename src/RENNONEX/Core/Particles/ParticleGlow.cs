@@ -126,20 +126,16 @@ namespace RENNONEX.Core.Particles
 
 		protected static double CubicEaseOut(double t, double b, double c, double d)
 		{
-			double s = c;
-			double t3 = t / d - 1.0f;
-			t = t3;
+			t = t / d - 1.0f;
 
-			return s * (t3 * t * t + 1.0f) + b;
+			return c * (t * t * t + 1.0f) + b;
 		}
 
 		protected static double CubicEaseIn(double t, double b, double c, double d)
 		{
-			double s = c;
-			double t3 = t / d;
-			t = t3;
+			t = t / d;
 
-			return s * t3 * t * t + b;
+			return c * t * t * t + b;
 		}
 
 		protected static double CubicEaseOutIn(double t, double b, double c, double d)

@@ -314,9 +314,9 @@ namespace RENNONEX.Core.UI
 
             animationPosition = MathHelper.Clamp(animationPosition, 0, 1);
 
-            int X = (int)Math.Round(tempValue + animationValue * animationPosition);
-            if (tempValue.ToString().Length > X.ToString().Length) Text = X.ToString().PadLeft(tempValue.ToString().Length, '¤');
-            else Text = X.ToString();
+            int currentValue = (int)Math.Round(tempValue + animationValue * animationPosition);
+            if (tempValue.ToString().Length > currentValue.ToString().Length) Text = currentValue.ToString().PadLeft(tempValue.ToString().Length, '¤');
+            else Text = currentValue.ToString();
             if (AllowNull && Text.Equals("0")) Text = "";
         }
 

@@ -406,10 +406,10 @@ namespace RENNONEX.Core.UI
 
             animationPosition = MathHelper.Clamp(animationPosition, 0, 1);
 
-            int X = (int)Math.Round(tempValue + animationValue * animationPosition);
-            if (tempValue.ToString().Length > X.ToString().Length) Text = X.ToString().PadLeft(tempValue.ToString().Length, '¤');
-            else Text = X.ToString();
-            if (this.TextPattern != null && X < 1)
+            int currentValue = (int)Math.Round(tempValue + animationValue * animationPosition);
+            if (tempValue.ToString().Length > currentValue.ToString().Length) Text = currentValue.ToString().PadLeft(tempValue.ToString().Length, '¤');
+            else Text = currentValue.ToString();
+            if (this.TextPattern != null && currentValue < 1)
             { animation = false; Text = ""; }
         }
 

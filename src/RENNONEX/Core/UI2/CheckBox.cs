@@ -103,11 +103,11 @@ namespace RENNONEX.Core.UI2
 
         protected void InitRects()
         {
-            int startx = 0;
+            int starty = 0;
             for (int i = srcRects.GetLowerBound(0); i <= srcRects.GetUpperBound(0); i++)
             {
-                srcRects[i] = new Rectangle(0, startx, Width, Height);
-                startx += Height;
+                srcRects[i] = new Rectangle(0, starty, Width, Height);
+                starty += Height;
             }
         }
 

@@ -73,7 +73,7 @@ namespace RENNONEX.Core.UI
                         if (tempScale == 0)
                             tempScale = TextScale;
 
-                        float k = (float)MaxLength / (float)Text.Length;
+                        float k = (float)MaxLength / Text.Length;
 
                         TextScale = tempScale * k;
                     }

@@ -315,10 +315,10 @@ namespace RENNONEX.Core.UI
         public static Color FadeColor(Color color, float fade)
         {
             return new Color(
-                (byte)Math.Round((float)color.R * fade),
-                (byte)Math.Round((float)color.G * fade),
-                (byte)Math.Round((float)color.B * fade),
-                (byte)Math.Round((float)255 * fade));
+                (byte)Math.Round(color.R * fade),
+                (byte)Math.Round(color.G * fade),
+                (byte)Math.Round(color.B * fade),
+                (byte)Math.Round(255 * fade));
         }
         #endregion
     }

@@ -162,7 +162,7 @@ namespace RENNONEX.UI
             }
             else if (InTransition && (Parent != null))
             {
-                return color * ((float)Parent.Color.A / 255.0f);
+                return color * (Parent.Color.A / 255.0f);
             }
             return color;
         }
@@ -188,7 +188,7 @@ namespace RENNONEX.UI
 
             InitRects();
 
-            if (((int)Button <= 2) ||
+            if ((Button <= SlotGameBarButton.MoreInfo) ||
                 (Button == SlotGameBarButton.BetDec))
             {
                 spriteEffects = SpriteEffects.FlipVertically;

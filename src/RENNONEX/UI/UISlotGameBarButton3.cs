@@ -168,7 +168,7 @@ namespace RENNONEX.UI
             }
             else if (InTransition && (Parent != null))
             {
-                return color * ((float) Parent.Color.A / 255.0f);
+                return color * (Parent.Color.A / 255.0f);
             }
             return color;
         }
@@ -194,7 +194,7 @@ namespace RENNONEX.UI
 
             InitRects();
 
-            if (((int)Button <= 2) ||
+            if ((Button <= SlotGameBarButton.MoreInfo) ||
                 (Button == SlotGameBarButton.Skip))
             {
                 spriteEffects = SpriteEffects.FlipVertically;

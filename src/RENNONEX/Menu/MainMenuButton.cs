@@ -161,12 +161,12 @@ namespace RENNONEX.Menu
                 // draw menu button caption
                 if (Caption != "")
                 {
-                    float d = (float)color.A / 255.0f;
+                    float alpha = color.A / 255.0f;
                     if (!Enabled)
                     {
-                        d *= 0.5f;
+                        alpha *= 0.5f;
                     }
-                    TextHelper.DrawTextEx(spriteBatch, font, Caption, textPosition, TextAlignment.taCenter, TextScale, Color.White * d);
+                    TextHelper.DrawTextEx(spriteBatch, font, Caption, textPosition, TextAlignment.taCenter, TextScale, Color.White * alpha);
                 }
             }
             finally

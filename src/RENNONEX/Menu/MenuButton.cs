@@ -223,12 +223,12 @@ namespace RENNONEX.Menu
 
         protected void DrawCaption(SpriteBatch batch, Color color)
         {
-            float m_a = 1f;
+            float opacity = 1f;
             if (!Enabled)
             {
-                m_a = 0.5f;
+                opacity = 0.5f;
             }
-            float alpha = color.A * m_a / 255;
+            float alpha = color.A * opacity / 255;
 
             Vector2 textPosition = new Vector2(Position.X + Width * Scale / 2f + 1f, Position.Y + 11 * Scale);
 

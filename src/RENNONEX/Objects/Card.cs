@@ -538,10 +538,10 @@ namespace RENNONEX.Objects
 
         protected Rectangle SrcRect(CardColor color, bool selected)
         {
-            int xy = 0;
-            if (selected) xy = 1;
-            if (color == CardColor.Schwarz) xy += 2;
-            return new Rectangle(0, xy * buttonHeight, buttonWidth, buttonHeight);
+            int row = 0;
+            if (selected) row = 1;
+            if (color == CardColor.Schwarz) row += 2;
+            return new Rectangle(0, row * buttonHeight, buttonWidth, buttonHeight);
         }
 
         protected bool IntersectWith(Vector2 position, SelectedButton button)

@@ -96,17 +96,17 @@ namespace RENNONEX.UI {
             
             for (int z = this.buttons.GetLowerBound(0); z <= this.buttons.GetUpperBound(0); z++) {
 
-                SlotGameBarButton _button = this.buttons[z].Button;
+                SlotGameBarButton button = this.buttons[z].Button;
 
-                if (FreeGames && (_button == SlotGameBarButton.BetDec || _button == SlotGameBarButton.BetInc || _button == SlotGameBarButton.Gamble))
+                if (FreeGames && (button == SlotGameBarButton.BetDec || button == SlotGameBarButton.BetInc || button == SlotGameBarButton.Gamble))
                     continue;
                 
-                if (!buttons.Contains(_button)) {
-					this.buttons[(int)_button].Highlighted = false;
-					this.buttons[(int)_button].Visible = false;
-					this.buttons[(int)_button].Enabled = false;
+                if (!buttons.Contains(button)) {
+					this.buttons[(int)button].Highlighted = false;
+					this.buttons[(int)button].Visible = false;
+					this.buttons[(int)button].Enabled = false;
 				} else {
-					this.buttons[(int)_button].Visible = true;
+					this.buttons[(int)button].Visible = true;
 				}
 				
 			}

@@ -358,7 +358,7 @@ namespace RENNONEX.Objects
 
         public void Select()
         {            
-            var color = CasinoRNG.GetNumber(0, 100) > 50 ? CardColor.Red : CardColor.Black;
+            var color = CasinoRNG.GetNumber(0, 100) > 50 ? CardColor.Rot : CardColor.Schwarz;
             Select(color);
         }
 
@@ -428,7 +428,7 @@ namespace RENNONEX.Objects
             {
                 if (risikoGewinn >= 14000)
                 {
-                    if (color == CardColor.Red)
+                    if (color == CardColor.Rot)
                         previousCards[0] = new Card((CardType)(CasinoRNG.GetNumberRange(2, 4)));     // rote Zahl
                     else
                         previousCards[0] = new Card((CardType)(CasinoRNG.GetNumberRange(4, 6)));     // schwarze Zahl

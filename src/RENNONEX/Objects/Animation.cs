@@ -149,7 +149,7 @@ namespace RENNONEX.Objects
                 animationIndex = (int)(time * animationFramesPerSecond) % animationFrameCount;
                 totalAnimationFrames += (int)(time * animationFramesPerSecond / AnimationFrameCount);
 
-                if (animationType == AnimationType.PlayOnce)
+                if (animationType == AnimationType.RunOnce)
                 {
                     Enabled = prevAnimationIndex <= animationIndex;
                     if (!Enabled)

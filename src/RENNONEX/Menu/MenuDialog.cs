@@ -32,7 +32,7 @@ namespace RENNONEX.Menu
 
         private bool canclose = true;
 
-        public MenuCaption Caption = new MenuCaption();
+        public MenuCaption Caption = MenuCaption.Settings;
 
         public bool InAnimation
         {

@@ -313,9 +313,9 @@ namespace RENNONEX.Logic
         /// <summary>
         /// Refills the account.
         /// </summary>
-        public void Refill(int ammount)
+        public void Refill(int amount)
         {
-            punkteKonto += ammount;
+            punkteKonto += amount;
 
             UpdateEinsatz();
 

@@ -487,13 +487,13 @@ namespace RENNONEX.UI {
 					double progress_relative = CubicEaseIn(aniProgress.Duration.TotalSeconds * aniProgress.Position, 0, 1, aniProgress.Duration.TotalSeconds);
 	            
 					if (aniProgress.Direction > 0) {
-						part.Width = sheet.SourceRectangle(8).Width - (int)((float)sheet.SourceRectangle(8).Width * progress_relative);
+						part.Width = sheet.SourceRectangle(8).Width - (int)(sheet.SourceRectangle(8).Width * progress_relative);
 					} else {
-						part.Width = (int)Math.Round((((float)sheet.SourceRectangle(8).Width / (float)ProgressMax) * (float)(Progress - progress_step * progress_relative)));
+						part.Width = (int)Math.Round((((float)sheet.SourceRectangle(8).Width / ProgressMax) * (float)(Progress - progress_step * progress_relative)));
 					}
 	            
 				} else {
-					part.Width = (int)Math.Round((((float)sheet.SourceRectangle(8).Width / (float)ProgressMax) * (float)(Progress)));
+					part.Width = (int)Math.Round((((float)sheet.SourceRectangle(8).Width / ProgressMax) * Progress));
 				}
 	            
 				if (part.Width > 0) {

@@ -20,9 +20,9 @@ namespace RENNONEX.Menu
 
         private MenuButton2 btnBack;
 
-        private TournamentTrophy trophy;
+        private TournamentTrophy trophyRight;
 
-        private TournamentTrophy trophy2;
+        private TournamentTrophy trophyLeft;
 
         public MenuDialogTournament(IWidgetManager manager, IWidget parent)
             : base(manager, parent)
@@ -96,11 +96,11 @@ namespace RENNONEX.Menu
             btnBack.Visible = false;
             btnBack.OnClick += new EventHandler(btnBack_OnClick);
 
-            trophy = new TournamentTrophy(manager, this, false);
-            trophy.Visible = false;
+            trophyRight = new TournamentTrophy(manager, this, false);
+            trophyRight.Visible = false;
 
-            trophy2 = new TournamentTrophy(manager, this, true);
-            trophy2.Visible = false;
+            trophyLeft = new TournamentTrophy(manager, this, true);
+            trophyLeft.Visible = false;
         }
 
         void btnBack_OnClick(object sender, EventArgs e)
@@ -113,11 +113,11 @@ namespace RENNONEX.Menu
             btnBack.TopLeft = new Vector2(Resolution.X / 2 - btnBack.Width / 2, 385);
             btnBack.Visible = true;
 
-            trophy.TopLeft = new Vector2(Width - trophy.Width - 5, -10);
-            trophy.Visible = true;
+            trophyRight.TopLeft = new Vector2(Width - trophyRight.Width - 5, -10);
+            trophyRight.Visible = true;
 
-            trophy2.TopLeft = new Vector2(5, -10);
-            trophy2.Visible = true;
+            trophyLeft.TopLeft = new Vector2(5, -10);
+            trophyLeft.Visible = true;
         }
     }
 }

@@ -94,18 +94,18 @@ namespace RENNONEX.Menu
     {
       if (Enabled && !animation.Enabled)
       {
-        bool down = false;
+        bool hasTap = false;
         Vector2 pos = Vector2.Zero;
         if (gestures.Count > 0)
         {
           if (gestures[0].GestureType == GestureType.Tap)
           {
-            down = true;
+            hasTap = true;
             pos = SpriteBatchExtension.Transform(gestures[0].Position);
           }
         }
         
-        if (down)
+        if (hasTap)
         {
           if (!isKeyDown && IntersectWith(pos))
           {

@@ -96,17 +96,17 @@ namespace RENNONEX.UI {
             
             for (int z = this.buttons.GetLowerBound(0); z <= this.buttons.GetUpperBound(0); z++) {
 
-                SlotGameBarButton _button = this.buttons[z].Button;
+                SlotGameBarButton button = this.buttons[z].Button;
 
-                if (FreeGames && (_button == SlotGameBarButton.BetDec || _button == SlotGameBarButton.BetInc || _button == SlotGameBarButton.Gamble))
+                if (FreeGames && (button == SlotGameBarButton.BetDec || button == SlotGameBarButton.BetInc || button == SlotGameBarButton.Gamble))
                     continue;
                 
-                if (!buttons.Contains(_button)) {
-					this.buttons[(int)_button].Highlighted = false;
-					this.buttons[(int)_button].Visible = false;
-					this.buttons[(int)_button].Enabled = false;
+                if (!buttons.Contains(button)) {
+					this.buttons[(int)button].Highlighted = false;
+					this.buttons[(int)button].Visible = false;
+					this.buttons[(int)button].Enabled = false;
 				} else {
-					this.buttons[(int)_button].Visible = true;
+					this.buttons[(int)button].Visible = true;
 				}
 				
 			}
@@ -487,13 +487,13 @@ namespace RENNONEX.UI {
 					double progress_relative = CubicEaseIn(aniProgress.Duration.TotalSeconds * aniProgress.Position, 0, 1, aniProgress.Duration.TotalSeconds);
 	            
 					if (aniProgress.Direction > 0) {
-						part.Width = sheet.SourceRectangle(8).Width - (int)((float)sheet.SourceRectangle(8).Width * progress_relative);
+						part.Width = sheet.SourceRectangle(8).Width - (int)(sheet.SourceRectangle(8).Width * progress_relative);
 					} else {
-						part.Width = (int)Math.Round((((float)sheet.SourceRectangle(8).Width / (float)ProgressMax) * (float)(Progress - progress_step * progress_relative)));
+						part.Width = (int)Math.Round((((float)sheet.SourceRectangle(8).Width / ProgressMax) * (float)(Progress - progress_step * progress_relative)));
 					}
 	            
 				} else {
-					part.Width = (int)Math.Round((((float)sheet.SourceRectangle(8).Width / (float)ProgressMax) * (float)(Progress)));
+					part.Width = (int)Math.Round((((float)sheet.SourceRectangle(8).Width / ProgressMax) * Progress));
 				}
 	            
 				if (part.Width > 0) {

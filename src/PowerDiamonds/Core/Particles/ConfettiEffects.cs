@@ -78,7 +78,7 @@ namespace PowerDiamonds.Core.Particles
 		{
 			if (enabled)
 			{
-				var i1 = new List<ParticleConfetti>();
+				var finished = new List<ParticleConfetti>();
 				
 				for (int i = 0; i < items.Count; i++)
 				{
@@ -87,12 +87,12 @@ namespace PowerDiamonds.Core.Particles
 						items[i].Update(gameTime);
 						
 						if (!items[i].Enabled)
-							i1.Add(items[i]);
+							finished.Add(items[i]);
 					}
 				}
 				
-				for (int i = 0; i < i1.Count; i++)
-					items.Remove(i1[i]);
+				for (int i = 0; i < finished.Count; i++)
+					items.Remove(finished[i]);
 				
 				enabled = items.Count > 0;
 			}

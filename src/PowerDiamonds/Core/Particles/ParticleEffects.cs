@@ -129,7 +129,7 @@ namespace PowerDiamonds.Core.Particles
 			if (enabled)
 			{
 				// Update
-				List<ParticleStarSystem> i1 = new List<ParticleStarSystem>();
+				List<ParticleStarSystem> finishedItems = new List<ParticleStarSystem>();
 				
 				for (int i = 0; i < items.Count; i++)
 				{
@@ -138,14 +138,14 @@ namespace PowerDiamonds.Core.Particles
 						items[i].Update(gameTime);
 						
 						if (!items[i].Enabled)
-							i1.Add(items[i]);
+							finishedItems.Add(items[i]);
 					}
 				}
 				
-				for (int i = 0; i < i1.Count; i++)
-					items.Remove(i1[i]);
+				for (int i = 0; i < finishedItems.Count; i++)
+					items.Remove(finishedItems[i]);
 
-				List<ParticleGlowEffect> i2 = new List<ParticleGlowEffect>();
+				List<ParticleGlowEffect> finishedGlows = new List<ParticleGlowEffect>();
 				
 				for (int i = 0; i < glows.Count; i++)
 				{
@@ -154,12 +154,12 @@ namespace PowerDiamonds.Core.Particles
 						glows[i].Update(gameTime);
 						
 						if (!glows[i].Enabled)
-							i2.Add(glows[i]);
+							finishedGlows.Add(glows[i]);
 					}
 				}
 				
-				for (int i = 0; i < i2.Count; i++)
-					glows.Remove(i2[i]);
+				for (int i = 0; i < finishedGlows.Count; i++)
+					glows.Remove(finishedGlows[i]);
 				
 				enabled = items.Count > 0 | glows.Count > 0;
 			}

@@ -175,7 +175,7 @@ namespace PowerDiamonds.Core.Particles
 				return;
 			}
 			
-			List<ParticleStar> i1 = new List<ParticleStar>();
+			List<ParticleStar> finished = new List<ParticleStar>();
 			
 			for (int i = 0; i < particles.Count; i++)
 			{
@@ -183,12 +183,12 @@ namespace PowerDiamonds.Core.Particles
 				{
 					particles[i].Update(gameTime);
 					if (!particles[i].Enabled)
-						i1.Add(particles[i]);
+						finished.Add(particles[i]);
 				}
 			}
 			
-			for (int i = 0; i< i1.Count; i++)
-				particles.Remove(i1[i]);
+			for (int i = 0; i< finished.Count; i++)
+				particles.Remove(finished[i]);
 			
 			enabled = particles.Count > 0;
 		}

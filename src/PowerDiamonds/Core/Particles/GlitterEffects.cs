@@ -22,40 +22,40 @@ namespace PowerDiamonds.Core.Particles
 
 		public void AddStillLoop(Microsoft.Xna.Framework.Vector2 position, System.TimeSpan delay, Microsoft.Xna.Framework.Color color)
 		{
-			var obj = new Particle();
-			obj.Texture = textureParticle2;
-			obj.BirthColor = color;
-			obj.DeathColor = color;
-			obj.BirthScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(20, 100) / 100f;
-			obj.DeathScale = obj.BirthScale;
-			obj.Loop = true;
-			obj.Position = position;
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(400, 800));
-			obj.StartAt(delay);
-			items.Add(obj);
+			var particle = new Particle();
+			particle.Texture = textureParticle2;
+			particle.BirthColor = color;
+			particle.DeathColor = color;
+			particle.BirthScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(20, 100) / 100f;
+			particle.DeathScale = particle.BirthScale;
+			particle.Loop = true;
+			particle.Position = position;
+			particle.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(400, 800));
+			particle.StartAt(delay);
+			items.Add(particle);
 		}
 
 		public void AddRandomFlow(Microsoft.Xna.Framework.Color color)
 		{
 			this.color = color;
-			var obj = new Particle();
-			obj.Texture = textureParticle;
-			obj.BirthColor = color;
-			obj.DeathColor = obj.BirthColor;
-			obj.BirthScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumber(5, 25) / 100f;
-			obj.DeathScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumber(5, 25) / 100f;
-			obj.Gravity = 1.3f;
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(3000, 6000));
-			obj.Loop = false;
-			obj.Position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(-100, 1300), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, 800));
-			obj.StartAt(System.TimeSpan.Zero);
-			items.Add(obj);
+			var particle = new Particle();
+			particle.Texture = textureParticle;
+			particle.BirthColor = color;
+			particle.DeathColor = particle.BirthColor;
+			particle.BirthScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumber(5, 25) / 100f;
+			particle.DeathScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumber(5, 25) / 100f;
+			particle.Gravity = 1.3f;
+			particle.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(3000, 6000));
+			particle.Loop = false;
+			particle.Position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(-100, 1300), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, 800));
+			particle.StartAt(System.TimeSpan.Zero);
+			items.Add(particle);
 		}
 
 		public void AddAreaGlitter(Microsoft.Xna.Framework.Rectangle area, Microsoft.Xna.Framework.Color color)
 		{
-			var x = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(area.X, area.X + area.Width + 5), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(area.Y - 15, area.Y + area.Height + 5));
-			AddStillLoop(x, System.TimeSpan.FromMilliseconds(100), color);
+			var position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(area.X, area.X + area.Width + 5), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(area.Y - 15, area.Y + area.Height + 5));
+			AddStillLoop(position, System.TimeSpan.FromMilliseconds(100), color);
 		}
 
 		public void Start()
@@ -177,49 +177,48 @@ namespace PowerDiamonds.Core.Particles
 
 		public void AddAreaGlitter(Microsoft.Xna.Framework.Color color)
 		{
-			Particle obj = null;
-			obj = new Particle();
-			obj.Texture = textureParticle;
-			obj.BirthColor = color;
-			obj.DeathColor = color;
-			obj.BirthScale = 0.4f;
-			obj.DeathScale = 0.4f;
-			obj.Gravity = -0.6f;
-			obj.Speed = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRangeF(-240, 230), 0);
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(200, 1000));
-			obj.Loop = false;
-			obj.Position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.X, Area.X + Area.Width + 5), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.Y - 10, Area.Y + Area.Height));
-			obj.StartAt(System.TimeSpan.Zero);
-			items.Add(obj);
+			Particle particle = new Particle();
+			particle.Texture = textureParticle;
+			particle.BirthColor = color;
+			particle.DeathColor = color;
+			particle.BirthScale = 0.4f;
+			particle.DeathScale = 0.4f;
+			particle.Gravity = -0.6f;
+			particle.Speed = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRangeF(-240, 230), 0);
+			particle.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(200, 1000));
+			particle.Loop = false;
+			particle.Position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.X, Area.X + Area.Width + 5), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.Y - 10, Area.Y + Area.Height));
+			particle.StartAt(System.TimeSpan.Zero);
+			items.Add(particle);
 
-			obj = new Particle();
-			obj.Texture = textureParticle;
-			obj.BirthColor = color;
-			obj.DeathColor = color;
-			obj.BirthScale = 0.4f;
-			obj.DeathScale = 0.4f;
-			obj.Gravity = -0.6f;
-			obj.Speed = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRangeF(-190, 180), 0);
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(200, 1000));
-			obj.Loop = false;
-			obj.Position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.X, Area.X + Area.Width), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.Y, Area.Y + Area.Height));
-			obj.StartAt(System.TimeSpan.Zero);
-			items.Add(obj);
+			particle = new Particle();
+			particle.Texture = textureParticle;
+			particle.BirthColor = color;
+			particle.DeathColor = color;
+			particle.BirthScale = 0.4f;
+			particle.DeathScale = 0.4f;
+			particle.Gravity = -0.6f;
+			particle.Speed = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRangeF(-190, 180), 0);
+			particle.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(200, 1000));
+			particle.Loop = false;
+			particle.Position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.X, Area.X + Area.Width), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.Y, Area.Y + Area.Height));
+			particle.StartAt(System.TimeSpan.Zero);
+			items.Add(particle);
 
 			this.color = color;
-			obj = new Particle();
-			obj.Texture = textureParticle;
-			obj.BirthColor = color;
-			obj.DeathColor = color;
-			obj.BirthScale = 0.55f;
-			obj.DeathScale = 0.55f;
-			obj.Gravity = -0.6f;
-			obj.Speed = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRangeF(-240, 230), 0);
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(200, 1000));
-			obj.Loop = false;
-			obj.Position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.X, Area.X + Area.Width + 5), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.Y - 10, Area.Y + Area.Height));
-			obj.StartAt(System.TimeSpan.Zero);
-			items.Add(obj);
+			particle = new Particle();
+			particle.Texture = textureParticle;
+			particle.BirthColor = color;
+			particle.DeathColor = color;
+			particle.BirthScale = 0.55f;
+			particle.DeathScale = 0.55f;
+			particle.Gravity = -0.6f;
+			particle.Speed = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRangeF(-240, 230), 0);
+			particle.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(200, 1000));
+			particle.Loop = false;
+			particle.Position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.X, Area.X + Area.Width + 5), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.Y - 10, Area.Y + Area.Height));
+			particle.StartAt(System.TimeSpan.Zero);
+			items.Add(particle);
 		}
 
 		public void Start()

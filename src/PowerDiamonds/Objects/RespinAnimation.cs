@@ -285,9 +285,9 @@ namespace PowerDiamonds.Objects
                     explosion.Draw(spriteBatch);
                 }
 
-                TextEffect.Texture = (Texture2D)renderTarget;
+                TextEffect.Texture = renderTarget;
                 SpriteBatchExtension.Begin(spriteBatch, SpriteSortMode.Deferred, null, SamplerState.LinearClamp, DepthStencilState.None, RasterizerState.CullNone, TextEffect);
-                spriteBatch.Draw((Texture2D)renderTarget, Vector2.Zero, null, Color, 0f, new Vector2(640f,
+                spriteBatch.Draw(renderTarget, Vector2.Zero, null, Color, 0f, new Vector2(640f,
                     385f), 1f, SpriteEffects.None, 0f);
 
                 spriteBatch.End();

@@ -59,7 +59,7 @@ namespace PowerDiamonds.Objects
 			TopLeft = Vector2.Zero;
 			this.text.TopLeft = Position + new Vector2 (546, 56);
 
-			TopLeft = new Vector2 ((int)(manager.ScreenRect.Width / 2 - Width / 2), -192);
+			TopLeft = new Vector2 (manager.ScreenRect.Width / 2 - Width / 2, -192);
 
 			base.AfterLoadContent ();
 		}
@@ -131,7 +131,7 @@ namespace PowerDiamonds.Objects
 
 				SpriteBatchExtension.Begin (spriteBatch, SpriteSortMode.Immediate, BlendState.Additive, null, this.stencilTexture, null, this.alphaEffect);
 				try {
-					spriteBatch.Draw (this.sheet.Texture, Position - new Vector2 (500, 0) + new Vector2 (1400, 0) * (float)this.animation.Position, this.sheet.SourceRectangle (1), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+					spriteBatch.Draw (this.sheet.Texture, Position - new Vector2 (500, 0) + new Vector2 (1400, 0) * this.animation.Position, this.sheet.SourceRectangle (1), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
 				} finally {
 					spriteBatch.End ();
 				}
@@ -152,7 +152,7 @@ namespace PowerDiamonds.Objects
 							this.animation_move.Start (TimeSpan.FromMilliseconds (50), 1);
 							this._m_state = 1;
 						} else {
-							TopLeft = new Vector2 ((int)(manager.ScreenRect.Width / 2 - Width / 2), 28 - 220 * (float)this.animation_move.Position);
+							TopLeft = new Vector2 (manager.ScreenRect.Width / 2 - Width / 2, 28 - 220 * this.animation_move.Position);
 						}
 					}
 					break;
@@ -164,7 +164,7 @@ namespace PowerDiamonds.Objects
 							this._m_state = 2;
 							this.animation_move.Start (TimeSpan.FromMilliseconds (50), -1);
 						} else {
-							TopLeft = new Vector2 ((int)(manager.ScreenRect.Width / 2 - Width / 2), 28 - 24 * (float)this.animation_move.Position);
+							TopLeft = new Vector2 (manager.ScreenRect.Width / 2 - Width / 2, 28 - 24 * this.animation_move.Position);
 						}
 					}
 					break;
@@ -175,7 +175,7 @@ namespace PowerDiamonds.Objects
 						if (!this.animation_move.Enabled) {
 							this._m_state = -1;
 						} else {
-							TopLeft = new Vector2 ((int)(manager.ScreenRect.Width / 2 - Width / 2), 8 - 4 * (float)this.animation_move.Position);
+							TopLeft = new Vector2 (manager.ScreenRect.Width / 2 - Width / 2, 8 - 4 * this.animation_move.Position);
 						}
 					}
 					break;

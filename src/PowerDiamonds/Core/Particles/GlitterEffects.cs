@@ -26,7 +26,7 @@ namespace PowerDiamonds.Core.Particles
 			particle.Texture = textureParticle2;
 			particle.BirthColor = color;
 			particle.DeathColor = color;
-			particle.BirthScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(20, 100) / 100f;
+			particle.BirthScale = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(20, 100) / 100f;
 			particle.DeathScale = particle.BirthScale;
 			particle.Loop = true;
 			particle.Position = position;
@@ -42,8 +42,8 @@ namespace PowerDiamonds.Core.Particles
 			particle.Texture = textureParticle;
 			particle.BirthColor = color;
 			particle.DeathColor = particle.BirthColor;
-			particle.BirthScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumber(5, 25) / 100f;
-			particle.DeathScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumber(5, 25) / 100f;
+			particle.BirthScale = RENNONEX.Core.RNG.CasinoRNG.GetNumber(5, 25) / 100f;
+			particle.DeathScale = RENNONEX.Core.RNG.CasinoRNG.GetNumber(5, 25) / 100f;
 			particle.Gravity = 1.3f;
 			particle.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(3000, 6000));
 			particle.Loop = false;
@@ -125,7 +125,7 @@ namespace PowerDiamonds.Core.Particles
 		{
 			if (enabled)
 			{
-				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.BlendState.Additive, (Microsoft.Xna.Framework.Graphics.SamplerState)null, state, (Microsoft.Xna.Framework.Graphics.RasterizerState)null);
+				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.BlendState.Additive, null, state, null);
 				try
 				{
 					for (var i = 0; i < items.Count; i++)
@@ -328,7 +328,7 @@ namespace PowerDiamonds.Core.Particles
 		{
 			if (enabled)
 			{
-				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.BlendState.Additive, (Microsoft.Xna.Framework.Graphics.SamplerState)null, state, (Microsoft.Xna.Framework.Graphics.RasterizerState)null);
+				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.BlendState.Additive, null, state, null);
 				try
 				{
 					for (var i = 0; i < items.Count; i++)

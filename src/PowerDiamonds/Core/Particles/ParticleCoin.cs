@@ -43,7 +43,7 @@ namespace PowerDiamonds.Core.Particles
 		{
 
 			Animation.Enabled = true;
-			Animation.Scale = (float)CasinoRNG.GetNumberRangeF (40, 70);
+			Animation.Scale = CasinoRNG.GetNumberRangeF (40, 70);
 			Animation.animationIndex = CasinoRNG.GetNumberRange (0, 15);
 
 			position = new Vector2(651+CasinoRNG.GetNumberRange (-20, 20),800) + new Vector2(50,0);

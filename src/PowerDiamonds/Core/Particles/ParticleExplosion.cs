@@ -53,7 +53,7 @@ namespace PowerDiamonds.Core.Particles
 				particle.BirthScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(2, 40) / 10;
 				particle.DeathScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(4, 60) / 10;
 				particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(angle);
-				particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)angle);
+				particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(angle);
 				particle.LifeTime = System.TimeSpan.FromSeconds(2);
 				particle.StartAt(System.TimeSpan.Zero);
 				items.Add(particle);
@@ -71,8 +71,8 @@ namespace PowerDiamonds.Core.Particles
 			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
+			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
+			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
 			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
 			particle.StartAt(System.TimeSpan.Zero);
 			items.Add(particle);
@@ -86,8 +86,8 @@ namespace PowerDiamonds.Core.Particles
 			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
+			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
+			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
 			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
 			particle.StartAt(System.TimeSpan.Zero);
 			items.Add(particle);
@@ -101,8 +101,8 @@ namespace PowerDiamonds.Core.Particles
 			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
+			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
+			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
 			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
 			particle.StartAt(System.TimeSpan.FromMilliseconds(200));
 			items.Add(particle);
@@ -116,8 +116,8 @@ namespace PowerDiamonds.Core.Particles
 			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
+			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
+			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
 			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
 			particle.StartAt(System.TimeSpan.FromMilliseconds(200));
 			items.Add(particle);
@@ -131,8 +131,8 @@ namespace PowerDiamonds.Core.Particles
 			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
+			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
+			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
 			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
 			particle.StartAt(System.TimeSpan.Zero);
 			items.Add(particle);
@@ -146,8 +146,8 @@ namespace PowerDiamonds.Core.Particles
 			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
+			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
+			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
 			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
 			particle.StartAt(System.TimeSpan.Zero);
 			items.Add(particle);
@@ -161,8 +161,8 @@ namespace PowerDiamonds.Core.Particles
 			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
+			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
+			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
 			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
 			particle.StartAt(System.TimeSpan.FromMilliseconds(200));
 			items.Add(particle);
@@ -176,8 +176,8 @@ namespace PowerDiamonds.Core.Particles
 			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
+			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
+			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
 			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
 			particle.StartAt(System.TimeSpan.FromMilliseconds(200));
 			items.Add(particle);
@@ -238,7 +238,7 @@ namespace PowerDiamonds.Core.Particles
 		{
 			if (enabled)
 			{
-				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.BlendState.Additive, (Microsoft.Xna.Framework.Graphics.SamplerState)null, state, (Microsoft.Xna.Framework.Graphics.RasterizerState)null);
+				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.BlendState.Additive, null, state, null);
 				try
 				{
 					for (var i = 0; i < items.Count; i++)

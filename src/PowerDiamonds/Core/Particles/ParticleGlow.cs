@@ -42,7 +42,7 @@ namespace PowerDiamonds.Core.Particles
 
 		public void Start()
 		{
-			scale = (float)CasinoRNG.GetNumberRangeF (10, 15);
+			scale = CasinoRNG.GetNumberRangeF (10, 15);
 
 			position = new Vector2(580+CasinoRNG.GetNumberRange (-20, 20),780) + new Vector2(50,0);
 

@@ -77,14 +77,14 @@ namespace PowerDiamonds.Core.Particles
 			}
 			for (var i=0;i<items.Count;i++)
 			{
-				int counter = RENNONEX.Core.RNG.CasinoRNG.GetNumber (0, items.Count);
-				while (counter == i)
-					counter = RENNONEX.Core.RNG.CasinoRNG.GetNumber (0, items.Count);
+				int other = RENNONEX.Core.RNG.CasinoRNG.GetNumber (0, items.Count);
+				while (other == i)
+					other = RENNONEX.Core.RNG.CasinoRNG.GetNumber (0, items.Count);
 
-				var dummy = items [i];
-				var dummy2 = items [counter];
-				items [i] = dummy2;
-				items [counter] = dummy;
+				var item = items [i];
+				var otherItem = items [other];
+				items [i] = otherItem;
+				items [other] = item;
 			}
 			manager.SoundManager.PlaySoundNew ("cashrain");
 		}

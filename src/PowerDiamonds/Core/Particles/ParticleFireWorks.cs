@@ -63,11 +63,11 @@ namespace PowerDiamonds.Core.Particles
 		}
 
 		#region MScalableWidget implemnentaion
-		protected Vector2 RandomVector(out int a)
+		protected Vector2 RandomVector(out int angle)
 		{
-			a = CasinoRNG.GetNumberRange (0, 360);
-			int r = CasinoRNG.GetNumberRange (10, 30);
-			return new Vector2 ((float)Math.Cos (MathHelper.ToRadians (a)) * r, (float)Math.Sin (MathHelper.ToRadians (a)) * r);
+			angle = CasinoRNG.GetNumberRange (0, 360);
+			int length = CasinoRNG.GetNumberRange (10, 30);
+			return new Vector2 ((float)Math.Cos (MathHelper.ToRadians (angle)) * length, (float)Math.Sin (MathHelper.ToRadians (angle)) * length);
 		}
 
 		protected void CreateParticles(Vector2 emitter, Color color)
@@ -77,16 +77,16 @@ namespace PowerDiamonds.Core.Particles
 				p.Texture = textureParticle2;
 				p.Position = emitter;
 
-				int s;
-				p.Speed = RandomVector (out s) * .1f;
+				int angle;
+				p.Speed = RandomVector (out angle) * .1f;
 
 				p.Gravity = 0;
 				p.BirthColor = color * (0.5f);
 				p.DeathColor = Color.White * (0.5f);
 				p.BirthScale = CasinoRNG.GetNumberRange (20, 40) / 100f;
 				p.DeathScale = CasinoRNG.GetNumberRange (80, 150)/ 100f; 
-				p.StartRotation = MathHelper.ToRadians (s);
-				p.DeathRotation = MathHelper.ToRadians (s);
+				p.StartRotation = MathHelper.ToRadians (angle);
+				p.DeathRotation = MathHelper.ToRadians (angle);
 				p.LifeTime = TimeSpan.FromSeconds (.4f);
 				p.StartAt (TimeSpan.FromMilliseconds(50));
 				items.Add (p);
@@ -98,16 +98,16 @@ namespace PowerDiamonds.Core.Particles
 				p.Texture = textureParticle;
 				p.Position = emitter;
 
-				int s;
-				p.Speed = RandomVector (out s) * .2f;
+				int angle;
+				p.Speed = RandomVector (out angle) * .2f;
 
 				p.Gravity = -.5f;
 				p.BirthColor = color;
 				p.DeathColor = color;
 				p.BirthScale = CasinoRNG.GetNumberRange (20, 40) / 100f;
 				p.DeathScale = CasinoRNG.GetNumberRange (80, 150)/ 100f; 
-				p.StartRotation = MathHelper.ToRadians (s);
-				p.DeathRotation = MathHelper.ToRadians (s);
+				p.StartRotation = MathHelper.ToRadians (angle);
+				p.DeathRotation = MathHelper.ToRadians (angle);
 				p.LifeTime = TimeSpan.FromSeconds (.4f);
 				p.StartAt (TimeSpan.FromMilliseconds (250));
 				items.Add (p);
@@ -119,16 +119,16 @@ namespace PowerDiamonds.Core.Particles
 				p.Texture = textureParticle3;
 				p.Position = emitter;
 
-				int s;
-				p.Speed = RandomVector (out s) * .2f;
+				int angle;
+				p.Speed = RandomVector (out angle) * .2f;
 
 				p.Gravity = 2f;
 				p.BirthColor = color;
 				p.DeathColor = color;
 				p.BirthScale = CasinoRNG.GetNumberRange (15, 20) / 100f;
 				p.DeathScale = CasinoRNG.GetNumberRange (5, 12)/ 100f; 
-				p.StartRotation = MathHelper.ToRadians (s);
-				p.DeathRotation = MathHelper.ToRadians (s);
+				p.StartRotation = MathHelper.ToRadians (angle);
+				p.DeathRotation = MathHelper.ToRadians (angle);
 				p.LifeTime = TimeSpan.FromSeconds (.4f);
 				p.StartAt (TimeSpan.FromMilliseconds (250));
 				items.Add (p);
@@ -140,16 +140,16 @@ namespace PowerDiamonds.Core.Particles
 				p.Texture = textureParticle;
 				p.Position = emitter;
 
-				int s;
-				p.Speed = RandomVector (out s) * .2f;
+				int angle;
+				p.Speed = RandomVector (out angle) * .2f;
 
 				p.Gravity = 0;
 				p.BirthColor = color;
 				p.DeathColor = Color.White;
 				p.BirthScale = CasinoRNG.GetNumberRange (40, 60) / 100f;
 				p.DeathScale = CasinoRNG.GetNumberRange (80, 150)/ 100f; 
-				p.StartRotation = MathHelper.ToRadians (s);
-				p.DeathRotation = MathHelper.ToRadians (s);
+				p.StartRotation = MathHelper.ToRadians (angle);
+				p.DeathRotation = MathHelper.ToRadians (angle);
 				p.LifeTime = TimeSpan.FromSeconds (.7f);
 				p.StartAt (TimeSpan.FromMilliseconds (150));
 				items.Add (p);
@@ -161,16 +161,16 @@ namespace PowerDiamonds.Core.Particles
 				p.Texture = textureParticle;
 				p.Position = emitter;
 
-				int s;
-				p.Speed = RandomVector (out s) * .1f;
+				int angle;
+				p.Speed = RandomVector (out angle) * .1f;
 
 				p.Gravity = 0;
 				p.BirthColor = color;
 				p.DeathColor = Color.White;
 				p.BirthScale = CasinoRNG.GetNumberRange (40, 280) / 100f;
 				p.DeathScale = CasinoRNG.GetNumberRange (80, 100)/ 100f; 
-				p.StartRotation = MathHelper.ToRadians (s);
-				p.DeathRotation = MathHelper.ToRadians (s);
+				p.StartRotation = MathHelper.ToRadians (angle);
+				p.DeathRotation = MathHelper.ToRadians (angle);
 				p.LifeTime = TimeSpan.FromSeconds (.5f);
 				p.StartAt (TimeSpan.FromMilliseconds (50));
 				items.Add (p);

@@ -25,7 +25,7 @@ namespace PowerDiamonds.Objects
 
         protected SpriteSheet sheet;
         protected BasicEffect basicEffect;
-        protected Matrix m;
+        protected Matrix world;
         protected RenderTarget2D renderTarget;
 
         TimeBasedAnimation animation = new TimeBasedAnimation();
@@ -46,14 +46,14 @@ namespace PowerDiamonds.Objects
         {
             get
             {
-                Viewport vp = manager.GraphicsDevice.Viewport; vp = manager.GraphicsDevice.Viewport;
+                Viewport vp = manager.GraphicsDevice.Viewport;
                 Matrix projection = Matrix.CreateTranslation(-0.5f, -0.5f, 0) *
                     Matrix.CreatePerspectiveFieldOfView(
                         MathHelper.PiOver4,
                         vp.AspectRatio,
                         1, 10000);
 
-                basicEffect.World = m;
+                basicEffect.World = world;
                 basicEffect.View = Matrix.CreateLookAt(new Vector3(0, 0, 480), Vector3.Zero, Vector3.Up);
                 basicEffect.Projection = projection;
 
@@ -83,7 +83,7 @@ namespace PowerDiamonds.Objects
             if (_state < 0)
             {
                 Visible = true;
-                m = Matrix.CreateScale(new Vector3(1, -1f, 1)) * Matrix.CreateScale(0.5178f);
+                world = Matrix.CreateScale(new Vector3(1, -1f, 1)) * Matrix.CreateScale(0.5178f);
                 _state = 0;
                 animationMove.Start(TimeSpan.FromMilliseconds(400), 1);
                 animationMoveTrans.Start(TimeSpan.FromMilliseconds(800), 1);
@@ -139,7 +139,7 @@ namespace PowerDiamonds.Objects
             {
                 case 0:
                     {
-                        m = Matrix.CreateScale(new Vector3(1, -1f, 1)) * Matrix.CreateScale(0.5178f) * Matrix.CreateRotationX(MathHelper.ToRadians(-30 * animationMoveTrans.Position)) * Matrix.CreateTranslation(new Vector3(0, 20 * animationMoveTrans.Position, 0));
+                        world = Matrix.CreateScale(new Vector3(1, -1f, 1)) * Matrix.CreateScale(0.5178f) * Matrix.CreateRotationX(MathHelper.ToRadians(-30 * animationMoveTrans.Position)) * Matrix.CreateTranslation(new Vector3(0, 20 * animationMoveTrans.Position, 0));
                         animationMove.Update(gameTime);
                         if (!animationMove.Enabled)
                         {
@@ -154,7 +154,7 @@ namespace PowerDiamonds.Objects
                 case 1:
                     {
                         animationExplosion.Update(gameTime);
-                        m = Matrix.CreateScale(new Vector3(1, -1f, 1)) *
+                        world = Matrix.CreateScale(new Vector3(1, -1f, 1)) *
                             Matrix.CreateScale(0.5178f) *
                             Matrix.CreateRotationX(MathHelper.ToRadians(-30 * animationMoveTrans.Position)) *
                             Matrix.CreateTranslation(new Vector3(0, 20 * animationMoveTrans.Position, 0)) *
@@ -177,7 +177,7 @@ namespace PowerDiamonds.Objects
                 case 2:
                     {
                         animation.Update(gameTime);
-                        m = Matrix.CreateScale(new Vector3(1, -1f, 1)) * Matrix.CreateScale(0.5178f) * Matrix.CreateRotationX(MathHelper.ToRadians(-30 + 30 * animation.Position)) * Matrix.CreateTranslation(new Vector3(0, 20 - 20 * animation.Position, 0));
+                        world = Matrix.CreateScale(new Vector3(1, -1f, 1)) * Matrix.CreateScale(0.5178f) * Matrix.CreateRotationX(MathHelper.ToRadians(-30 + 30 * animation.Position)) * Matrix.CreateTranslation(new Vector3(0, 20 - 20 * animation.Position, 0));
                         if (!animation.Enabled)
                         {
                             _state = 3;

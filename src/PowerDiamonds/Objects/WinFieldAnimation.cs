@@ -20,7 +20,7 @@ namespace PowerDiamonds.Objects
 		SpriteFontText text;
 
 		int _state = -1;
-		int _m_state = -1;
+		int _moveState = -1;
 		TimeBasedAnimation animation = new TimeBasedAnimation();
 		TimeBasedAnimation animation_move = new TimeBasedAnimation();
 
@@ -80,7 +80,7 @@ namespace PowerDiamonds.Objects
 			this.text.AnimateValue (value, time);
 			this.animation.Start (TimeSpan.FromMilliseconds (1800), 1);
 			this._state = 0;
-			this._m_state = 0;
+			this._moveState = 0;
 
 			this.Visible = true;
 			this.text.Visible = true;
@@ -143,14 +143,14 @@ namespace PowerDiamonds.Objects
 			if (this.enabled) {
 				#region Move Window to top
 
-				switch (this._m_state) {
+				switch (this._moveState) {
 				case 0:
 					{
 						this.animation_move.Update (gameTime);
 
 						if (!this.animation_move.Enabled) {
 							this.animation_move.Start (TimeSpan.FromMilliseconds (50), 1);
-							this._m_state = 1;
+							this._moveState = 1;
 						} else {
 							TopLeft = new Vector2 (manager.ScreenRect.Width / 2 - Width / 2, 28 - 220 * this.animation_move.Position);
 						}
@@ -161,7 +161,7 @@ namespace PowerDiamonds.Objects
 						this.animation_move.Update (gameTime);
 
 						if (!this.animation_move.Enabled) {
-							this._m_state = 2;
+							this._moveState = 2;
 							this.animation_move.Start (TimeSpan.FromMilliseconds (50), -1);
 						} else {
 							TopLeft = new Vector2 (manager.ScreenRect.Width / 2 - Width / 2, 28 - 24 * this.animation_move.Position);
@@ -173,7 +173,7 @@ namespace PowerDiamonds.Objects
 						this.animation_move.Update (gameTime);
 
 						if (!this.animation_move.Enabled) {
-							this._m_state = -1;
+							this._moveState = -1;
 						} else {
 							TopLeft = new Vector2 (manager.ScreenRect.Width / 2 - Width / 2, 8 - 4 * this.animation_move.Position);
 						}

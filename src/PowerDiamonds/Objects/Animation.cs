@@ -105,7 +105,7 @@ namespace PowerDiamonds.Objects
                 animationIndex = ((int)(time * animationFramesPerSecond) % animationFrameCount);
                 totalAnimationFrames += (int)((time * animationFramesPerSecond) / AnimationFrameCount);
 
-                if (animationType == AnimationType.Once)
+                if (animationType == AnimationType.RunOnce)
                 {
                     Enabled = oldIndex <= animationIndex;
 

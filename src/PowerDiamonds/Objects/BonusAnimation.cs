@@ -57,7 +57,7 @@ namespace PowerDiamonds.Objects
 			InitPositions ();
 			this.aniType = type;
 
-			if (type == BonusAnimationType.Horizontally) {
+			if (type == BonusAnimationType.Horizontal) {
 				this.ani_move.Start (TimeSpan.FromMilliseconds (500), 1);
 			} else {
 				this.ani_rot.Start (TimeSpan.FromMilliseconds (500), 1);
@@ -72,7 +72,7 @@ namespace PowerDiamonds.Objects
 			}
 
 			switch (this.aniType) {
-			case BonusAnimationType.Horizontally:
+			case BonusAnimationType.Horizontal:
 				DoUpdateHorizontalAnimation (gameTime);
 				break;
 			default:
@@ -89,7 +89,7 @@ namespace PowerDiamonds.Objects
 			}
 
 			switch (this.aniType) {
-			case BonusAnimationType.Horizontally:
+			case BonusAnimationType.Horizontal:
 				DoDrawHorizontalAnimation(spriteBatch);
 				break;
 			default:
@@ -177,7 +177,7 @@ namespace PowerDiamonds.Objects
 						if (i == 2) DrawShine (spriteBatch, 0);
 						break;
 					case 3:
-						if (i == 2) DrawBonusConntected (spriteBatch, 0);
+						if (i == 2) DrawBonusConnected (spriteBatch, 0);
 						if (i == 2) DrawShine (spriteBatch, 0);
 						break;
 					case 4:
@@ -244,7 +244,7 @@ namespace PowerDiamonds.Objects
 				rot, center, 1, SpriteEffects.None, 0.0f);
 		}
 
-		protected void DrawBonusConntected(SpriteBatch spriteBatch, float rot)
+		protected void DrawBonusConnected(SpriteBatch spriteBatch, float rot)
 		{
 			Vector2 center = new Vector2 (this.sheetAnimation.SourceRectangle (0).Width / 2, this.sheetAnimation.SourceRectangle (0).Height / 2);
 

@@ -1,3 +1,9 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using RENNONEX.Core.Animation;
+using RENNONEX.Core.SpriteBatchExt;
+
 namespace PowerDiamonds.Core.Particles
 {
 	public class Particle
@@ -5,30 +11,30 @@ namespace PowerDiamonds.Core.Particles
 		#region Fields
 
 		private bool enabled = false;
-		private RENNONEX.Core.Animation.TimeBasedAnimation animationLifeTime = new RENNONEX.Core.Animation.TimeBasedAnimation();
-		private RENNONEX.Core.Animation.TimeBasedAnimation animationFade = new RENNONEX.Core.Animation.TimeBasedAnimation();
-		private Microsoft.Xna.Framework.Color color;
+		private TimeBasedAnimation animationLifeTime = new TimeBasedAnimation();
+		private TimeBasedAnimation animationFade = new TimeBasedAnimation();
+		private Color color;
 		private float scale = 1f;
-		internal Microsoft.Xna.Framework.Vector2 position = Microsoft.Xna.Framework.Vector2.Zero;
+		internal Vector2 position = Vector2.Zero;
 		private int state = 0;
 		private float fade = 0f;
-		private System.TimeSpan delta = System.TimeSpan.Zero;
-		private System.TimeSpan delay = System.TimeSpan.Zero;
+		private TimeSpan delta = TimeSpan.Zero;
+		private TimeSpan delay = TimeSpan.Zero;
 
 		/// <summary>
 		/// Texture to be used when rendering
 		/// </summary>
-		public Microsoft.Xna.Framework.Graphics.Texture2D Texture = null;
+		public Texture2D Texture = null;
 
 		/// <summary>
 		/// The lifetime of the emission.
 		/// </summary>
-		public System.TimeSpan LifeTime = System.TimeSpan.FromSeconds(1);
+		public TimeSpan LifeTime = TimeSpan.FromSeconds(1);
 
 		/// <summary>
 		/// The constant velocity of the particle.
 		/// </summary>
-		public Microsoft.Xna.Framework.Vector2 Speed = Microsoft.Xna.Framework.Vector2.Zero;
+		public Vector2 Speed = Vector2.Zero;
 
 		/// <summary>
 		/// The constant gravity to apply to the vertical velocity.
@@ -58,22 +64,22 @@ namespace PowerDiamonds.Core.Particles
 		/// <summary>
 		/// Color of the particle at birth
 		/// </summary>
-		public Microsoft.Xna.Framework.Color BirthColor = Microsoft.Xna.Framework.Color.Yellow;
+		public Color BirthColor = Color.Yellow;
 
 		/// <summary>
 		/// Color of the particle when it dies
 		/// </summary>
-		public Microsoft.Xna.Framework.Color DeathColor = Microsoft.Xna.Framework.Color.Red;
+		public Color DeathColor = Color.Red;
 
 		/// <summary>
 		/// Particle position
 		/// </summary>
-		public Microsoft.Xna.Framework.Vector2 Position = Microsoft.Xna.Framework.Vector2.Zero;
+		public Vector2 Position = Vector2.Zero;
 
 		/// <summary>
 		/// Particle origin
 		/// </summary>
-		public Microsoft.Xna.Framework.Vector2 Origin = Microsoft.Xna.Framework.Vector2.Zero;
+		public Vector2 Origin = Vector2.Zero;
 
 		/// <summary>
 		/// Keep the particle alive an loop it when it dies
@@ -92,21 +98,21 @@ namespace PowerDiamonds.Core.Particles
 			get { return enabled; }
 		}
 
-		public virtual void StartAt(System.TimeSpan time)
+		public virtual void StartAt(TimeSpan time)
 		{
 			position = this.Position;
 			delay = time;
-			delta = System.TimeSpan.Zero;
+			delta = TimeSpan.Zero;
 			color = BirthColor;
 			scale = BirthScale;
 			fade = 0;
 			state = 0;
 			animationLifeTime.Start(LifeTime, 1);
-			animationFade.Start(System.TimeSpan.FromMilliseconds(50), 1);
+			animationFade.Start(TimeSpan.FromMilliseconds(50), 1);
 			enabled = true;
 		}
 
-		public void Update(Microsoft.Xna.Framework.GameTime gameTime)
+		public void Update(GameTime gameTime)
 		{
 			if (enabled)
 			{
@@ -140,30 +146,30 @@ namespace PowerDiamonds.Core.Particles
 				position.Y -= Gravity;
 				if (BirthColor != DeathColor)
 				{
-					color = Microsoft.Xna.Framework.Color.Lerp(BirthColor, DeathColor, animationLifeTime.Position);
+					color = Color.Lerp(BirthColor, DeathColor, animationLifeTime.Position);
 				}
 				if (BirthScale != DeathScale)
 				{
-					scale = Microsoft.Xna.Framework.MathHelper.SmoothStep(BirthScale, DeathScale, animationLifeTime.Position);
+					scale = MathHelper.SmoothStep(BirthScale, DeathScale, animationLifeTime.Position);
 				}
 
 				// When the animation is off, start death animation
 				if (!animationLifeTime.Enabled && state == 0)
 				{
 					state = 1;
-					animationFade.Start(System.TimeSpan.FromMilliseconds(400), -1);
+					animationFade.Start(TimeSpan.FromMilliseconds(400), -1);
 				}
 				DoUpdate(gameTime);
 			}
 		}
 
-		public void Draw(Microsoft.Xna.Framework.Graphics.SpriteBatch batch, float opacity)
+		public void Draw(SpriteBatch batch, float opacity)
 		{
 			if (enabled)
 			{
 				if (BatchDraw)
 				{
-					RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, Microsoft.Xna.Framework.Graphics.BlendState.Additive);
+					SpriteBatchExtension.Begin(batch, SpriteSortMode.Deferred, BlendState.Additive);
 				}
 
 				this.DoDraw(batch, opacity, color * fade * opacity, scale);
@@ -173,17 +179,17 @@ namespace PowerDiamonds.Core.Particles
 			}
 		}
 
-		protected virtual void DoDraw(Microsoft.Xna.Framework.Graphics.SpriteBatch batch, float opacity,
-			Microsoft.Xna.Framework.Color color, float scale)
+		protected virtual void DoDraw(SpriteBatch batch, float opacity,
+			Color color, float scale)
 		{
 			if (enabled)
 			{
-				batch.Draw(Texture, position + new Microsoft.Xna.Framework.Vector2(Texture.Width / 2, Texture.Height / 2), null, color, Microsoft.Xna.Framework.MathHelper.SmoothStep(StartRotation, DeathRotation, animationLifeTime.Position), 
-					new Microsoft.Xna.Framework.Vector2(Texture.Width / 2, Texture.Height / 2), scale, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0);
+				batch.Draw(Texture, position + new Vector2(Texture.Width / 2, Texture.Height / 2), null, color, MathHelper.SmoothStep(StartRotation, DeathRotation, animationLifeTime.Position), 
+					new Vector2(Texture.Width / 2, Texture.Height / 2), scale, SpriteEffects.None, 0);
 			}
 		}
 
-		protected virtual void DoUpdate(Microsoft.Xna.Framework.GameTime gameTime)
+		protected virtual void DoUpdate(GameTime gameTime)
 		{
 		}
 	}

@@ -1,17 +1,27 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using RENNONEX.Core.Interfaces;
+using RENNONEX.Core.RNG;
+using RENNONEX.Core.SpriteBatchExt;
+using RENNONEX.Core.Widgets;
+
 namespace PowerDiamonds.Core.Particles
 {
-	public class ParticleExplosion : RENNONEX.Core.Widgets.Widget
+	public class ParticleExplosion : Widget
 	{
 		#region Fields
 
 		private bool enabled = false;
-		private Microsoft.Xna.Framework.Graphics.Texture2D textureParticle = null;
-		private System.Collections.Generic.List<Particle> items = new System.Collections.Generic.List<Particle>();
+		private Texture2D textureParticle = null;
+		private List<Particle> items = new List<Particle>();
 		public string ParticleTextureName = "Core/Textures/particlestar";
 
 		#endregion
 
-		public ParticleExplosion(RENNONEX.Core.Interfaces.IWidgetManager manager, RENNONEX.Core.Interfaces.IWidget parent) 
+		public ParticleExplosion(IWidgetManager manager, IWidget parent) 
 			: base(manager, parent)
 		{
 		}
@@ -28,11 +38,11 @@ namespace PowerDiamonds.Core.Particles
 			items.Clear();
 		}
 
-		protected Microsoft.Xna.Framework.Vector2 RandomVector(out int angle)
+		protected Vector2 RandomVector(out int angle)
 		{
-			angle = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, 360);
-			var length = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(10, 30);
-			return new Microsoft.Xna.Framework.Vector2((float)System.Math.Cos(Microsoft.Xna.Framework.MathHelper.ToRadians(angle)) * length, (float)System.Math.Sin(Microsoft.Xna.Framework.MathHelper.ToRadians(angle)) * length);
+			angle = CasinoRNG.GetNumberRange(0, 360);
+			var length = CasinoRNG.GetNumberRange(10, 30);
+			return new Vector2((float)Math.Cos(MathHelper.ToRadians(angle)) * length, (float)Math.Sin(MathHelper.ToRadians(angle)) * length);
 		}
 
 		protected void CreateParticles()
@@ -41,21 +51,21 @@ namespace PowerDiamonds.Core.Particles
 			{
 				var particle = new Particle();
 				particle.Texture = textureParticle;
-				particle.Position = new Microsoft.Xna.Framework.Vector2(
-					RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(600, 640),
-					RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(200, 220)
+				particle.Position = new Vector2(
+					CasinoRNG.GetNumberRange(600, 640),
+					CasinoRNG.GetNumberRange(200, 220)
 					);
 				int angle = 0;
 				particle.Speed = RandomVector(out angle);
 				particle.Gravity = 0;
-				particle.BirthColor = Microsoft.Xna.Framework.Color.White;
-				particle.DeathColor = Microsoft.Xna.Framework.Color.White;
-				particle.BirthScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(2, 40) / 10;
-				particle.DeathScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(4, 60) / 10;
-				particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(angle);
-				particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(angle);
-				particle.LifeTime = System.TimeSpan.FromSeconds(2);
-				particle.StartAt(System.TimeSpan.Zero);
+				particle.BirthColor = Color.White;
+				particle.DeathColor = Color.White;
+				particle.BirthScale = (float)CasinoRNG.GetNumberRange(2, 40) / 10;
+				particle.DeathScale = (float)CasinoRNG.GetNumberRange(4, 60) / 10;
+				particle.StartRotation = MathHelper.ToRadians(angle);
+				particle.DeathRotation = MathHelper.ToRadians(angle);
+				particle.LifeTime = TimeSpan.FromSeconds(2);
+				particle.StartAt(TimeSpan.Zero);
 				items.Add(particle);
 			}
 		}
@@ -64,128 +74,128 @@ namespace PowerDiamonds.Core.Particles
 		{
 			var particle = new Particle();
 			particle.Texture = textureParticle;
-			particle.Position = new Microsoft.Xna.Framework.Vector2(228f, 380f);
-			particle.Speed = Microsoft.Xna.Framework.Vector2.Zero;
+			particle.Position = new Vector2(228f, 380f);
+			particle.Speed = Vector2.Zero;
 			particle.Gravity = 0;
-			particle.BirthColor = Microsoft.Xna.Framework.Color.White;
-			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			particle.StartAt(System.TimeSpan.Zero);
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.Zero);
 			items.Add(particle);
 
 			particle = new Particle();
 			particle.Texture = textureParticle;
-			particle.Position = new Microsoft.Xna.Framework.Vector2(1061f, 425f);
-			particle.Speed = Microsoft.Xna.Framework.Vector2.Zero;
+			particle.Position = new Vector2(1061f, 425f);
+			particle.Speed = Vector2.Zero;
 			particle.Gravity = 0;
-			particle.BirthColor = Microsoft.Xna.Framework.Color.White;
-			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			particle.StartAt(System.TimeSpan.Zero);
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.Zero);
 			items.Add(particle);
 
 			particle = new Particle();
 			particle.Texture = textureParticle;
-			particle.Position = new Microsoft.Xna.Framework.Vector2(420f, 352f);
-			particle.Speed = Microsoft.Xna.Framework.Vector2.Zero;
+			particle.Position = new Vector2(420f, 352f);
+			particle.Speed = Vector2.Zero;
 			particle.Gravity = 0;
-			particle.BirthColor = Microsoft.Xna.Framework.Color.White;
-			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			particle.StartAt(System.TimeSpan.FromMilliseconds(200));
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.FromMilliseconds(200));
 			items.Add(particle);
 
 			particle = new Particle();
 			particle.Texture = textureParticle;
-			particle.Position = new Microsoft.Xna.Framework.Vector2(703f, 428f);
-			particle.Speed = Microsoft.Xna.Framework.Vector2.Zero;
+			particle.Position = new Vector2(703f, 428f);
+			particle.Speed = Vector2.Zero;
 			particle.Gravity = 0;
-			particle.BirthColor = Microsoft.Xna.Framework.Color.White;
-			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			particle.StartAt(System.TimeSpan.FromMilliseconds(200));
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.FromMilliseconds(200));
 			items.Add(particle);
 
 			particle = new Particle();
 			particle.Texture = textureParticle;
-			particle.Position = new Microsoft.Xna.Framework.Vector2(320f, 194f);
-			particle.Speed = Microsoft.Xna.Framework.Vector2.Zero;
+			particle.Position = new Vector2(320f, 194f);
+			particle.Speed = Vector2.Zero;
 			particle.Gravity = 0;
-			particle.BirthColor = Microsoft.Xna.Framework.Color.White;
-			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			particle.StartAt(System.TimeSpan.Zero);
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.Zero);
 			items.Add(particle);
 
 			particle = new Particle();
 			particle.Texture = textureParticle;
-			particle.Position = new Microsoft.Xna.Framework.Vector2(675f, 230f);
-			particle.Speed = Microsoft.Xna.Framework.Vector2.Zero;
+			particle.Position = new Vector2(675f, 230f);
+			particle.Speed = Vector2.Zero;
 			particle.Gravity = 0;
-			particle.BirthColor = Microsoft.Xna.Framework.Color.White;
-			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			particle.StartAt(System.TimeSpan.Zero);
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.Zero);
 			items.Add(particle);
 
 			particle = new Particle();
 			particle.Texture = textureParticle;
-			particle.Position = new Microsoft.Xna.Framework.Vector2(488f, 171f);
-			particle.Speed = Microsoft.Xna.Framework.Vector2.Zero;
+			particle.Position = new Vector2(488f, 171f);
+			particle.Speed = Vector2.Zero;
 			particle.Gravity = 0;
-			particle.BirthColor = Microsoft.Xna.Framework.Color.White;
-			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			particle.StartAt(System.TimeSpan.FromMilliseconds(200));
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.FromMilliseconds(200));
 			items.Add(particle);
 
 			particle = new Particle();
 			particle.Texture = textureParticle;
-			particle.Position = new Microsoft.Xna.Framework.Vector2(954f, 155f);
-			particle.Speed = Microsoft.Xna.Framework.Vector2.Zero;
+			particle.Position = new Vector2(954f, 155f);
+			particle.Speed = Vector2.Zero;
 			particle.Gravity = 0;
-			particle.BirthColor = Microsoft.Xna.Framework.Color.White;
-			particle.DeathColor = Microsoft.Xna.Framework.Color.White;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
 			particle.BirthScale = 2.4f;
 			particle.DeathScale = 2.4f;
-			particle.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(20);
-			particle.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(40);
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			particle.StartAt(System.TimeSpan.FromMilliseconds(200));
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.FromMilliseconds(200));
 			items.Add(particle);
 		}
 
-		public override void LoadContent(Microsoft.Xna.Framework.Content.ContentManager content)
+		public override void LoadContent(ContentManager content)
 		{
-			textureParticle = content.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(this.ParticleTextureName);
+			textureParticle = content.Load<Texture2D>(this.ParticleTextureName);
 			base.LoadContent(content);
 		}
 
@@ -195,11 +205,11 @@ namespace PowerDiamonds.Core.Particles
 			base.UnLoadContent();
 		}
 
-		public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+		public override void Update(GameTime gameTime)
 		{
 			if (enabled)
 			{
-				var results = new System.Collections.Generic.List<Particle>();
+				var results = new List<Particle>();
 				for (var i = 0; i < items.Count; i++)
 				{
 					items[i].Update(gameTime);
@@ -215,11 +225,11 @@ namespace PowerDiamonds.Core.Particles
 			base.Update(gameTime);
 		}
 
-		public override void Draw(Microsoft.Xna.Framework.Graphics.SpriteBatch batch)
+		public override void Draw(SpriteBatch batch)
 		{
 			if (enabled)
 			{
-				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, Microsoft.Xna.Framework.Graphics.BlendState.Additive);
+				SpriteBatchExtension.Begin(batch, SpriteSortMode.Deferred, BlendState.Additive);
 				try
 				{
 					for (var i = 0; i < items.Count; i++)
@@ -234,11 +244,11 @@ namespace PowerDiamonds.Core.Particles
 			}
 		}
 
-		public void DrawEx(Microsoft.Xna.Framework.Graphics.SpriteBatch batch, Microsoft.Xna.Framework.Graphics.DepthStencilState state)
+		public void DrawEx(SpriteBatch batch, DepthStencilState state)
 		{
 			if (enabled)
 			{
-				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.BlendState.Additive, null, state, null);
+				SpriteBatchExtension.Begin(batch, SpriteSortMode.Immediate, BlendState.Additive, null, state, null);
 				try
 				{
 					for (var i = 0; i < items.Count; i++)

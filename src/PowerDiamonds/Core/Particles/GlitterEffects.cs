@@ -1,61 +1,71 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using RENNONEX.Core.Interfaces;
+using RENNONEX.Core.RNG;
+using RENNONEX.Core.SpriteBatchExt;
+using RENNONEX.Core.Widgets;
+
 namespace PowerDiamonds.Core.Particles
 {
-	public class GlitterEffects : RENNONEX.Core.Widgets.Widget
+	public class GlitterEffects : Widget
 	{
 		#region Fields
 
 		private bool enabled = false;
-		private Microsoft.Xna.Framework.Graphics.Texture2D textureParticle = null;
-		private Microsoft.Xna.Framework.Graphics.Texture2D textureParticle2 = null;
-		private Microsoft.Xna.Framework.Color color;
-		private System.Collections.Generic.List<Particle> items = new System.Collections.Generic.List<Particle>();
+		private Texture2D textureParticle = null;
+		private Texture2D textureParticle2 = null;
+		private Color color;
+		private List<Particle> items = new List<Particle>();
 		
 		public string ParticleTextureName = "Core/Textures/particlestar";
 		public bool AutoEmit = true;
 
 		#endregion
 
-		public GlitterEffects(RENNONEX.Core.Interfaces.IWidgetManager manager, RENNONEX.Core.Interfaces.IWidget parent) 
+		public GlitterEffects(IWidgetManager manager, IWidget parent) 
 			: base(manager, parent)
 		{
 		}
 
-		public void AddStillLoop(Microsoft.Xna.Framework.Vector2 position, System.TimeSpan delay, Microsoft.Xna.Framework.Color color)
+		public void AddStillLoop(Vector2 position, TimeSpan delay, Color color)
 		{
 			var particle = new Particle();
 			particle.Texture = textureParticle2;
 			particle.BirthColor = color;
 			particle.DeathColor = color;
-			particle.BirthScale = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(20, 100) / 100f;
+			particle.BirthScale = CasinoRNG.GetNumberRange(20, 100) / 100f;
 			particle.DeathScale = particle.BirthScale;
 			particle.Loop = true;
 			particle.Position = position;
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(400, 800));
+			particle.LifeTime = TimeSpan.FromMilliseconds(CasinoRNG.GetNumberRange(400, 800));
 			particle.StartAt(delay);
 			items.Add(particle);
 		}
 
-		public void AddRandomFlow(Microsoft.Xna.Framework.Color color)
+		public void AddRandomFlow(Color color)
 		{
 			this.color = color;
 			var particle = new Particle();
 			particle.Texture = textureParticle;
 			particle.BirthColor = color;
 			particle.DeathColor = particle.BirthColor;
-			particle.BirthScale = RENNONEX.Core.RNG.CasinoRNG.GetNumber(5, 25) / 100f;
-			particle.DeathScale = RENNONEX.Core.RNG.CasinoRNG.GetNumber(5, 25) / 100f;
+			particle.BirthScale = CasinoRNG.GetNumber(5, 25) / 100f;
+			particle.DeathScale = CasinoRNG.GetNumber(5, 25) / 100f;
 			particle.Gravity = 1.3f;
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(3000, 6000));
+			particle.LifeTime = TimeSpan.FromMilliseconds(CasinoRNG.GetNumberRange(3000, 6000));
 			particle.Loop = false;
-			particle.Position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(-100, 1300), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, 800));
-			particle.StartAt(System.TimeSpan.Zero);
+			particle.Position = new Vector2(CasinoRNG.GetNumberRange(-100, 1300), CasinoRNG.GetNumberRange(0, 800));
+			particle.StartAt(TimeSpan.Zero);
 			items.Add(particle);
 		}
 
-		public void AddAreaGlitter(Microsoft.Xna.Framework.Rectangle area, Microsoft.Xna.Framework.Color color)
+		public void AddAreaGlitter(Rectangle area, Color color)
 		{
-			var position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(area.X, area.X + area.Width + 5), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(area.Y - 15, area.Y + area.Height + 5));
-			AddStillLoop(position, System.TimeSpan.FromMilliseconds(100), color);
+			var position = new Vector2(CasinoRNG.GetNumberRange(area.X, area.X + area.Width + 5), CasinoRNG.GetNumberRange(area.Y - 15, area.Y + area.Height + 5));
+			AddStillLoop(position, TimeSpan.FromMilliseconds(100), color);
 		}
 
 		public void Start()
@@ -69,10 +79,10 @@ namespace PowerDiamonds.Core.Particles
 			items.Clear();
 		}
 
-		public override void LoadContent(Microsoft.Xna.Framework.Content.ContentManager content)
+		public override void LoadContent(ContentManager content)
 		{
-			textureParticle = content.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(this.ParticleTextureName);
-			textureParticle2 = content.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Core/Textures/particlestar");
+			textureParticle = content.Load<Texture2D>(this.ParticleTextureName);
+			textureParticle2 = content.Load<Texture2D>("Core/Textures/particlestar");
 			base.LoadContent(content);
 		}
 
@@ -83,11 +93,11 @@ namespace PowerDiamonds.Core.Particles
 			base.UnLoadContent();
 		}
 
-		public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+		public override void Update(GameTime gameTime)
 		{
 			if (enabled)
 			{
-				var results = new System.Collections.Generic.List<Particle>();
+				var results = new List<Particle>();
 				for (var i = 0; i < items.Count; i++)
 				{
 					items[i].Update(gameTime);
@@ -110,7 +120,7 @@ namespace PowerDiamonds.Core.Particles
 			base.Update(gameTime);
 		}
 
-		public override void Draw(Microsoft.Xna.Framework.Graphics.SpriteBatch batch)
+		public override void Draw(SpriteBatch batch)
 		{
 			if (enabled)
 			{				
@@ -121,11 +131,11 @@ namespace PowerDiamonds.Core.Particles
 			}
 		}
 
-		public void DrawEx(Microsoft.Xna.Framework.Graphics.SpriteBatch batch, Microsoft.Xna.Framework.Graphics.DepthStencilState state)
+		public void DrawEx(SpriteBatch batch, DepthStencilState state)
 		{
 			if (enabled)
 			{
-				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.BlendState.Additive, null, state, null);
+				SpriteBatchExtension.Begin(batch, SpriteSortMode.Immediate, BlendState.Additive, null, state, null);
 				try
 				{
 					for (var i = 0; i < items.Count; i++)
@@ -148,16 +158,16 @@ namespace PowerDiamonds.Core.Particles
 	}
 
 
-	public class GlitterEffects2 : RENNONEX.Core.Widgets.Widget
+	public class GlitterEffects2 : Widget
 	{
 		#region Fields
 
 		private bool enabled = false;
-		private Microsoft.Xna.Framework.Graphics.Texture2D textureParticle = null;
-		private System.Collections.Generic.List<Particle> items = new System.Collections.Generic.List<Particle>();
+		private Texture2D textureParticle = null;
+		private List<Particle> items = new List<Particle>();
 
-		public Microsoft.Xna.Framework.Rectangle Area = Microsoft.Xna.Framework.Rectangle.Empty;
-		private Microsoft.Xna.Framework.Color color;
+		public Rectangle Area = Rectangle.Empty;
+		private Color color;
 		private int emittercount;
 		public int MaxEmitter = 0;
 
@@ -168,14 +178,14 @@ namespace PowerDiamonds.Core.Particles
 			get { return enabled; }
 		}
 
-		public event System.EventHandler OnFinished;
+		public event EventHandler OnFinished;
 
-		public GlitterEffects2(RENNONEX.Core.Interfaces.IWidgetManager manager, RENNONEX.Core.Interfaces.IWidget parent) 
+		public GlitterEffects2(IWidgetManager manager, IWidget parent) 
 			: base(manager, parent)
 		{
 		}
 
-		public void AddAreaGlitter(Microsoft.Xna.Framework.Color color)
+		public void AddAreaGlitter(Color color)
 		{
 			Particle particle = new Particle();
 			particle.Texture = textureParticle;
@@ -184,11 +194,11 @@ namespace PowerDiamonds.Core.Particles
 			particle.BirthScale = 0.4f;
 			particle.DeathScale = 0.4f;
 			particle.Gravity = -0.6f;
-			particle.Speed = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRangeF(-240, 230), 0);
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(200, 1000));
+			particle.Speed = new Vector2(CasinoRNG.GetNumberRangeF(-240, 230), 0);
+			particle.LifeTime = TimeSpan.FromMilliseconds(CasinoRNG.GetNumberRange(200, 1000));
 			particle.Loop = false;
-			particle.Position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.X, Area.X + Area.Width + 5), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.Y - 10, Area.Y + Area.Height));
-			particle.StartAt(System.TimeSpan.Zero);
+			particle.Position = new Vector2(CasinoRNG.GetNumberRange(Area.X, Area.X + Area.Width + 5), CasinoRNG.GetNumberRange(Area.Y - 10, Area.Y + Area.Height));
+			particle.StartAt(TimeSpan.Zero);
 			items.Add(particle);
 
 			particle = new Particle();
@@ -198,11 +208,11 @@ namespace PowerDiamonds.Core.Particles
 			particle.BirthScale = 0.4f;
 			particle.DeathScale = 0.4f;
 			particle.Gravity = -0.6f;
-			particle.Speed = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRangeF(-190, 180), 0);
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(200, 1000));
+			particle.Speed = new Vector2(CasinoRNG.GetNumberRangeF(-190, 180), 0);
+			particle.LifeTime = TimeSpan.FromMilliseconds(CasinoRNG.GetNumberRange(200, 1000));
 			particle.Loop = false;
-			particle.Position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.X, Area.X + Area.Width), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.Y, Area.Y + Area.Height));
-			particle.StartAt(System.TimeSpan.Zero);
+			particle.Position = new Vector2(CasinoRNG.GetNumberRange(Area.X, Area.X + Area.Width), CasinoRNG.GetNumberRange(Area.Y, Area.Y + Area.Height));
+			particle.StartAt(TimeSpan.Zero);
 			items.Add(particle);
 
 			this.color = color;
@@ -213,11 +223,11 @@ namespace PowerDiamonds.Core.Particles
 			particle.BirthScale = 0.55f;
 			particle.DeathScale = 0.55f;
 			particle.Gravity = -0.6f;
-			particle.Speed = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRangeF(-240, 230), 0);
-			particle.LifeTime = System.TimeSpan.FromMilliseconds(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(200, 1000));
+			particle.Speed = new Vector2(CasinoRNG.GetNumberRangeF(-240, 230), 0);
+			particle.LifeTime = TimeSpan.FromMilliseconds(CasinoRNG.GetNumberRange(200, 1000));
 			particle.Loop = false;
-			particle.Position = new Microsoft.Xna.Framework.Vector2(RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.X, Area.X + Area.Width + 5), RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(Area.Y - 10, Area.Y + Area.Height));
-			particle.StartAt(System.TimeSpan.Zero);
+			particle.Position = new Vector2(CasinoRNG.GetNumberRange(Area.X, Area.X + Area.Width + 5), CasinoRNG.GetNumberRange(Area.Y - 10, Area.Y + Area.Height));
+			particle.StartAt(TimeSpan.Zero);
 			items.Add(particle);
 		}
 
@@ -233,9 +243,9 @@ namespace PowerDiamonds.Core.Particles
 			items.Clear();
 		}
 
-		public override void LoadContent(Microsoft.Xna.Framework.Content.ContentManager content)
+		public override void LoadContent(ContentManager content)
 		{
-			textureParticle = content.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Core/Textures/particlestar");
+			textureParticle = content.Load<Texture2D>("Core/Textures/particlestar");
 			base.LoadContent(content);
 		}
 
@@ -245,11 +255,11 @@ namespace PowerDiamonds.Core.Particles
 			base.UnLoadContent();
 		}
 
-		public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+		public override void Update(GameTime gameTime)
 		{
 			if (enabled)
 			{
-				var results = new System.Collections.Generic.List<Particle>();
+				var results = new List<Particle>();
 				for (var i = 0; i < items.Count; i++)
 				{
 					items[i].Update(gameTime);
@@ -275,19 +285,19 @@ namespace PowerDiamonds.Core.Particles
 				enabled = items.Count > 0;
 				if (!enabled && OnFinished != null)
 				{
-					this.OnFinished(this, System.EventArgs.Empty);
+					this.OnFinished(this, EventArgs.Empty);
 				}
 			}
 			base.Update(gameTime);
 		}
 
-		public void DrawEx(Microsoft.Xna.Framework.Graphics.SpriteBatch batch, bool batchdraw)
+		public void DrawEx(SpriteBatch batch, bool batchdraw)
 		{
 			if (enabled)
 			{
 				if (batchdraw)
 				{
-					RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, Microsoft.Xna.Framework.Graphics.BlendState.Additive);
+					SpriteBatchExtension.Begin(batch, SpriteSortMode.Deferred, BlendState.Additive);
 				}
 				
 				try
@@ -305,11 +315,11 @@ namespace PowerDiamonds.Core.Particles
 			}
 		}
 
-		public override void Draw(Microsoft.Xna.Framework.Graphics.SpriteBatch batch)
+		public override void Draw(SpriteBatch batch)
 		{
 			if (enabled)
 			{
-				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, Microsoft.Xna.Framework.Graphics.BlendState.Additive);
+				SpriteBatchExtension.Begin(batch, SpriteSortMode.Deferred, BlendState.Additive);
 				try
 				{
 					for (var i = 0; i < items.Count; i++)
@@ -324,11 +334,11 @@ namespace PowerDiamonds.Core.Particles
 			}
 		}
 
-		public void DrawEx(Microsoft.Xna.Framework.Graphics.SpriteBatch batch, Microsoft.Xna.Framework.Graphics.DepthStencilState state)
+		public void DrawEx(SpriteBatch batch, DepthStencilState state)
 		{
 			if (enabled)
 			{
-				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.BlendState.Additive, null, state, null);
+				SpriteBatchExtension.Begin(batch, SpriteSortMode.Immediate, BlendState.Additive, null, state, null);
 				try
 				{
 					for (var i = 0; i < items.Count; i++)

@@ -20,7 +20,7 @@ namespace PowerDiamonds.Objects
 		SpriteFontText text;
 
 		int _state = -1;
-		int _m_state = -1;
+		int _moveState = -1;
 		TimeBasedAnimation animation = new TimeBasedAnimation();
 		TimeBasedAnimation animation_move = new TimeBasedAnimation();
 
@@ -59,7 +59,7 @@ namespace PowerDiamonds.Objects
 			TopLeft = Vector2.Zero;
 			this.text.TopLeft = Position + new Vector2 (546, 56);
 
-			TopLeft = new Vector2 ((int)(manager.ScreenRect.Width / 2 - Width / 2), -192);
+			TopLeft = new Vector2 (manager.ScreenRect.Width / 2 - Width / 2, -192);
 
 			base.AfterLoadContent ();
 		}
@@ -80,7 +80,7 @@ namespace PowerDiamonds.Objects
 			this.text.AnimateValue (value, time);
 			this.animation.Start (TimeSpan.FromMilliseconds (1800), 1);
 			this._state = 0;
-			this._m_state = 0;
+			this._moveState = 0;
 
 			this.Visible = true;
 			this.text.Visible = true;
@@ -131,7 +131,7 @@ namespace PowerDiamonds.Objects
 
 				SpriteBatchExtension.Begin (spriteBatch, SpriteSortMode.Immediate, BlendState.Additive, null, this.stencilTexture, null, this.alphaEffect);
 				try {
-					spriteBatch.Draw (this.sheet.Texture, Position - new Vector2 (500, 0) + new Vector2 (1400, 0) * (float)this.animation.Position, this.sheet.SourceRectangle (1), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+					spriteBatch.Draw (this.sheet.Texture, Position - new Vector2 (500, 0) + new Vector2 (1400, 0) * this.animation.Position, this.sheet.SourceRectangle (1), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
 				} finally {
 					spriteBatch.End ();
 				}
@@ -143,16 +143,16 @@ namespace PowerDiamonds.Objects
 			if (this.enabled) {
 				#region Move Window to top
 
-				switch (this._m_state) {
+				switch (this._moveState) {
 				case 0:
 					{
 						this.animation_move.Update (gameTime);
 
 						if (!this.animation_move.Enabled) {
 							this.animation_move.Start (TimeSpan.FromMilliseconds (50), 1);
-							this._m_state = 1;
+							this._moveState = 1;
 						} else {
-							TopLeft = new Vector2 ((int)(manager.ScreenRect.Width / 2 - Width / 2), 28 - 220 * (float)this.animation_move.Position);
+							TopLeft = new Vector2 (manager.ScreenRect.Width / 2 - Width / 2, 28 - 220 * this.animation_move.Position);
 						}
 					}
 					break;
@@ -161,10 +161,10 @@ namespace PowerDiamonds.Objects
 						this.animation_move.Update (gameTime);
 
 						if (!this.animation_move.Enabled) {
-							this._m_state = 2;
+							this._moveState = 2;
 							this.animation_move.Start (TimeSpan.FromMilliseconds (50), -1);
 						} else {
-							TopLeft = new Vector2 ((int)(manager.ScreenRect.Width / 2 - Width / 2), 28 - 24 * (float)this.animation_move.Position);
+							TopLeft = new Vector2 (manager.ScreenRect.Width / 2 - Width / 2, 28 - 24 * this.animation_move.Position);
 						}
 					}
 					break;
@@ -173,9 +173,9 @@ namespace PowerDiamonds.Objects
 						this.animation_move.Update (gameTime);
 
 						if (!this.animation_move.Enabled) {
-							this._m_state = -1;
+							this._moveState = -1;
 						} else {
-							TopLeft = new Vector2 ((int)(manager.ScreenRect.Width / 2 - Width / 2), 8 - 4 * (float)this.animation_move.Position);
+							TopLeft = new Vector2 (manager.ScreenRect.Width / 2 - Width / 2, 8 - 4 * this.animation_move.Position);
 						}
 					}
 					break;

@@ -1,17 +1,27 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using RENNONEX.Core.Interfaces;
+using RENNONEX.Core.RNG;
+using RENNONEX.Core.SpriteBatchExt;
+using RENNONEX.Core.Widgets;
+
 namespace PowerDiamonds.Core.Particles
 {
-	public class ParticleExplosion : RENNONEX.Core.Widgets.Widget
+	public class ParticleExplosion : Widget
 	{
 		#region Fields
 
 		private bool enabled = false;
-		private Microsoft.Xna.Framework.Graphics.Texture2D textureParticle = null;
-		private System.Collections.Generic.List<Particle> items = new System.Collections.Generic.List<Particle>();
+		private Texture2D textureParticle = null;
+		private List<Particle> items = new List<Particle>();
 		public string ParticleTextureName = "Core/Textures/particlestar";
 
 		#endregion
 
-		public ParticleExplosion(RENNONEX.Core.Interfaces.IWidgetManager manager, RENNONEX.Core.Interfaces.IWidget parent) 
+		public ParticleExplosion(IWidgetManager manager, IWidget parent) 
 			: base(manager, parent)
 		{
 		}
@@ -28,164 +38,164 @@ namespace PowerDiamonds.Core.Particles
 			items.Clear();
 		}
 
-		protected Microsoft.Xna.Framework.Vector2 RandomVector(out int angle)
+		protected Vector2 RandomVector(out int angle)
 		{
-			angle = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(0, 360);
-			var length = RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(10, 30);
-			return new Microsoft.Xna.Framework.Vector2((float)System.Math.Cos(Microsoft.Xna.Framework.MathHelper.ToRadians(angle)) * length, (float)System.Math.Sin(Microsoft.Xna.Framework.MathHelper.ToRadians(angle)) * length);
+			angle = CasinoRNG.GetNumberRange(0, 360);
+			var length = CasinoRNG.GetNumberRange(10, 30);
+			return new Vector2((float)Math.Cos(MathHelper.ToRadians(angle)) * length, (float)Math.Sin(MathHelper.ToRadians(angle)) * length);
 		}
 
 		protected void CreateParticles()
 		{
 			for (int i = 0; i < 80; i++)
 			{
-				var obj = new Particle();
-				obj.Texture = textureParticle;
-				obj.Position = new Microsoft.Xna.Framework.Vector2(
-					RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(600, 640),
-					RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(200, 220)
+				var particle = new Particle();
+				particle.Texture = textureParticle;
+				particle.Position = new Vector2(
+					CasinoRNG.GetNumberRange(600, 640),
+					CasinoRNG.GetNumberRange(200, 220)
 					);
 				int angle = 0;
-				obj.Speed = RandomVector(out angle);
-				obj.Gravity = 0;
-				obj.BirthColor = Microsoft.Xna.Framework.Color.White;
-				obj.DeathColor = Microsoft.Xna.Framework.Color.White;
-				obj.BirthScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(2, 40) / 10;
-				obj.DeathScale = (float)RENNONEX.Core.RNG.CasinoRNG.GetNumberRange(4, 60) / 10;
-				obj.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians(angle);
-				obj.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)angle);
-				obj.LifeTime = System.TimeSpan.FromSeconds(2);
-				obj.StartAt(System.TimeSpan.Zero);
-				items.Add(obj);
+				particle.Speed = RandomVector(out angle);
+				particle.Gravity = 0;
+				particle.BirthColor = Color.White;
+				particle.DeathColor = Color.White;
+				particle.BirthScale = (float)CasinoRNG.GetNumberRange(2, 40) / 10;
+				particle.DeathScale = (float)CasinoRNG.GetNumberRange(4, 60) / 10;
+				particle.StartRotation = MathHelper.ToRadians(angle);
+				particle.DeathRotation = MathHelper.ToRadians(angle);
+				particle.LifeTime = TimeSpan.FromSeconds(2);
+				particle.StartAt(TimeSpan.Zero);
+				items.Add(particle);
 			}
 		}
 
 		public void StartFlares()
 		{
-			var obj = new Particle();
-			obj.Texture = textureParticle;
-			obj.Position = new Microsoft.Xna.Framework.Vector2(228f, 380f);
-			obj.Speed = Microsoft.Xna.Framework.Vector2.Zero;
-			obj.Gravity = 0;
-			obj.BirthColor = Microsoft.Xna.Framework.Color.White;
-			obj.DeathColor = Microsoft.Xna.Framework.Color.White;
-			obj.BirthScale = 2.4f;
-			obj.DeathScale = 2.4f;
-			obj.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			obj.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			obj.StartAt(System.TimeSpan.Zero);
-			items.Add(obj);
+			var particle = new Particle();
+			particle.Texture = textureParticle;
+			particle.Position = new Vector2(228f, 380f);
+			particle.Speed = Vector2.Zero;
+			particle.Gravity = 0;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
+			particle.BirthScale = 2.4f;
+			particle.DeathScale = 2.4f;
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.Zero);
+			items.Add(particle);
 
-			obj = new Particle();
-			obj.Texture = textureParticle;
-			obj.Position = new Microsoft.Xna.Framework.Vector2(1061f, 425f);
-			obj.Speed = Microsoft.Xna.Framework.Vector2.Zero;
-			obj.Gravity = 0;
-			obj.BirthColor = Microsoft.Xna.Framework.Color.White;
-			obj.DeathColor = Microsoft.Xna.Framework.Color.White;
-			obj.BirthScale = 2.4f;
-			obj.DeathScale = 2.4f;
-			obj.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			obj.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			obj.StartAt(System.TimeSpan.Zero);
-			items.Add(obj);
+			particle = new Particle();
+			particle.Texture = textureParticle;
+			particle.Position = new Vector2(1061f, 425f);
+			particle.Speed = Vector2.Zero;
+			particle.Gravity = 0;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
+			particle.BirthScale = 2.4f;
+			particle.DeathScale = 2.4f;
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.Zero);
+			items.Add(particle);
 
-			obj = new Particle();
-			obj.Texture = textureParticle;
-			obj.Position = new Microsoft.Xna.Framework.Vector2(420f, 352f);
-			obj.Speed = Microsoft.Xna.Framework.Vector2.Zero;
-			obj.Gravity = 0;
-			obj.BirthColor = Microsoft.Xna.Framework.Color.White;
-			obj.DeathColor = Microsoft.Xna.Framework.Color.White;
-			obj.BirthScale = 2.4f;
-			obj.DeathScale = 2.4f;
-			obj.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			obj.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			obj.StartAt(System.TimeSpan.FromMilliseconds(200));
-			items.Add(obj);
+			particle = new Particle();
+			particle.Texture = textureParticle;
+			particle.Position = new Vector2(420f, 352f);
+			particle.Speed = Vector2.Zero;
+			particle.Gravity = 0;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
+			particle.BirthScale = 2.4f;
+			particle.DeathScale = 2.4f;
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.FromMilliseconds(200));
+			items.Add(particle);
 
-			obj = new Particle();
-			obj.Texture = textureParticle;
-			obj.Position = new Microsoft.Xna.Framework.Vector2(703f, 428f);
-			obj.Speed = Microsoft.Xna.Framework.Vector2.Zero;
-			obj.Gravity = 0;
-			obj.BirthColor = Microsoft.Xna.Framework.Color.White;
-			obj.DeathColor = Microsoft.Xna.Framework.Color.White;
-			obj.BirthScale = 2.4f;
-			obj.DeathScale = 2.4f;
-			obj.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			obj.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			obj.StartAt(System.TimeSpan.FromMilliseconds(200));
-			items.Add(obj);
+			particle = new Particle();
+			particle.Texture = textureParticle;
+			particle.Position = new Vector2(703f, 428f);
+			particle.Speed = Vector2.Zero;
+			particle.Gravity = 0;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
+			particle.BirthScale = 2.4f;
+			particle.DeathScale = 2.4f;
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.FromMilliseconds(200));
+			items.Add(particle);
 
-			obj = new Particle();
-			obj.Texture = textureParticle;
-			obj.Position = new Microsoft.Xna.Framework.Vector2(320f, 194f);
-			obj.Speed = Microsoft.Xna.Framework.Vector2.Zero;
-			obj.Gravity = 0;
-			obj.BirthColor = Microsoft.Xna.Framework.Color.White;
-			obj.DeathColor = Microsoft.Xna.Framework.Color.White;
-			obj.BirthScale = 2.4f;
-			obj.DeathScale = 2.4f;
-			obj.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			obj.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			obj.StartAt(System.TimeSpan.Zero);
-			items.Add(obj);
+			particle = new Particle();
+			particle.Texture = textureParticle;
+			particle.Position = new Vector2(320f, 194f);
+			particle.Speed = Vector2.Zero;
+			particle.Gravity = 0;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
+			particle.BirthScale = 2.4f;
+			particle.DeathScale = 2.4f;
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.Zero);
+			items.Add(particle);
 
-			obj = new Particle();
-			obj.Texture = textureParticle;
-			obj.Position = new Microsoft.Xna.Framework.Vector2(675f, 230f);
-			obj.Speed = Microsoft.Xna.Framework.Vector2.Zero;
-			obj.Gravity = 0;
-			obj.BirthColor = Microsoft.Xna.Framework.Color.White;
-			obj.DeathColor = Microsoft.Xna.Framework.Color.White;
-			obj.BirthScale = 2.4f;
-			obj.DeathScale = 2.4f;
-			obj.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			obj.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			obj.StartAt(System.TimeSpan.Zero);
-			items.Add(obj);
+			particle = new Particle();
+			particle.Texture = textureParticle;
+			particle.Position = new Vector2(675f, 230f);
+			particle.Speed = Vector2.Zero;
+			particle.Gravity = 0;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
+			particle.BirthScale = 2.4f;
+			particle.DeathScale = 2.4f;
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.Zero);
+			items.Add(particle);
 
-			obj = new Particle();
-			obj.Texture = textureParticle;
-			obj.Position = new Microsoft.Xna.Framework.Vector2(488f, 171f);
-			obj.Speed = Microsoft.Xna.Framework.Vector2.Zero;
-			obj.Gravity = 0;
-			obj.BirthColor = Microsoft.Xna.Framework.Color.White;
-			obj.DeathColor = Microsoft.Xna.Framework.Color.White;
-			obj.BirthScale = 2.4f;
-			obj.DeathScale = 2.4f;
-			obj.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			obj.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			obj.StartAt(System.TimeSpan.FromMilliseconds(200));
-			items.Add(obj);
+			particle = new Particle();
+			particle.Texture = textureParticle;
+			particle.Position = new Vector2(488f, 171f);
+			particle.Speed = Vector2.Zero;
+			particle.Gravity = 0;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
+			particle.BirthScale = 2.4f;
+			particle.DeathScale = 2.4f;
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.FromMilliseconds(200));
+			items.Add(particle);
 
-			obj = new Particle();
-			obj.Texture = textureParticle;
-			obj.Position = new Microsoft.Xna.Framework.Vector2(954f, 155f);
-			obj.Speed = Microsoft.Xna.Framework.Vector2.Zero;
-			obj.Gravity = 0;
-			obj.BirthColor = Microsoft.Xna.Framework.Color.White;
-			obj.DeathColor = Microsoft.Xna.Framework.Color.White;
-			obj.BirthScale = 2.4f;
-			obj.DeathScale = 2.4f;
-			obj.StartRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)20);
-			obj.DeathRotation = Microsoft.Xna.Framework.MathHelper.ToRadians((float)40);
-			obj.LifeTime = System.TimeSpan.FromMilliseconds(400);
-			obj.StartAt(System.TimeSpan.FromMilliseconds(200));
-			items.Add(obj);
+			particle = new Particle();
+			particle.Texture = textureParticle;
+			particle.Position = new Vector2(954f, 155f);
+			particle.Speed = Vector2.Zero;
+			particle.Gravity = 0;
+			particle.BirthColor = Color.White;
+			particle.DeathColor = Color.White;
+			particle.BirthScale = 2.4f;
+			particle.DeathScale = 2.4f;
+			particle.StartRotation = MathHelper.ToRadians(20);
+			particle.DeathRotation = MathHelper.ToRadians(40);
+			particle.LifeTime = TimeSpan.FromMilliseconds(400);
+			particle.StartAt(TimeSpan.FromMilliseconds(200));
+			items.Add(particle);
 		}
 
-		public override void LoadContent(Microsoft.Xna.Framework.Content.ContentManager content)
+		public override void LoadContent(ContentManager content)
 		{
-			textureParticle = content.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(this.ParticleTextureName);
+			textureParticle = content.Load<Texture2D>(this.ParticleTextureName);
 			base.LoadContent(content);
 		}
 
@@ -195,11 +205,11 @@ namespace PowerDiamonds.Core.Particles
 			base.UnLoadContent();
 		}
 
-		public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+		public override void Update(GameTime gameTime)
 		{
 			if (enabled)
 			{
-				var results = new System.Collections.Generic.List<Particle>();
+				var results = new List<Particle>();
 				for (var i = 0; i < items.Count; i++)
 				{
 					items[i].Update(gameTime);
@@ -215,11 +225,11 @@ namespace PowerDiamonds.Core.Particles
 			base.Update(gameTime);
 		}
 
-		public override void Draw(Microsoft.Xna.Framework.Graphics.SpriteBatch batch)
+		public override void Draw(SpriteBatch batch)
 		{
 			if (enabled)
 			{
-				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, Microsoft.Xna.Framework.Graphics.BlendState.Additive);
+				SpriteBatchExtension.Begin(batch, SpriteSortMode.Deferred, BlendState.Additive);
 				try
 				{
 					for (var i = 0; i < items.Count; i++)
@@ -234,11 +244,11 @@ namespace PowerDiamonds.Core.Particles
 			}
 		}
 
-		public void DrawEx(Microsoft.Xna.Framework.Graphics.SpriteBatch batch, Microsoft.Xna.Framework.Graphics.DepthStencilState state)
+		public void DrawEx(SpriteBatch batch, DepthStencilState state)
 		{
 			if (enabled)
 			{
-				RENNONEX.Core.SpriteBatchExt.SpriteBatchExtension.Begin(batch, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.BlendState.Additive, (Microsoft.Xna.Framework.Graphics.SamplerState)null, state, (Microsoft.Xna.Framework.Graphics.RasterizerState)null);
+				SpriteBatchExtension.Begin(batch, SpriteSortMode.Immediate, BlendState.Additive, null, state, null);
 				try
 				{
 					for (var i = 0; i < items.Count; i++)
